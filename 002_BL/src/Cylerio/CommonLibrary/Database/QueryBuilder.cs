@@ -16,6 +16,10 @@ namespace Cylerio.CommonLibrary.Database
 		}
 		#endregion
 
+		#region Properties
+		public DatabaseType DatabaseType { get; private set; }
+		#endregion
+
 		#region Programming interface
 
 		#region Delete queries
@@ -762,6 +766,15 @@ namespace Cylerio.CommonLibrary.Database
 					break;
 				case System.Data.DbType.DateTime:
 					query = "DateTime";
+					break;
+				case DbType.Int16:
+					query = "smallint";
+					break;
+				case DbType.Double:
+					query = DatabaseType == DatabaseType.MsSql ? "float" : "Double";
+					break;
+				case DbType.Decimal:
+					query = DatabaseType == DatabaseType.MySql || DatabaseType == DatabaseType.MsSql ? "decimal(18,4)" : "currency";
 					break;
 			}
 			string returnQuery = String.Format("{0} {1}", name, query);

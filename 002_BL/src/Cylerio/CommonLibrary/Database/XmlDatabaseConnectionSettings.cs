@@ -6,6 +6,15 @@ namespace Cylerio.CommonLibrary.Database
 	[ComVisible(false)]
 	public partial class XmlDatabaseConnectionSettings
 	{
+		#region Fields
+		private const string DatabaseTypeTag = "DatabaseType";
+		private const string ServerNameTag = "ServerName";
+		private const string DatabaseNameTag = "DatabaseName";
+		private const string UserNameTag = "UserName";
+		private const string PasswordTag = "Password";
+		private readonly XmlElement databaseElement;
+		#endregion
+
 		#region Constructors
 		public XmlDatabaseConnectionSettings(XmlElement databaseElement)
 		{

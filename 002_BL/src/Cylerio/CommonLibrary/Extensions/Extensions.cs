@@ -94,5 +94,13 @@ namespace Cylerio.CommonLibrary.Extensions
             // WORLD", giving true. An empty search string gives true.
             return stringToSearchIn.ReplaceCi(stringToSearchFor, stringToSearchFor).Contains(stringToSearchFor);
         }
+
+        /// <summary>
+        /// a number other than 0 is true
+        /// </summary>
+        public static bool ToBoolean(this int value)
+        {
+            return value != 0;
+        }
     }
 }

@@ -1,0 +1,18 @@
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+
+namespace Cylerio.CommonLibrary.DataObjects
+{
+	[ComVisible(false)]
+	public abstract class NotifyPropertyChangedObject : INotifyPropertyChanged
+	{
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected void OnPropertyChanged(string propertyName)
+		{
+			PropertyChangedEventHandler handler = PropertyChanged;
+			if (handler != null)
+				handler(this, new PropertyChangedEventArgs(propertyName));
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Cylerio.CommonLibrary.Database
+{
+	public interface IDatabaseConnectionSettings
+	{
+		DatabaseType DatabaseType { get; set; }
+		string ServerName { get; set; }
+		string DatabaseName { get; set; }
+		string UserName { get; set; }
+		string Password { get; set; }
+	}
+}

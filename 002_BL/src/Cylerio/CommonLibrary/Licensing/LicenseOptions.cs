@@ -1,0 +1,10 @@
+using System;
+
+namespace Cylerio.CommonLibrary.Licensing
+{
+    [Flags]
+    public enum LicenseOptions : ulong
+    {
+        None = 0
+    }
+}
