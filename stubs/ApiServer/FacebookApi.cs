@@ -35,7 +35,7 @@ namespace Stubs
             try
             {
                 string fields = request["fields"];
-                return AnswerJson(response, 200, fields == null ? DefaultFields(node) : Select(node, new GraphFields(fields).ReadList()));
+                return AnswerJson(response, 200, fields == null ? DefaultFields(node) : Select(node, new GraphFields(fields).ReadList(), true));
             }
             catch (GraphFieldException exception)
             {
@@ -54,8 +54,11 @@ namespace Stubs
             return value is JObject connection && connection["data"] is JArray;
         }
 
-        /// <summary>The node's id and the asked fields; a connection's items get their own fields and limit.</summary>
-        private static JObject Select(JObject node, List<GraphField> fields)
+        /// <summary>
+        /// The node's id and the asked fields; a connection's items get their own fields and limit.
+        /// A field the node lacks is an error; one an item of a connection lacks is left out.
+        /// </summary>
+        private static JObject Select(JObject node, List<GraphField> fields, bool isNode)
         {
             var result = new JObject();
             if (node["id"] != null)
@@ -63,6 +66,8 @@ namespace Stubs
             foreach (GraphField field in fields)
             {
                 JToken value = node[field.Name];
+                if (value == null && !isNode)
+                    continue;
                 if (value == null)
                     throw new GraphFieldException("(#100) Tried accessing nonexisting field (" + field.Name + ")");
                 if (IsConnection(value))
@@ -72,11 +77,11 @@ namespace Stubs
                         items = items.Take(field.Limit.Value);
                     result[field.Name] = new JObject
                     {
-                        ["data"] = new JArray(items.Select(item => field.Fields == null ? item.DeepClone() : Select(item, field.Fields))),
+                        ["data"] = new JArray(items.Select(item => field.Fields == null ? item.DeepClone() : Select(item, field.Fields, false))),
                     };
                 }
                 else if (value is JObject child && field.Fields != null)
-                    result[field.Name] = Select(child, field.Fields);
+                    result[field.Name] = Select(child, field.Fields, false);
                 else
                     result[field.Name] = value.DeepClone();
             }

@@ -380,7 +380,7 @@ namespace Stubs
         {
             status = 0;
             Dictionary<string, string> oauth = OAuthParameters(request);
-            if (oauth == null || Get(oauth, "oauth_consumer_key") == null)
+            if (oauth == null || String.IsNullOrEmpty(Get(oauth, "oauth_consumer_key")))
             {
                 status = TwitterError(response, 400, 215, "Bad Authentication data.");
                 return null;
