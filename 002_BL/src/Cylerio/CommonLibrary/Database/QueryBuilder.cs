@@ -59,10 +59,10 @@ namespace Cylerio.CommonLibrary.Database
 			return CreateSelectQuery(columnNames, from, condition, orderBy, true, false);
 		}
 
-		public string CreateSelectQuery(string[] columnNames, string from, string condition, string orderBy, bool closeQuery, bool isDistinct)
+		public string CreateSelectQuery(string[] columnNames = null, string rawTableName = null, string condition = null, string orderBy = null, bool closeQuery = true, bool distinct = false)
 		{
 			string query = "SELECT ";
-			if (isDistinct)
+			if (distinct)
 				query += "DISTINCT ";
 			if (columnNames == null)
 				query += "*";
@@ -75,7 +75,7 @@ namespace Cylerio.CommonLibrary.Database
 						query += ", ";
 				}
 			}
-			query += string.Format(" FROM {0}", from);
+			query += string.Format(" FROM {0}", rawTableName);
 
 			if (!string.IsNullOrEmpty(condition))
 				query = string.Concat(query, " ", condition);
@@ -86,14 +86,14 @@ namespace Cylerio.CommonLibrary.Database
 			return query;
 		}
 
-		public static string CreateSelectIdentityQuery()
+		public string CreateSelectIdentityQuery()
 		{
 			return "SELECT @@IDENTITY;";
 		}
 		#endregion
 
 		#region Insert queries
-		public string CreateInsertQueryWithParameters(string tableName, string[] parameters)
+		public string CreateInsertQueryWithParameters(string tableName, params string[] parameters)
 		{
 			return CreateInsertQueryWithParameters(tableName, parameters, null); ;
 		}
@@ -242,6 +242,15 @@ namespace Cylerio.CommonLibrary.Database
 			return CreateUpdateBaseQuery(tableName, columnNames_Values.ToArray(), condition);
 		}
 
+		public string CreateUpdateQueryWithParameters(string tableName, string[] columnNames, string condition)
+		{
+			// Each column gets the parameter named after it: {"Age"} gives Age=@Age.
+			List<KeyValuePair<string, string>> columnNames_Parameters = new List<KeyValuePair<string, string>>();
+			foreach (string columnName in columnNames)
+				columnNames_Parameters.Add(new KeyValuePair<string, string>(columnName, null));
+			return CreateUpdateQueryWithParameters(tableName, columnNames_Parameters.ToArray(), condition);
+		}
+
 		public string CreateUpdateQuery(string tableName, KeyValuePair<string, object>[] columnNames_Values, string condition)
 		{
 			List<KeyValuePair<String, String>> _columnNames_Values = new List<KeyValuePair<string, string>>();
@@ -345,8 +354,24 @@ namespace Cylerio.CommonLibrary.Database
 			return CreateConditionWithInWithParameters(columnName, parameterNames, false, true);
 		}
 
-		public string CreateConditionWithInWithParameters(string columnName, string[] parameterNames, bool isNot, bool includeWhere)
+		public string CreateConditionWithInWithParameters(string columnName, int numberOfParameters, bool isNot = false, bool addCondition = true)
 		{
+			// Parameters @column0 … @column(n-1), as CreateParameterList names them.
+			return CreateConditionWithInWithParameters(columnName, new string[numberOfParameters], isNot, addCondition);
+		}
+
+		public string CreateConditionWithInWithParameters(string tableName, string columnName, string[] parameterNames, bool isNot, bool addCondition)
+		{
+			// The column is qualified with the table; the generated parameter names are not.
+			string[] names = new string[parameterNames.Length];
+			for (int i = 0; i < parameterNames.Length; i++)
+				names[i] = parameterNames[i] ?? ("@" + columnName + i);
+			return CreateConditionWithInWithParameters(tableName + "." + columnName, names, isNot, addCondition);
+		}
+
+		public string CreateConditionWithInWithParameters(string columnName, string[] parameterNames, bool isNot = false, bool addCondition = true)
+		{
+			bool includeWhere = addCondition;
 			string valuesString = "";
 			for (int i = 0; i < parameterNames.Length; i++)
 			{
@@ -389,6 +414,12 @@ namespace Cylerio.CommonLibrary.Database
 			return CreateConditionWithIn(columnName, condition, isNot, includeWhere);
 		}
 
+		public string CreateConditionWithIn(string columnName, string subquery, bool isNot = false)
+		{
+			// A subquery inside IN (…) must not end in ';'.
+			return CreateConditionWithIn(columnName, subquery == null ? null : subquery.Trim().TrimEnd(';'), isNot, true);
+		}
+
 		public string CreateConditionWithIn(String columnName, string values, bool isNot, bool includeWhere)
 		{
 			string condition = null;
@@ -403,6 +434,20 @@ namespace Cylerio.CommonLibrary.Database
 		public String CreateEqualsConditionWithParameter(String columnName, String parameter, bool isNot, bool includeWhere)
 		{
 			return CreateConditionWithParameter(columnName, " = ", parameter, isNot, includeWhere);
+		}
+		/// <summary>
+		/// ignoreNull false compares null-safe, so a null parameter matches a NULL column.
+		/// forceUsingNamedParameters keeps the named parameter; every form here uses named ones.
+		/// </summary>
+		public String CreateEqualsConditionWithParameter(String columnName, String parameter = null, bool isNot = false, bool addCondition = true, bool ignoreNull = true, bool forceUsingNamedParameters = false)
+		{
+			if (ignoreNull)
+				return CreateEqualsConditionWithParameter(columnName, parameter, isNot, addCondition);
+			string parameterName = parameter ?? ("@" + columnName);
+			string nullSafe = DatabaseType == DatabaseType.MySql
+				? string.Format("{0} <=> {1}", columnName, parameterName)
+				: string.Format("({0} = {1} OR ({0} IS NULL AND {1} IS NULL))", columnName, parameterName);
+			return (addCondition ? "WHERE " : "") + (isNot ? "NOT " : "") + nullSafe;
 		}
 		public String CreateEqualsConditionWithParameter(String columnName, String parameter, bool isNot)
 		{
@@ -485,10 +530,10 @@ namespace Cylerio.CommonLibrary.Database
 
 		/// <summary>
 		/// Null and empty entries are skipped without leaving a dangling AND/OR. If every entry is
-		/// empty, the result is null. Only the first non-empty entry should carry WHERE, because
-		/// conditions are joined as given.
+		/// empty, the result is null. Entries may or may not carry WHERE; the result has one WHERE
+		/// in front.
 		/// </summary>
-		public string CombineConditions(List<string> conditions, bool isAnd)
+		public string CombineConditions(List<string> conditions, bool isAnd = true)
 		{
 			string condition = null;
 			if (conditions == null || conditions.Count == 0)
@@ -511,10 +556,14 @@ namespace Cylerio.CommonLibrary.Database
 						else
 							condition = condition + " OR ";
 					}
-					condition = condition + newCondition;
+					// Each part may carry its own WHERE; the combined condition has one in front.
+					string part = newCondition.Trim();
+					if (part.StartsWith("WHERE ", StringComparison.OrdinalIgnoreCase))
+						part = part.Substring(6);
+					condition = condition + part;
 				}
 			}
-			return condition;
+			return condition == null ? null : "WHERE " + condition;
 		}
 		#endregion
 
@@ -802,7 +851,7 @@ namespace Cylerio.CommonLibrary.Database
 			return returnQuery;
 		}
 
-		public string CreateUniqueConstraintQuery(string constraintName, string[] columns)
+		public string CreateUniqueConstraintQuery(string constraintName, params string[] columns)
 		{
 			return CreateConstraintQuery(constraintName, "UNIQUE", columns);
 		}

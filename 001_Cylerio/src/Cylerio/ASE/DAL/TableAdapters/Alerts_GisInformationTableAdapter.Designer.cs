@@ -144,7 +144,7 @@ namespace Cylerio.ASE.DAL.TableAdapters {
             }
             catch (Exception ex)
             {
-                CommonLibrary.Logging.Logger.LogException(ex);
+                global::Cylerio.CommonLibrary.Logging.Logger.LogException(ex);
             }
             return null;
         }

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
-using Cylerio.CommonLibrary.Database.Constraints;
 
 namespace Cylerio.ASE.DAL.TableAdapters
 {
@@ -286,7 +285,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 var sectionParam = "@" + SectionColumnName;
                 condition.Append(@" WHERE (");
                 // ignoreNull: false keeps the section comparison in the condition.
-                condition.Append(queryBuilder.CreateEqualsConditionWithParameter(SectionColumnName, sectionParam, ignoreNull: false));
+                condition.Append(queryBuilder.CreateEqualsConditionWithParameter(SectionColumnName, sectionParam, addCondition: false, ignoreNull: false));
                 CreateParameter(cmd, section, sectionParam);
                 if (keys != null && keys.Length > 0)
                 {

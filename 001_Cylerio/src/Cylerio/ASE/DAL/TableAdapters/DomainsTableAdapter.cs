@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.DataObject;
-using Cylerio.ASE.DataModel.DataSet;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
 

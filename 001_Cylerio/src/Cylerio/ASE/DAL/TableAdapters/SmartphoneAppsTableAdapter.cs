@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.ASE.DataModel.Smartphones;
-using DataSetEAS;
+using static Cylerio.ASE.DAL.DataSetEAS;
 
 namespace Cylerio.ASE.DAL.TableAdapters
 {

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Cylerio.ASE.DataModel.Alerts.Location;
 using Cylerio.ASE.DataModel.Smartphones;
-using Cylerio.ASE.DAL.DataSetEASTableAdapters;
 using Cylerio.CommonLibrary.Database;
 using Cylerio.CommonLibrary.Logging;
 using System.Linq;
 using System.Data.Common;
 using System.Data;
-using DataTableAdapter = Cylerio.CommonLibrary.Database.DataTableAdapter<DataSetEAS.SmartphoneDataTable>;
+using DataTableAdapter = Cylerio.CommonLibrary.Database.DataTableAdapter<Cylerio.ASE.DAL.DataSetEAS.SmartphoneDataTable>;
 using Cylerio.ASE.CommonLibrary;
 
 namespace Cylerio.ASE.DAL.TableAdapters
@@ -185,12 +184,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // One statement with smartphoneList.Length value groups. Parameter names carry the
                 // row index as a suffix, such as "@Description0" and "@Description1", and must
                 // match what the query builder produces for the same count.
-                string query = queryBuilder.CreateInsertQueryWithParameters(tableName, _descriptionColumnName,
+                string query = queryBuilder.CreateInsertQueryWithParameters(tableName, new[] { _descriptionColumnName,
                     _kindColumnName, _uniqueIdentifierColumnName, _deviceIdColumnName, _deviceNameColumnName,
                     _appIdColumnName, _appVersionColumnName, _creationDateTimeColumnName, _latitudeColumnName,
                     _longitudeColumnName, _radiusColumnName, _locationDateTimeColumnName, _numberOfFailsColumnName,
                     _lastTimeUpdatedColumnName, _pushIdColumnName, _smartphoneAppNameColumnName, _countryCodeColumnName,
-                    _languageCodeColumnName, smartphoneList.Length, true);
+                    _languageCodeColumnName }, smartphoneList.Length, true);
                 command.CommandText = query;
 
                 for (int i = 0; i < smartphoneList.Length; i++)

@@ -5,8 +5,8 @@ using System.Data.Common;
 using System.Runtime.InteropServices;
 using Cylerio.CommonLibrary.Logging;
 using Cylerio.CommonLibrary.Database;
-using DataSetEAS;
-using DataSetEAS_2_3;
+using static Cylerio.ASE.DAL.DataSetEAS;
+using static Cylerio.ASE.DAL.DataSetEAS_2_3;
 
 namespace Cylerio.ASE.DAL.TableAdapters
 {
