@@ -21,13 +21,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		#region " Variables "
 
 		/// <summary>
-		/// These static names are set by every constructor call; only AseId is fixed, since the
-		/// typed table has no such column.
+		/// These static names start with the typed table's column names, so other adapters can read
+		/// them before an instance exists; every constructor call sets them again.
 		/// </summary>
-		public static string AlertIdColumnName;
+		public static string AlertIdColumnName = "AlertId";
 		public static string AseIdColumnName = "AseId";
-		public static string KindColumnName;
-		public static string KindIdColumnName;
+		public static string KindColumnName = "Kind";
+		public static string KindIdColumnName = "KindId";
 
 		#endregion
 

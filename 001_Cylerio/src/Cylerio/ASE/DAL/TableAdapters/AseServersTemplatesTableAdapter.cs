@@ -11,7 +11,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
     public class AseServersTemplatesTableAdapter : DataTableAdapter<DataSetEAS.KP_ASEServers_TemplatesDataTable>
     {
         public readonly string ServerNameIdColumnName;
-        public static string TemplateIdColumnName;
+        public static string TemplateIdColumnName = "TemplateId";
         private readonly string[] _columnNames;
 
         public AseServersTemplatesTableAdapter(DatabaseType databaseType)

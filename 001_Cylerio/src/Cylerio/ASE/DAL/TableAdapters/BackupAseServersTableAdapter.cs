@@ -24,7 +24,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		/// Static, so each new instance overwrites it for every instance; the value comes from the
 		/// typed table, so it is the same each time.
 		/// </summary>
-		public static string ServerIndexColumnName;
+		public static string ServerIndexColumnName = "ServerIndex";
 
 		private readonly string[] _columnNames;
 

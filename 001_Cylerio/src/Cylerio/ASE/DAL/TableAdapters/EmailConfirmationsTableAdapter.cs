@@ -16,17 +16,17 @@ namespace Cylerio.ASE.DAL.TableAdapters
         private readonly string dateTimeColumnName;
 
         /// <summary>
-        /// These names are static but set by every constructor call, so they hold the last
-        /// instance's values and stay null until one adapter has been built.
+        /// These names are static and start with the typed table's column names; every
+        /// constructor call sets them again.
         /// </summary>
-        public static string GroupIdColumnName;
-        public static string EmailAddressColumnName;
-        public static string UserIdColumnName;
-        public static string DescriptionColumnName;
-        public static string LatitudeColumnName;
-        public static string LongitudeColumnName;
-        public static string CountryCodeColumnName;
-        public static string LanguageCodeColumnName;
+        public static string GroupIdColumnName = "GroupId";
+        public static string EmailAddressColumnName = "EmailAddress";
+        public static string UserIdColumnName = "UserId";
+        public static string DescriptionColumnName = "Description";
+        public static string LatitudeColumnName = "Latitude";
+        public static string LongitudeColumnName = "Longitude";
+        public static string CountryCodeColumnName = "CountryCode";
+        public static string LanguageCodeColumnName = "LanguageCode";
 
         public EmailConfirmationsTableAdapter(DatabaseType databaseType)
             : base(databaseType)

@@ -254,23 +254,23 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         #region Fields
 
-        public static string DescriptionColumnName;
+        public static string DescriptionColumnName = "Description";
 
-        public static string PhoneNumberColumnName;
+        public static string PhoneNumberColumnName = "GSMNumber";
 
-        public static string GroupIdColumnName;
+        public static string GroupIdColumnName = "GroupId";
 
-        public static string UserIdColumnName;
+        public static string UserIdColumnName = "UserId";
 
-        public static string LatitudeColumnName;
+        public static string LatitudeColumnName = "Latitude";
 
-        public static string LongitudeColumnName;
+        public static string LongitudeColumnName = "Longitude";
 
-        public static string KeywordColumnName;
+        public static string KeywordColumnName = "Keyword";
 
-        public static string CountryCodeColumnName;
+        public static string CountryCodeColumnName = "CountryCode";
 
-        public static string LanguageCodeColumnName;
+        public static string LanguageCodeColumnName = "LanguageCode";
 
         /// <summary>
         /// The name of the Date_Time-column in the sms confirmations table.
