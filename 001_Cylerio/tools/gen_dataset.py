@@ -62,7 +62,7 @@ EAS_2_3 = [
     ('KP_SmtpServers_Sites', [c('SmtpServerId', flags='N'), c('SiteId', flags='N')]),
 ]
 ASEB = [
-    ('Alerts_Gisinformation', [c('Id', flags='K'), c('AlertId', 's', 255), c('GisInformation', 's')]),
+    ('Alerts_Gisinformation', [c('Id', flags='K'), c('AlertId'), c('GisInformation', 's')]),
 ]
 
 

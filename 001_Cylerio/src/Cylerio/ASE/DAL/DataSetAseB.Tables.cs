@@ -45,9 +45,8 @@ namespace Cylerio.ASE.DAL {
                 this.columnId.AutoIncrementSeed = -1;
                 this.columnId.AutoIncrementStep = -1;
                 this.columnId.AllowDBNull = false;
-                this.columnAlertId = new global::System.Data.DataColumn("AlertId", typeof(string), null, global::System.Data.MappingType.Element);
+                this.columnAlertId = new global::System.Data.DataColumn("AlertId", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnAlertId);
-                this.columnAlertId.MaxLength = 255;
                 this.columnGisInformation = new global::System.Data.DataColumn("GisInformation", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnGisInformation);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
@@ -73,12 +72,14 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableAlerts_Gisinformation.IdColumn] = value; }
             }
-            public string AlertId {
+            public int AlertId {
                 get {
-                    if (this.IsAlertIdNull()) {
-                        return null;
+                    try {
+                        return ((int)(this[this.tableAlerts_Gisinformation.AlertIdColumn]));
                     }
-                    return ((string)(this[this.tableAlerts_Gisinformation.AlertIdColumn]));
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column 'AlertId' in table 'Alerts_Gisinformation' is DBNull.", e);
+                    }
                 }
                 set { this[this.tableAlerts_Gisinformation.AlertIdColumn] = value; }
             }

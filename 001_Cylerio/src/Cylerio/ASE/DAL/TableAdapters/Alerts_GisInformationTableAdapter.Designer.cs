@@ -38,9 +38,7 @@ namespace Cylerio.ASE.DAL.TableAdapters {
                 CreateParameter(command, alertId, "@" + _alertIdColumnName);
                 CreateParameter(command, gisInformation, "@" + _gisInformationColumnName);
 
-                int insertedId = command.ExecuteNonQuery();
-
-                return insertedId;
+                return InsertAndReturnId(command, connection) ?? 0;
             }
         }
 

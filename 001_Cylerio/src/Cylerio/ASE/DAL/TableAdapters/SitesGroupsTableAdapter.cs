@@ -162,6 +162,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 				deleteQuery.Append( dummySites.IDColumn.ColumnName );
 				deleteQuery.Append( " FROM " );
 				deleteQuery.Append( dummySites.TableName );
+				deleteQuery.Append( " " );
 
 				// The builder only emits placeholders, one per list entry; the loop below must
 				// name them in the same zero-based order.

@@ -7,7 +7,7 @@ namespace Cylerio.ASE.DataModel.Alerts.Location
     public class ExtendedAreaInfo
     {
         public int Id { get; set; }
-        public string AlertId { get; set; }
+        public int AlertId { get; set; }
         public string GisInformation { get; set; }
     }
 
