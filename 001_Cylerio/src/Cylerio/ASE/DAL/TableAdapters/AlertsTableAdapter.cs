@@ -670,9 +670,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 DbCommand command = dbConnection.CreateCommand();
                 // creates the condition
                 string condition = queryBuilder.CreateEqualsConditionWithParameter(_messageIdColumnName, null);
-                // Any output type other than Sms reads the email output column, including the
-                // smartphone types.
+                // Sms reads the SMS output, the smartphone types the smartphone output, any other
+                // type the email output.
                 string columnName = outputType == OutputType.Sms ? _outputSmsColumnName : _outputEmailColumnName;
+                if (outputType == OutputType.Smartphone || outputType == OutputType.Iphone || outputType == OutputType.Android
+                    || outputType == OutputType.WindowsPhone || outputType == OutputType.WindowsApp)
+                    columnName = _outputSmartphoneColumnName;
                 // creates the query
                 string strCommand = queryBuilder.CreateSelectQuery(new[] { columnName }, tableName, condition);
                 // set command
@@ -690,11 +693,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 // Returns the value from the first matching row only; a NULL column gives null.
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    if (outputType == OutputType.Sms)
-                    {
-                        return row[_outputSmsColumnName] as string;
-                    }
-                    return row[_outputEmailColumnName] as string;
+                    return row[columnName] as string;
                 }
             }
             return null;

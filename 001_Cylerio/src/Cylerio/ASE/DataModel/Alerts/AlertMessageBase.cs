@@ -20,6 +20,14 @@ namespace Cylerio.ASE.DataModel.Alerts
         public int Failed { get; set; }
         public int Send { get; set; }
         public int Total { get; set; }
+
+        /// <summary>
+        /// The text DatabaseManager.UpdateEvent writes into the alert's summary event.
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("{0} sent, {1} failed of {2}", Send, Failed, Total);
+        }
     }
 
     /// <summary>
