@@ -7,7 +7,10 @@ using Cylerio.ASE.CommonLibrary;
 using Cylerio.ASE.DAL;
 using Cylerio.ASE.DataModel;
 using Cylerio.ASE.DataModel.Alerts;
+using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Emails;
+using Cylerio.ASE.DataModel.Smartphones;
+using SmsContact = Cylerio.ASE.DataModel.Sms.Sms;
 using Xunit;
 
 namespace Cylerio.Tests
@@ -91,6 +94,92 @@ namespace Cylerio.Tests
             Assert.Equal("sms text", db.AlertsTableAdapter.GetAlertOutput("M-1", OutputType.Sms));
             Assert.Equal("push text", db.AlertsTableAdapter.GetAlertOutput("M-1", OutputType.Iphone));
             Assert.Equal("mail text", db.AlertsTableAdapter.GetAlertOutput("M-1", OutputType.Email));
+        }
+
+        [Fact]
+        public void ContactsByGroupSiteAndDomain()
+        {
+            string connectionString;
+            DatabaseManager db = AseDalTests.CreateDatabase(out connectionString);
+            int domainId = db.DomainsTableAdapter.InsertAndReturnId(new Domain(-1, "North", 40, null, null, null, null)).Value;
+            int firemen = db.GroupsTableAdapter.InsertAndReturnId("Firemen", "Brigade", 11, domainId, ProgramType.AS).Value;
+            int police = db.GroupsTableAdapter.InsertAndReturnId("Police", null, 12, domainId, ProgramType.MS).Value;
+            int siteId = db.SitesTableAdapter.InsertAndReturnId(new Site(-1, 500, "Harbour", firemen, -1, -1, domainId, true, true, true, false)).Value;
+            db.SitesGroupsTableAdapter.Insert(siteId, firemen);
+
+            // Groups and sites found by site, domain and message-server ids.
+            Assert.Equal(new[] { siteId }, db.SitesTableAdapter.GetSitesByDomainId(new List<int> { domainId }).Select(s => s.Id));
+            Site site = Assert.Single(db.SitesTableAdapter.GetSitesByMSsiteId(new List<int> { 500 }));
+            Assert.Equal(new List<int> { firemen }, site.GroupIdList);
+            Assert.Equal(new[] { firemen }, db.GroupsTableAdapter.GetGroupsByMsSiteIds(new List<int> { 500 }, new List<ProgramType> { ProgramType.AS, ProgramType.All }).Select(g => g.Id));
+            Assert.Equal(new[] { firemen, police }, db.GroupsTableAdapter.GetGroupsByMsDomainIds(new List<int> { 40 }, ProgramType.All).Select(g => g.Id).OrderBy(id => id));
+            Assert.Equal(new[] { police }, db.GroupsTableAdapter.GetAvailableGroups(new List<int> { siteId }, ProgramType.All).Select(g => g.Id));
+
+            // E-mail addresses: added, found, changed, deleted by group alias.
+            int mailId = db.EmailsTableAdapter.InsertAndReturnId(new Email(-1, 46.9, 7.4, null, "Chief", "CH", "de", firemen, 5, "chief@example.org")).Value;
+            db.EmailsTableAdapter.InsertAndReturnId(new Email(-1, null, null, null, null, "CH", "fr", police, null, "chief@example.org"));
+            Email mail = Assert.Single(db.EmailsTableAdapter.GetEmailListByGroupAliasAndEmailAddress(new List<int> { 11 }, "chief@example.org"));
+            Assert.Equal(new object[] { mailId, 46.9, "Chief", 5 }, new object[] { mail.Id, mail.Latitude, mail.Description, mail.UserId });
+            mail.Description = "Deputy";
+            Assert.Equal(1, db.EmailsTableAdapter.UpdateQuery(mail));
+            Assert.Equal("Deputy", db.EmailsTableAdapter.GetEmailsById(new List<int> { mailId })[0].Description);
+            Assert.Equal(1, db.EmailsTableAdapter.DeleteByGroupAliasAndEmailAddress(new List<int> { 11 }, "chief@example.org"));
+            Assert.Equal(police, Assert.Single(db.EmailsTableAdapter.GetEmailListByGroupIdAndEmailAddress(new List<int> { firemen, police }, "chief@example.org")).GroupId);
+
+            // SMS numbers: same round through the SMS adapter.
+            int smsId = db.SmsTableAdapter.InsertAndReturnId(new SmsContact(-1, null, null, null, "Pager", "CH", "de", firemen, 3, "+41790000001")).Value;
+            SmsContact sms = Assert.Single(db.SmsTableAdapter.GetSmsListByGroupIdList(new List<int> { firemen }));
+            Assert.Equal(new object[] { smsId, "+41790000001", "Pager" }, new object[] { sms.Id, sms.PhoneNumber, sms.Description });
+            sms.Description = "Phone";
+            Assert.Equal(1, db.SmsTableAdapter.UpdateQuery(sms));
+            Assert.Equal("Phone", Assert.Single(db.SmsTableAdapter.GetSmsListByGroupAliasAndPhoneNumber(new List<int> { 11 }, "+41790000001")).Description);
+            Assert.Equal(1, db.SmsTableAdapter.DeleteByGroupAliasAndPhoneNumber(new List<int> { 11 }, "+41790000001"));
+            Assert.Empty(db.SmsTableAdapter.GetSmsListById(new List<int> { smsId }));
+
+            Group group = db.GroupsTableAdapter.GetGroups(new List<int> { police })[0];
+            Assert.Equal(new[] { 1, 0 }, new[] { group.EmailCount, group.SmsCount });
+        }
+
+        [Fact]
+        public void SmartphonesWithAppsGroupsLocationHistoryAndGisInformation()
+        {
+            string connectionString;
+            DatabaseManager db = AseDalTests.CreateDatabase(out connectionString);
+            int groupA = db.GroupsTableAdapter.InsertAndReturnId("A", null, null, null, ProgramType.All).Value;
+            int groupB = db.GroupsTableAdapter.InsertAndReturnId("B", null, null, null, ProgramType.All).Value;
+            int appId = db.SmartphoneAppsTableAdapter.InsertAndReturnId(new SmartphoneApp(-1, 4, "Alert App", "cert", "secret", "key", null, null, "com.example.alert")).Value;
+            Assert.Equal(appId, Assert.Single(db.SmartphoneAppsTableAdapter.GetSmartphoneListByUniqueAppName("com.example.alert")).Id);
+
+            var created = new DateTime(2024, 3, 1, 8, 0, 0);
+            var phone = new Smartphone(-1, 47.1, 8.2, 500, "Phone", "CH", "de", SmartphoneKind.Android, "uid-1", "dev", "Pixel", "app", "1.0", "push-1",
+                                       created, created, created, 0, "com.example.alert");
+            int phoneId = db.SmartphoneTableAdapter.InsertAndReturnId(phone).Value;
+            Assert.Equal(2, db.SmartphonesGroupsTableAdapter.Insert(new List<int> { phoneId }, new List<int> { groupA, groupB }));
+            Assert.Equal(new List<int> { groupA, groupB }, db.SmartphonesGroupsTableAdapter.GetGroupIdList(phoneId).OrderBy(id => id).ToList());
+            Smartphone stored = Assert.Single(db.SmartphoneTableAdapter.GetSmartphoneListByGroupIdList(new List<int> { groupB }));
+            Assert.Equal(new object[] { phoneId, SmartphoneKind.Android, "push-1", 500.0, created }, new object[] { stored.Id, stored.Kind, stored.PushId, stored.Radius, stored.CreationDateTime });
+
+            // A new position: the old one goes into the location history.
+            Assert.Equal(1, db.SmartphoneLocationHistoryDataTableAdapter.Insert(new List<SmartphoneLocationHistory> { new SmartphoneLocationHistory(phoneId, 47.1, 8.2, created, 0) }));
+            Assert.Equal(1, db.SmartphoneTableAdapter.UpdateSmartphoneGisInformation("uid-1", 46.5, 6.6, created.AddHours(1)));
+            stored = Assert.Single(db.SmartphoneTableAdapter.GetSmartphoneListByUniqueIdentifier("uid-1"));
+            Assert.Equal(new object[] { 46.5, 6.6, created.AddHours(1) }, new object[] { stored.Latitude, stored.Longitude, stored.LocationDateTime });
+            SmartphoneLocationHistory history = Assert.Single(db.SmartphoneLocationHistoryDataTableAdapter.GetSmartphoneListById(new List<int> { phoneId }));
+            Assert.Equal(new object[] { 47.1, 8.2, created }, new object[] { history.Latitude, history.Longitude, history.LocationDateTime });
+
+            Assert.Equal(1, db.SmartphonesGroupsTableAdapter.RemoveSmartphoneFromGroups(phoneId, new List<int> { groupA }));
+            Assert.Empty(db.SmartphoneTableAdapter.GetSmartphoneListByGroupIdList(new List<int> { groupA }));
+            Assert.Equal(1, db.SmartphoneTableAdapter.DeleteByUniqueIdentifier("uid-1"));
+            Assert.Empty(db.SmartphoneTableAdapter.GetSmartphoneListByUniqueIdentifier("uid-1"));
+
+            // GIS information: named areas of contacts and the area of an alert.
+            Assert.Equal(2, db.GisInformationTableAdapter.Insert(new List<GisInformationObject> {
+                new GisInformationObject(-1, "Home", OutputType.Email, 9, 47.0, 8.0, 100), new GisInformationObject(-1, "Work", OutputType.Sms, 9, 46.0, 7.0, null) }));
+            GisInformationObject home = Assert.Single(db.GisInformationTableAdapter.GetGisInformationObjectListByKind(OutputType.Email, new List<int> { 9 }));
+            Assert.Equal(new object[] { "Home", 47.0, 100.0 }, new object[] { home.Name, home.Latitude, home.Radius });
+            int areaId = db.Alerts_GisInformationTableAdapter.InsertAndReturnIdQuery(12, "<Area/>");
+            var area = Assert.Single(db.Alerts_GisInformationTableAdapter.GetInfoByAlertId_(12));
+            Assert.Equal(new object[] { areaId, "<Area/>" }, new object[] { area.Id, area.GisInformation });
         }
     }
 }
