@@ -181,5 +181,33 @@ namespace Cylerio.Tests
             var area = Assert.Single(db.Alerts_GisInformationTableAdapter.GetInfoByAlertId_(12));
             Assert.Equal(new object[] { areaId, "<Area/>" }, new object[] { area.Id, area.GisInformation });
         }
+
+        [Fact]
+        public void ConfirmationsMoveIntoEmailsAndSmsOnlyForTheRightGuidOrKeyword()
+        {
+            string connectionString;
+            DatabaseManager db = AseDalTests.CreateDatabase(out connectionString);
+            int groupId = db.GroupsTableAdapter.InsertAndReturnId("Newsletter", null, null, null, ProgramType.All).Value;
+            Guid guid = Guid.NewGuid();
+            db.EmailConfirmationsTableAdapter.InsertAndReturnId(new Email(-1, 47.0, 8.0, null, "Reader", "CH", "it", groupId, 21, "reader@example.org"), guid, DateTime.Now);
+            db.SmsConfirmationsTableAdapter.InsertAndReturnId(new SmsContact(-1, null, null, null, "Mobile", "CH", "fr", groupId, null, "+41791112233"), "JOIN", DateTime.Now);
+
+            // Unknown guid and wrong keyword confirm nothing and leave the pending rows.
+            Assert.Null(db.EmailsTableAdapter.ConfirmEmailAddress(Guid.NewGuid()));
+            Assert.Null(db.SmsTableAdapter.ConfirmSms("+41791112233", "STOP"));
+            Assert.Empty(db.EmailsTableAdapter.GetEmailListByGroupIdList(new List<int> { groupId }));
+            Assert.Empty(db.SmsTableAdapter.GetSmsListByGroupIdList(new List<int> { groupId }));
+
+            int? emailId = db.EmailsTableAdapter.ConfirmEmailAddress(guid);
+            Email email = Assert.Single(db.EmailsTableAdapter.GetEmailListByGroupIdList(new List<int> { groupId }));
+            Assert.Equal(new object[] { emailId, "reader@example.org", "Reader", 21, "it" }, new object[] { email.Id, email.EmailAddress, email.Description, email.UserId, email.LanguageCode });
+            Assert.Null(db.EmailsTableAdapter.ConfirmEmailAddress(guid));
+
+            int? smsId = db.SmsTableAdapter.ConfirmSms("+41791112233", "JOIN");
+            SmsContact sms = Assert.Single(db.SmsTableAdapter.GetSmsListByGroupIdList(new List<int> { groupId }));
+            Assert.Equal(new object[] { smsId, "+41791112233", "Mobile", "fr" }, new object[] { sms.Id, sms.PhoneNumber, sms.Description, sms.LanguageCode });
+            Assert.Null(db.SmsTableAdapter.ConfirmSms("+41791112233", "JOIN"));
+            Assert.Single(db.SmsTableAdapter.GetSmsListByGroupIdList(new List<int> { groupId }));
+        }
     }
 }
