@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Cylerio.ASE.CommonLibrary;
 using Cylerio.ASE.DAL;
 using Cylerio.ASE.DataModel;
+using Cylerio.ASE.DataModel.Configuration;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Emails;
@@ -208,6 +209,57 @@ namespace Cylerio.Tests
             Assert.Equal(new object[] { smsId, "+41791112233", "Mobile", "fr" }, new object[] { sms.Id, sms.PhoneNumber, sms.Description, sms.LanguageCode });
             Assert.Null(db.SmsTableAdapter.ConfirmSms("+41791112233", "JOIN"));
             Assert.Single(db.SmsTableAdapter.GetSmsListByGroupIdList(new List<int> { groupId }));
+        }
+
+        [Fact]
+        public void ConfigurationAndTopology()
+        {
+            string connectionString;
+            DatabaseManager db = AseDalTests.CreateDatabase(out connectionString);
+
+            // ASE configuration: the smartphone section read into its settings.
+            db.AseConfigurationTableAdapter.InsertQuery("MaxNumOfFails", "4", "SmartphoneConfigSettings");
+            db.AseConfigurationTableAdapter.InsertQuery("DefaultSoundEnabled", "true", "SmartphoneConfigSettings");
+            db.AseConfigurationTableAdapter.InsertQuery("ExpirationTime", "1", "SmartphoneConfigSettings");
+            Assert.Equal(1, db.AseConfigurationTableAdapter.UpdateQuery("ExpirationTime", "90", "SmartphoneConfigSettings"));
+            SmartphoneConfigSettings settings = db.AseConfigurationTableAdapter.GetSmartphoneConfigSettings();
+            Assert.Equal(new object[] { 4, true, 90 }, new object[] { settings.MaxNumberOfFails, settings.DefaultSoundEnabled, settings.ExpirationTime });
+
+            // Servers and their links: message servers, backups, templates.
+            int ase1 = db.AseServersTableAdapter.InsertAndReturnId("ase1", "127.0.0.1", 4001).Value;
+            int ase2 = db.AseServersTableAdapter.InsertAndReturnId("ase2", "127.0.0.1", 4002).Value;
+            int ms1 = db.MsServersTableAdapter.InsertAndReturnId("ms1", "http://127.0.0.1/ms1").Value;
+            int ms2 = db.MsServersTableAdapter.InsertAndReturnId("ms2", "http://127.0.0.1/ms2").Value;
+            db.AseServersMsServersTableAdapter.Insert(ase1, ms1, 1);
+            Assert.Equal("ms1", Assert.Single(db.MsServersTableAdapter.GetMsServersByAseServers(ase1)).Key.Name);
+            Assert.Equal(ms2, (int)Assert.Single(db.MsServersTableAdapter.GetAvailableMsServers(new List<int> { ase1 }).Rows.Cast<System.Data.DataRow>())["Id"]);
+            db.BackupAseServersTableAdapter.Insert(ase1, ase2, 1);
+            using (var connection = db.CreateNewConnection())
+                Assert.Equal("ase2", Assert.Single(db.AseServersTableAdapter.GetBackupServersByAseServers(ase1, connection)).Key.ServerName);
+            Assert.Equal(ase2, Assert.Single(db.BackupAseServersTableAdapter.GetBackupAseServers(new List<int> { ase1 })).BackupServerNameId);
+            int alertTemplate = db.TemplatesTableAdapter.InsertAndReturnId(new Template(-1, 1, @"Templates\Alert.html", TemplateType.Alert, "CH", "de", null)).Value;
+            int mailTemplate = db.TemplatesTableAdapter.InsertAndReturnId(new Template(-1, 2, @"Templates\Mail.html", TemplateType.Email, "CH", "de", null)).Value;
+            db.AseServersTemplatesTableAdapter.Insert(ase2, alertTemplate);
+            Assert.Equal(new[] { alertTemplate }, db.TemplatesTableAdapter.GetTemplatesByAseServers(new List<int> { ase2 }).Select(t => t.Id));
+            Assert.Equal(new[] { mailTemplate }, db.TemplatesTableAdapter.GetAvailableTemplates(new List<int> { ase2 }).Select(t => t.Id));
+
+            // SMTP servers and their domains; SMS accounts; the domain's e-mail settings.
+            int domainId = db.DomainsTableAdapter.InsertAndReturnId(new Domain(-1, "South", 41, null, null, null, null)).Value;
+            int smtpId = db.SmtpServerTableAdapter.InsertAndReturnId("127.0.0.1", 25, false, null, null, "alert@example.org", true, 3, "Default").Value;
+            Assert.Equal(1, db.SmtpServersSitesTableAdapter.InsertWithDefaultSmtpServers(domainId));
+            Assert.Equal(new[] { domainId }, db.DomainsTableAdapter.GetDomainsBySmtpServerId(new List<int> { smtpId }).Select(d => d.Id));
+            Assert.Equal("alert@example.org", Assert.Single(db.SmtpServerTableAdapter.GetSmtpServersByAlias(new List<int> { 3 })).MailFrom);
+            db.SmsAccountsTableAdapter.InsertAndReturnId("Gateway", 2, "route=1", "user", "pw", 100, "ALERT", 8, 41);
+            Assert.Equal("ALERT", Assert.Single(db.SmsAccountsTableAdapter.GetSmsAccountsByMsDomainId(41)).AccountFrom);
+            var alert = new EmailSettings { Template = "alert.html", SubjectPrefix = "[Alert]" };
+            int settingsId = db.DomainEmailSettingsTableAdapter.InsertAndReturnId(new DomainEmailSettings(-1, "German", "CH", "de", alert, new EmailSettings(), new EmailSettings())).Value;
+            db.EmailSettingsDomainsTableAdapter.Insert(new List<int> { settingsId }, new List<int> { domainId });
+            Assert.Equal(new List<int> { settingsId }, db.EmailSettingsDomainsTableAdapter.GetDomainEmailSettingsIdListByDomainId(domainId));
+            DomainEmailSettings stored = Assert.Single(db.DomainEmailSettingsTableAdapter.GetDomainEmailSettingsList(new List<int> { settingsId }));
+            Assert.Equal(new[] { "German", "alert.html", "[Alert]" }, new[] { stored.Name, stored.AlertEmailSettings.Template, stored.AlertEmailSettings.SubjectPrefix });
+
+            // The SMS log.
+            Assert.NotNull(db.SmsLoggingTableAdapter.InsertAndReturnId(11, "http://127.0.0.1/sms?to=1", DateTime.Now));
         }
     }
 }

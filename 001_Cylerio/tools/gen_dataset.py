@@ -24,7 +24,7 @@ EAS = [
     ('Alerts', [c('Id', flags='K'), c('MessageId', 's', 255, 'N'), c('Status', 's', 50), c('Date_Time_Start', 't'), c('Date_Time_Stop', 't'), c('XmlSource', 's'), c('DomainId'), c('Program', 's', 50), c('OutputEmail', 's'), c('OutputSms', 's'), c('OutputSmartphone', 's'), c('GisInformation', 's'), c('SmsAccountId'), c('SmsAccountFrom', 's', 255)]
         + [c('NumberOf%s%s' % (k, o)) for o in ('Emails', 'Smses', 'Iphones', 'Androids', 'WindowsPhones', 'WindowsApps', 'SocialMedia') for k in ('Send', 'Error', 'Total')]),
     ('Events', [c('Id', flags='K'), c('AlertId', 's', 255), c('Kind', 's', 255), c('Description', 's'), c('DateTimeEvent', 't')]),
-    ('SmsAccounts', [c('Id', flags='K'), c('AccountName', 's', 255), c('Provider', 's', 255), c('AccountUserName', 's', 255), c('AccountPassword', 's', 255), c('AccountFrom', 's', 255), c('AccountParameters', 's'), c('MaximumNumberOfSms'), c('Alias'), c('DomainId')]),
+    ('SmsAccounts', [c('Id', flags='K'), c('AccountName', 's', 255), c('Provider'), c('AccountUserName', 's', 255), c('AccountPassword', 's', 255), c('AccountFrom', 's', 255), c('AccountParameters', 's'), c('MaximumNumberOfSms'), c('Alias'), c('DomainId')]),
     ('SmsLogging', [c('Id', flags='K'), c('GroupAlias'), c('UrlInfo', 's'), c('Date_Time', 't')]),
     ('EmailConfirmations', CONTACT + [c('EmailAddress', 's', 255, 'N'), c('UserId'), c('Description', 's')] + GEO + LANG + [c('EmailGuid', 's', 50), c('Date_Time', 't')]),
     ('SmsConfirmations', [c('GroupId', flags='N'), c('GSMNumber', 's', 50, 'N'), c('UserId'), c('Description', 's')] + GEO + LANG + [c('Keyword', 's', 50), c('Date_Time', 't')]),

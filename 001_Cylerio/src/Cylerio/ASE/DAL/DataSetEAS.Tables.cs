@@ -2106,9 +2106,8 @@ namespace Cylerio.ASE.DAL {
                 this.columnAccountName = new global::System.Data.DataColumn("AccountName", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnAccountName);
                 this.columnAccountName.MaxLength = 255;
-                this.columnProvider = new global::System.Data.DataColumn("Provider", typeof(string), null, global::System.Data.MappingType.Element);
+                this.columnProvider = new global::System.Data.DataColumn("Provider", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnProvider);
-                this.columnProvider.MaxLength = 255;
                 this.columnAccountUserName = new global::System.Data.DataColumn("AccountUserName", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnAccountUserName);
                 this.columnAccountUserName.MaxLength = 255;
@@ -2158,12 +2157,14 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmsAccounts.AccountNameColumn] = value; }
             }
-            public string Provider {
+            public int Provider {
                 get {
-                    if (this.IsProviderNull()) {
-                        return null;
+                    try {
+                        return ((int)(this[this.tableSmsAccounts.ProviderColumn]));
                     }
-                    return ((string)(this[this.tableSmsAccounts.ProviderColumn]));
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column 'Provider' in table 'SmsAccounts' is DBNull.", e);
+                    }
                 }
                 set { this[this.tableSmsAccounts.ProviderColumn] = value; }
             }

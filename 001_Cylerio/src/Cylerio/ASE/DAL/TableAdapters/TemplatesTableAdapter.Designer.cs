@@ -109,7 +109,7 @@ namespace Cylerio.ASE.DAL.TableAdapters {
             {
                 var command = connection.CreateCommand();
               
-                string whereCondition = CreateConditionWithInWithParametersFromList(command, kpTable.TableName, kpTable.TemplateIdColumn.ColumnName, serverNameIdList);
+                string whereCondition = CreateConditionWithInWithParametersFromList(command, kpTable.TableName, kpTable.ServerNameIdColumn.ColumnName, serverNameIdList);
                 string selectWithCond = queryBuilder.CreateSelectQuery(new[] { kpTable.TableName + "." + kpTable.TemplateIdColumn.ColumnName }, kpTable.TableName, whereCondition, null, false, false);
 
                 whereCondition = queryBuilder.CreateConditionWithIn(tableName + "." + IdColumnName, selectWithCond, true, true);
@@ -147,7 +147,7 @@ namespace Cylerio.ASE.DAL.TableAdapters {
 
                 string joinToTable = string.Format("{0} LEFT JOIN {1} ON {0}.{2}={1}.{3}",
                                                    kpTable.TableName, aseTable.TableName, kpTable.ServerNameIdColumn.ColumnName, aseTable.IdColumn.ColumnName);
-                string selectWithCond = queryBuilder.CreateSelectQuery(new[] { aseTable.TableName + "." + aseTable.IdColumn.ColumnName }, joinToTable, whereCondition, null, false, false);
+                string selectWithCond = queryBuilder.CreateSelectQuery(new[] { kpTable.TableName + "." + kpTable.TemplateIdColumn.ColumnName }, joinToTable, whereCondition, null, false, false);
 
                 whereCondition = queryBuilder.CreateConditionWithIn(tableName + "." + IdColumnName, selectWithCond, false, true);
 
