@@ -513,7 +513,8 @@ namespace Cylerio.ASE.ExternalDatabaseLibrary
                 GroupsTableAdapter groupAdap = new GroupsTableAdapter(_eDatabaseType);
                 groupAdap.ConnectionString = _connectionString;
 
-                List<Group> groupList = groupAdap.GetGroups(intGroupIdList);
+                // An empty id list would read every group, so it finds none here.
+                List<Group> groupList = intGroupIdList.Count > 0 ? groupAdap.GetGroups(intGroupIdList) : null;
 
                 // At least one requested group must exist. Group ids that are not found are
                 // dropped without an error.
@@ -843,16 +844,16 @@ namespace Cylerio.ASE.ExternalDatabaseLibrary
                             }                      
                         }
                     }
-                    List<Smartphone> smartphoneList = new List<Smartphone>();
+                    List<Smartphone> smartphones = new List<Smartphone>();
 
                     foreach (KeyValuePair<Smartphone, SiteList> kvp in siteSmartphoneList.SmartphoneList)
                     {
-                        smartphoneList.Add(kvp.Key);
+                        smartphones.Add(kvp.Key);
                     }
 
                     // false skips the group existence check, because these ids come straight from
                     // the groups table. Smartphones that end with no groups are deleted there.
-                    messageList.AddRange(this.AddGroupSmartphoneList(smartphoneList, dbConnection, false));
+                    messageList.AddRange(this.AddGroupSmartphoneList(smartphones, dbConnection, false));
                 }
             }
             catch (Exception ex)
