@@ -371,7 +371,6 @@ namespace Cylerio.CommonLibrary.Database
 
 		public string CreateConditionWithInWithParameters(string columnName, string[] parameterNames, bool isNot = false, bool addCondition = true)
 		{
-			bool includeWhere = addCondition;
 			string valuesString = "";
 			for (int i = 0; i < parameterNames.Length; i++)
 			{
@@ -385,7 +384,7 @@ namespace Cylerio.CommonLibrary.Database
 					valuesString += " , ";
 
 			}
-			return CreateConditionWithIn(columnName, valuesString, isNot, includeWhere);
+			return CreateConditionWithIn(columnName, valuesString, isNot, addCondition);
 		}
 
 		public string CreateConditionWithIn(String columnName, object[] values)
