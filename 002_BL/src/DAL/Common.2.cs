@@ -1,16 +1,13 @@
 using System;
-using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 
-using DalteRixNetUtils;
 using DTO;
 
 
 namespace DAL
 {
-    [ComVisible(false)]
-    public static class Common
+    public static partial class Common
     {
         /// <summary>
         /// The value must name exactly one declared member that carries a DescriptionAttribute.

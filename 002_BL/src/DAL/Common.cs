@@ -20,7 +20,7 @@ namespace DAL
     /// //COM-visible.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public static class Common
+    public static partial class Common
     {
         #region public members
 

@@ -235,7 +235,7 @@ namespace DAL
 			{
 				// Do not move this if-statement: An unexpected behaviour can occur
 				// when using Mysql since both context can't be handle simultaniously
-				if (dbContext.CurrentDatabaseType == DatabaseType.MySql || dbContext.CurrentDatabaseType == DatabaseType.MsSql)
+				if (dbContext.CurrentDatabaseType == Cylerio.CommonLibrary.Database.DatabaseType.MySql || dbContext.CurrentDatabaseType == Cylerio.CommonLibrary.Database.DatabaseType.MsSql)
 				{
 					// For these two database types the properties are read on a second context,
 					// because the outer reader is still open on dbContext.

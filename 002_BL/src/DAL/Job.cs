@@ -1,5 +1,4 @@
 using DTO;
-using Cylerio.Cms.Server.DAL.Support;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

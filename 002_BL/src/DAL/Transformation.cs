@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Cylerio.Cms.Server.DAL.Support;
 using DTO;
 using DTO.Enums;
 using System.Diagnostics;

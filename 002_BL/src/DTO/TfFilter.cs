@@ -1,5 +1,4 @@
 using DTO.Enums;
-using Cylerio.CommonLibrary.Control;
 using Cylerio.CommonLibrary.Extensions;
 using System.Runtime.InteropServices;
 namespace DTO
