@@ -15,5 +15,9 @@ for _ in $(seq 60); do
   mariadb-admin --no-defaults -h127.0.0.1 -P"$port" -uroot ping >/dev/null 2>&1 && break
   sleep 1
 done
+# DataBaseSupport.CreateDbTables reads the schema script from the common application-data folder
+# (Mono: /usr/share) under Cylerio\Media Server\Data; MONO_IOMAP=all maps that backslash path.
+mkdir -p "/usr/share/Cylerio/Media Server/Data"
+cp "$here/002_BL/Data/MySql_CreateAndFillTables.sql" "/usr/share/Cylerio/Media Server/Data/"
 export CYLERIO_TEST_DB="Server=127.0.0.1;Port=$port;Uid=root;Pwd=;SslMode=None;"
 MONO_IOMAP=all xvfb-run -a dotnet test "$here/Cylerio.sln" "$@"

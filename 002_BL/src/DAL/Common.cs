@@ -40,13 +40,13 @@ namespace DAL
         {
             if (includeJobs)
             {
-                DeleteTableByName("embeddeditem", dbContext);
-                DeleteTableByName("source", dbContext);
-                DeleteTableByName("twitteraccount", dbContext);
-                DeleteTableByName("property", dbContext);
-                DeleteTableByName("filter", dbContext);
-                DeleteTableByName("resultlog", dbContext);
-                DeleteTableByName("transformation", dbContext);
+                DeleteTableByName("EmbeddedItem", dbContext);
+                DeleteTableByName("Source", dbContext);
+                DeleteTableByName("TwitterAccount", dbContext);
+                DeleteTableByName("Property", dbContext);
+                DeleteTableByName("Filter", dbContext);
+                DeleteTableByName("ResultLog", dbContext);
+                DeleteTableByName("Transformation", dbContext);
                 DeleteTableByName("Job", dbContext);
             }
 

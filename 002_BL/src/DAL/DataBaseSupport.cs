@@ -1074,8 +1074,7 @@ namespace DAL {
                                             string idElement,
                                             string idField,
                                             string idDatatype) {
-            // Collects one line per failed statement. An empty return means no OleDbException
-            // occurred.
+            // Collects one line per failed statement. An empty return means no statement failed.
             StringBuilder resultLog=new StringBuilder();
             // The comparison is exact and case-sensitive. Only "numeric" turns on numeric id
             // binding.
@@ -1151,9 +1150,14 @@ namespace DAL {
                 // remove ending semi-colon
                 string query=Regex.Replace(insertQueryPattern??"",@";$","");
                 string queryUpdate=Regex.Replace(updateQueryPattern??"",@";$","");
+                // The patterns name fields as [name]; MySql quotes them with backticks.
+                if( databaseType==Cylerio.CommonLibrary.Database.DatabaseType.MySql ) {
+                    query=query.Replace("[","`").Replace("]","`");
+                    queryUpdate=queryUpdate.Replace("[","`").Replace("]","`");
+                }
                 // Wraps the id column in the delimiters of the target database type so the name is
                 // quoted correctly for that engine.
-                string idColumn=Common.GetFieldDelimiterOpen(databaseType)+idField+Common.GetFieldDelimiterClose(databaseType);
+                string idColumn=Common.GetFieldDelimiterOpen(databaseType)+idField.Trim('[',']')+Common.GetFieldDelimiterClose(databaseType);
                 foreach( XmlNode nodeRecord in xmlNodeListRecord ) {
                     // Keys ignore case. The first occurrence of a child element or attribute name
                     // wins; later duplicates in the same record are ignored.
@@ -1225,7 +1229,7 @@ namespace DAL {
                         try {
                             commandQuery.ExecuteNonQuery();
                         }
-                        catch(OleDbException ex) {
+                        catch(DbException ex) {
                             resultLog.AppendLine(ex.Message);
                         }
                     }

@@ -19,7 +19,7 @@ namespace DAL
         {
             //(1.)add new key/values...
             //...ConsumptionEnabled (Yes/No)
-            InsertNewMainConfiguration(dbContext, "ConsumptionKey", "http://validation.example/license".Encrypted("ENCRYPTION_KEY_PLACEHOLDER"), true);
+            InsertNewMainConfiguration(dbContext, "ConsumptionKey", "http://validation.example/license".Encrypted(MainConfiguration.ValueSecret), true);
             InsertNewMainConfiguration(dbContext, "ConsumptionEnabled", "Y", false);
         }
     }

@@ -312,6 +312,11 @@ namespace DAL
     [ComVisible(false)]
     public static class MainConfiguration
     {
+        /// <summary>
+        /// The one secret that encrypts and decrypts the values of rows marked Encrypted.
+        /// </summary>
+        internal const string ValueSecret = "ENCRYPTION_KEY_PLACEHOLDER";
+
         public static bool KeyExists(string key, DbContext dbContext)
         {
             using (DbCommand cmd = dbContext.CreateDbCommand("SELECT [ID] FROM [MainConfiguration] WHERE [Key] = @par1 "))
@@ -476,7 +481,7 @@ namespace DAL
             // encrypted row throws here. Values beginning with "np$" are returned as stored.
             if (dto.Encrypted && !dto.Value.StartsWith("np$") && !dto.Value.IsNullOrBlanc())
             {
-                dto.Value = dto.Value.Decrypted("DECRYPTION_KEY_PLACEHOLDER");
+                dto.Value = dto.Value.Decrypted(ValueSecret);
             }
             return dto;
         }
@@ -648,7 +653,7 @@ namespace DAL
                 // keyword at the very start or end of the text is left alone. Callers keep a
                 // leading and trailing space or bracket for this reason.
                 commandText = Regex.Replace(commandText, @"(\W)(ALTER\sCOLUMN)(\W)", "$1MODIFY COLUMN$3", RegexOptions.IgnoreCase);
-                commandText = Regex.Replace(commandText, @"(\W)(AUTOINCREMENT\sPRIMARY\sKEY)(\W)", "$1int NOT NULL AUTO_INCREMENT$3", RegexOptions.IgnoreCase);
+                commandText = Regex.Replace(commandText, @"(\W)(AUTOINCREMENT\sPRIMARY\sKEY)(\W)", "$1int NOT NULL AUTO_INCREMENT PRIMARY KEY$3", RegexOptions.IgnoreCase);
                 commandText = Regex.Replace(commandText, @"(\W)(YESNO)(\W)", @"$1TINYINT(4)$3", RegexOptions.IgnoreCase);
                 // An Access boolean test "= TRUE" becomes "> 0", because the YESNO columns become
                 // TINYINT on MySQL.

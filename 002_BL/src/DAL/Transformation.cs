@@ -316,12 +316,13 @@ namespace DAL
 
 
         /// <summary>
-        /// Sources, filters and result logs are deleted before the step row, so no child row is
-        /// left pointing at a missing step.
+        /// Sources, filters (properties first) and result logs are deleted before the step row, so
+        /// no child row is left pointing at a missing step.
         /// </summary>
         private static void DeleteById(int idInDb, DbContext dbContext)
         {
             Source.DeleteByTransformationId(idInDb, dbContext);
+            Property.DeleteByTransformationId(idInDb, dbContext);
             Filter.DeleteByTransformationId(idInDb, dbContext);
             ResultLog.DeleteByTransformationId(idInDb, dbContext);
             string sqlString = "DELETE FROM [Transformation] WHERE [Transformation].[ID] = @par1";
