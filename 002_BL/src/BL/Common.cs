@@ -16,7 +16,6 @@ using System.Security.Cryptography;
 using System.IO.Compression;
 using System.Web;
 using SyriVik;
-using RensaLin.Logger;
 using System.Net.Http;
 using System.Data.SqlTypes;
 

@@ -760,7 +760,7 @@ namespace BL
                 {              
                     // The job change count is reset after jobs or main configuration are replaced,
                     // so the newly imported rows start from a fresh count.
-                    Common.ResetJobChangeCount();
+                    DAL.Common.ResetJobChangeCount();
                 }
 
                 if (includeMainConfiguration)

@@ -467,7 +467,7 @@ namespace BL {
          exportData.Jobs.Add(job);
          exportData.Version = MainConfiguration.GetByKeyAsEnum(DTO.Enums.MainConfigKey.DatabaseVersion).Value;
          try {
-            var ser = new Microsoft.Xml.Serialization.GeneratedAssembly.ExportDataSerializer();
+            var ser = new System.Xml.Serialization.XmlSerializer(typeof(DTO.ExportData));
             using (System.IO.TextWriter writer = new System.IO.StreamWriter(fileName)) {
                ser.Serialize(writer, exportData);
             }
@@ -490,7 +490,7 @@ namespace BL {
       public static void Import(string xmlInput, out List<DTO.Job> jobsSucceeded, out string errors, bool stopOnInvalidate = false) {
          jobsSucceeded = new List<DTO.Job>();
          try {
-            var ser = new Microsoft.Xml.Serialization.GeneratedAssembly.ExportDataSerializer();
+            var ser = new System.Xml.Serialization.XmlSerializer(typeof(DTO.ExportData));
             DTO.ExportData exportData;
             using (System.IO.TextReader reader = new System.IO.StringReader(xmlInput)) {
                exportData = (DTO.ExportData)ser.Deserialize(reader);

@@ -29,7 +29,7 @@ namespace BL
 
         private readonly bool _fileIsCached;
 
-        public LocalCache(string sourcePath, int id, DTO.Source source, CancellationToken token, bool checkSourceTimestamp)
+        public LocalCache(string sourcePath, int id, DTO.Source source, CancellationToken token = default, bool checkSourceTimestamp = false)
         {
             Logger.LogInformation($"SourcePath: {sourcePath}");
             var authentication = source.DtoAuthentication;

@@ -35,7 +35,7 @@ namespace BL
         {
             try
             {
-                Common.UpdateTimestamp();
+                DAL.Common.UpdateTimestamp();
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 namespace BL
 {
 	using Cylerio.CommonLibrary.Logging;
-	using Cylerio.CommonLibrary.Settings;
 	using System.Net.Http;
 	using System.Security.Cryptography;
 

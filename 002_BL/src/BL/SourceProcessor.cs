@@ -170,7 +170,7 @@ namespace BL
 
                     List<RealSource> realSources = new List<RealSource>();
                     string cachedFile = "";
-                    if (dtoSource.Esi && dtoSource.Kind == SourceKind.LocalOrNetwork)
+                    if (dtoSource.Esi && (dtoSource.Kind == SourceKind.General || dtoSource.Kind == SourceKind.Legacy))
                     {
                         cachedFile = containerFile;
                         bool isRegExpr = !dtoSource.EsiRegexp.IsNullOrBlanc();
@@ -230,7 +230,7 @@ namespace BL
                     }
 
                     // Update and write the container file if this source was made available locally
-                    if (dtoSource.Esi && dtoSource.Kind == SourceKind.LocalOrNetwork)
+                    if (dtoSource.Esi && (dtoSource.Kind == SourceKind.General || dtoSource.Kind == SourceKind.Legacy))
                     {
                         UpdateAndSaveContainerSource(cachedFile, realSources, dtoTransformation, dtoSource, sourceNumber, token);
                     }
@@ -307,7 +307,7 @@ namespace BL
             DTO.EmbeddedItem embeddedItem = EmbeddedItem.GetByJobIdAndItem(jobId, sourcePath);
             // The current source is used when the item is not registered or already belongs to it;
             // this avoids an extra database lookup.
-            return embeddedItem == null || embeddedItem.SourceId == currentSource.Id ? currentSource : Source.GetById(embeddedItem.SourceId);
+            return embeddedItem == null || embeddedItem.SourceId == currentSource.Id ? currentSource : Source.GetById(embeddedItem.SourceId, Int32.MaxValue, currentSource.DataChangedDetector);
         }
 
         internal static void GetData(RestApiData restApiData, int? timeout, Proxy proxy, Authentication authentication, string targetPath, string accessToken, ref DateTime lastModified, CancellationToken token)
@@ -315,7 +315,7 @@ namespace BL
             token.ThrowIfCancellationRequested();
             using (var webResponse = CommonIO.DoHttpWebRequest(restApiData, timeout, proxy, authentication, accessToken, ref lastModified))
             {
-                MsJalteDor.FileRequestUtil.WriteStreamToFile(webResponse.GetResponseStream(), targetPath);
+                SyriVik.FileRequestUtil.WriteStreamToFile(webResponse.GetResponseStream(), targetPath);
                 lastModified = webResponse.LastModified;
             }
         }
@@ -353,9 +353,9 @@ namespace BL
                     }
                 }
             }
-            catch (MsJalteDor.FileNotModifiedException fnmEx)
+            catch (SyriVik.FileNotModifiedException fnmEx)
             {
-                throw new MsJalteDor.FileNotModifiedException(fnmEx.Message);
+                throw new SyriVik.FileNotModifiedException(fnmEx.Message);
             }
             catch (Exception ex)
             {
@@ -370,7 +370,7 @@ namespace BL
             // gets stored as LastFetched.
             using (var webResponse = CommonIO.DoHttpWebRequestWithOAuth2(restApiData, timeout, proxy, authentication, ref lastModified, token))
             {
-                MsJalteDor.FileRequestUtil.WriteStreamToFile(webResponse.GetResponseStream(), targetPath);
+                SyriVik.FileRequestUtil.WriteStreamToFile(webResponse.GetResponseStream(), targetPath);
                 lastModified = webResponse.LastModified;
             }
         }

@@ -1,7 +1,6 @@
 namespace BL
 {
 	using Cylerio.CommonLibrary.Logging;
-	using Cylerio.CommonLibrary.Settings;
 	using System;
 	using System.Threading;
 	using System.Threading.Tasks;

@@ -148,7 +148,7 @@ namespace RensaLin
 
             try
             {
-                var dtoJob = Job.GetById(id);
+                var dtoJob = Job.GetById(id, Int32.MaxValue);
                 if (dtoJob != null)
                 {
                     Job.Delete(dtoJob);
@@ -173,7 +173,7 @@ namespace RensaLin
 
             try
             {
-                var timestamp = Common.GetTimestamp();
+                var timestamp = DAL.Common.GetTimestamp();
 
                 var currentTime = DAL.Common.ToUnixTime(DateTime.UtcNow);
 

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using DTO.Helpers;
 using DTO.Enums;
 using DTO;
-using ClosedXML.Excel;
 
 namespace BL.Filters
 {
@@ -52,7 +50,29 @@ namespace BL.Filters
 
         }
 
+        private readonly Dictionary<string, Slide> _slides = new Dictionary<string, Slide>();
 
+        /// <summary>
+        /// The text written before the slides of a channel.
+        /// </summary>
+        public string Header { get; private set; }
+
+        /// <summary>
+        /// Reads a channeltemplate.chn file. Its format is not known yet, so nothing is read.
+        /// </summary>
+        public void Load(string path)
+        {
+            throw new NotImplementedException("Reading a channel template (.chn) is not written yet.");
+        }
+
+        /// <summary>
+        /// The template slide for an XML element name, or null.
+        /// </summary>
+        public Slide GetOriginalSlide(string tag)
+        {
+            Slide slide;
+            return _slides.TryGetValue(tag, out slide) ? slide : null;
+        }
     }
 
 }

@@ -176,7 +176,7 @@ namespace BL.Filters
                                     {
                                         return true;
                                     }
-                                    if (e is MsJalteDor.FileNotModifiedException)
+                                    if (e is SyriVik.FileNotModifiedException)
                                     {
                                         System.Diagnostics.Trace.WriteLine(e.Message);
                                         return true;

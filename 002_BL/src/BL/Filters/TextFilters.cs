@@ -135,7 +135,7 @@ namespace BL.Filters
                 CommonIO.CopyFile(targetPath, cachedSource);
 
                 // If folder direct access => Also copy associated files
-                if (dtoTransformation.TransformationDef.TransformationDefNameAsEnum == TransformationDefName.CopyToCache
+                if (dtoTransformation.TransformationDef.TransformationDefNameAsEnum == TransformationDefName.ChnToChannel
                     && new Uri(sourcePath).Scheme == Uri.UriSchemeFile)
                 {
                   var dirpath = Path.GetDirectoryName(sourcePath);
@@ -325,7 +325,7 @@ namespace BL.Filters
                 EncryptionAlgorithm enumEncA = EncryptionAlgorithmConvertor.ToEnum(filter.GetPropertyByEnum( PropertyDefName.EncAlgorithm).PropertyValue);
 
                 System.Security.Cryptography.ICryptoTransform cryptor = null;
-                if (enumEncA == EncryptionAlgorithm.Default)
+                if (enumEncA == EncryptionAlgorithm.Base64)
                 {
                     if (encrypt)
                         cryptor = new System.Security.Cryptography.ToBase64Transform();

@@ -18,7 +18,7 @@ namespace BL.Transformations
         /// Destination folders are created before the existence check, so they exist even when the
         /// run is skipped.
         /// </summary>
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
         {
             if (Validate(dtoTransformation).IsNullOrBlanc()) // If validation ok
             {
@@ -44,7 +44,7 @@ namespace BL.Transformations
                     // Checks result, sets states. 
                     Transformation.CleanDestinationFolder(dtoTransformation);
 
-                    var mySourceProcessor = Transformation.SourceDef.GetSourceProcessorMethod(dtoTransformation);
+                    var mySourceProcessor = new Action<DTO.Transformation, DTO.Source, System.Threading.CancellationToken>(SourceProcessor.ProcessSource);
                     mySourceProcessor(dtoTransformation, dtoTransformation.Sources[0], token);
                 }
             }
@@ -54,7 +54,7 @@ namespace BL.Transformations
         /// Delegates destination and source checks to Transformation; this type accepts no filters
         /// at all.
         /// </summary>
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Transformation.ValidateFileDestination(transformation, true));

@@ -105,9 +105,6 @@ namespace BL.Transformations
 
         private void GetImageFromUri(Uri uri, string destinationFilename, DTO.Source accessSource)
         {
-            // This clone is not used by the code that follows.
-            var page = Source.Clone(accessSource);
-            page.AcceptChanges();
             StartProcess(uri, destinationFilename, accessSource);
 
             // The helper's exit result is ignored; success is judged only by whether the output

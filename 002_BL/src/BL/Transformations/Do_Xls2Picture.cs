@@ -81,7 +81,7 @@ namespace BL.Transformations
                 if (checkSourceTimestamp && !accessSource.IsTemporary)
                     using (var dbContext = DataBaseSupport.CreateDbContext())
                     {
-                        Source.Save(accessSource, dbContext);
+                        DAL.Source.Save(accessSource, dbContext);
                     }
             }
         }

@@ -1,6 +1,5 @@
 using DTO;
 using DTO.Enums;
-using log4net;
 using Cylerio.CommonLibrary.Extensions;
 using System;
 using System.Text;
@@ -18,7 +17,7 @@ namespace BL.Transformations
         /// transformation by Validate. Passes no source, so the filters run once without reading
         /// input files.
         /// </summary>
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
         {
             if (!Validate(dtoTransformation).IsNullOrBlanc()) return;
             Transformation.CleanDestinationFolder(dtoTransformation);
@@ -29,7 +28,7 @@ namespace BL.Transformations
         /// Returns an empty string when valid, otherwise the error text; as a side effect it marks
         /// the transformation Invalid and stores the same reasons in StatusInfo.
         /// </summary>
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
             // This test type writes no output, so any destination directory or file name counts as
@@ -49,7 +48,7 @@ namespace BL.Transformations
             }
             else
             {
-                foreach (Filter filter in transformation.Filters)
+                foreach (DTO.Filter filter in transformation.Filters)
                 {
                     sb.Append(Transformation.ValidateFilter(transformation, filter));
 

@@ -13,7 +13,7 @@ namespace BL.Transformations
 {
 	internal static class Excel2Picture
 	{
-		internal static void Process(Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
+		internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
 		{
 			// Validate marks the transformation Invalid and returns a message; any message means
 			// the job stops here with that status left in place.

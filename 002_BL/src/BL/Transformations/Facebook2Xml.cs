@@ -10,7 +10,7 @@ namespace BL.Transformations
     /// </summary>
     internal static class Facebook2Xml
     {
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
         {
             // Unlike the database variant, destination folders are created before the existence
             // check, and the timestamp fields are never reset.
@@ -31,7 +31,7 @@ namespace BL.Transformations
                     // Checks result, sets states. 
                     Transformation.CleanDestinationFolder(dtoTransformation);
 
-                    var mySourceProcessor = Transformation.SourceDef.GetSourceProcessorMethod(dtoTransformation);
+                    var mySourceProcessor = new System.Action<DTO.Transformation, DTO.Source, System.Threading.CancellationToken>(SourceProcessor.ProcessSource);
                     mySourceProcessor(dtoTransformation, dtoTransformation.Sources[0], token);
                 }
             }
@@ -40,7 +40,7 @@ namespace BL.Transformations
         /// <summary>
         /// Requires exactly one source and exactly one filter; returns an empty string when valid.
         /// </summary>
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Transformation.ValidateFileDestination(transformation, false));
@@ -69,7 +69,7 @@ namespace BL.Transformations
                 }
                 else
                 {
-                    Filter f = transformation.Filters[0];
+                    DTO.Filter f = transformation.Filters[0];
                     // Only the Graph API filter type has its parameter checked; other filter types
                     // pass without checks.
                     if (f.FilterDefNameAsEnum == FilterDefName.FacebookGraphApi)

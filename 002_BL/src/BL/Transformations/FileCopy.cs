@@ -1,6 +1,5 @@
 using DTO;
 using DTO.Enums;
-using log4net;
 using Cylerio.CommonLibrary.Extensions;
 using System;
 using System.Text;
@@ -17,7 +16,7 @@ namespace BL.Transformations
         /// Order matters: validate, create the destination folder, check for existing output, then
         /// clean and copy.
         /// </summary>
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
         {
             if (!Validate(dtoTransformation).IsNullOrBlanc()) return;
 
@@ -41,13 +40,13 @@ namespace BL.Transformations
 
             Transformation.CleanDestinationFolder(dtoTransformation);
 
-            foreach (Source source in dtoTransformation.Sources)
+            foreach (DTO.Source source in dtoTransformation.Sources)
             {
                 SourceProcessor.ProcessSource(dtoTransformation, source, token);
             }
         }
 
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
 

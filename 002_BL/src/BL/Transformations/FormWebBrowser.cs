@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Cylerio.CommonLibrary.Extensions;
 using BL.Enums;
-using BL.Management;
 using MediaServerConstants;
 using DTO;
 using DTO.Enums;
@@ -32,9 +31,9 @@ namespace BL.Transformations
 
         private readonly string _tempTargetFile;
 
-        private readonly Transformation _dtoTransformation;
+        private readonly DTO.Transformation _dtoTransformation;
 
-        private readonly Source _accessSource;
+        private readonly DTO.Source _accessSource;
 
         private int _filterIndex;
 
@@ -57,7 +56,7 @@ namespace BL.Transformations
 
         #region Constructors (1)
 
-        public FormWebBrowser(Transformation transformation, Source accessSource, string mediaSource, string tempTargetfile)
+        public FormWebBrowser(DTO.Transformation transformation, DTO.Source accessSource, string mediaSource, string tempTargetfile)
         {
             InitializeComponent();
 
@@ -155,7 +154,7 @@ namespace BL.Transformations
         /// <summary>
         /// Navigates the browser to the media source.
         /// </summary>
-        private void Navigate(Source accessSource)
+        private void Navigate(DTO.Source accessSource)
         {
             // Checked first so a relative or malformed source gives this message rather than a
             // UriFormatException.
@@ -180,7 +179,7 @@ namespace BL.Transformations
             }
             else CreatePicture();
         }
-        private void ApplyMediaFilter(Filter gfilter)
+        private void ApplyMediaFilter(DTO.Filter gfilter)
         {
             FilterDefName index = gfilter.FilterDefNameAsEnum;
             switch (index)
@@ -199,7 +198,7 @@ namespace BL.Transformations
                     break;
             }
         }
-        private void ApplyBrowserSizeFilter(Filter gfilter)
+        private void ApplyBrowserSizeFilter(DTO.Filter gfilter)
         {
             _browserWidth = int.Parse(gfilter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
             _browserHeight = int.Parse(gfilter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);

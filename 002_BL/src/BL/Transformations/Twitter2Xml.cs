@@ -14,7 +14,7 @@ namespace BL.Transformations
     /// </summary>
     internal static class Twitter2Xml
     {
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
         {
             if (Validate(dtoTransformation).IsNullOrBlanc()) // If validation ok
             {
@@ -33,7 +33,7 @@ namespace BL.Transformations
                     // Checks result, sets states. 
                     Transformation.CleanDestinationFolder(dtoTransformation);
 
-                    var mySourceProcessor = Transformation.SourceDef.GetSourceProcessorMethod(dtoTransformation);
+                    var mySourceProcessor = new Action<DTO.Transformation, DTO.Source, System.Threading.CancellationToken>(SourceProcessor.ProcessSource);
                     mySourceProcessor(dtoTransformation, dtoTransformation.Sources[0], token);
                 }
             }
@@ -43,7 +43,7 @@ namespace BL.Transformations
         /// Unlike the other validators, this one does not set the Invalid status; callers only see
         /// the returned text.
         /// </summary>
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Transformation.ValidateFileDestination(transformation, false));
@@ -55,7 +55,7 @@ namespace BL.Transformations
                 sb.AppendLine("Only one source allowed");
             else
             {
-                Source theSource = transformation.Sources[0];
+                DTO.Source theSource = transformation.Sources[0];
                 if (theSource.TwitterAccountId == null)
                     sb.AppendLine("No Twitter account specified");
                 else
@@ -68,13 +68,13 @@ namespace BL.Transformations
                         // One Twitter account may feed only one TwitterToDatabase transformation
                         // among the other jobs enabled for the configured day; one error line is
                         // added per conflicting transformation.
-                        var allJobs = Job.GetAllEnabled(AppPreference.SpecificDayOfWeek).Where(j => j.Id != transformation.JobId); // Get all jobs for today except the current job
-                        foreach (Job j in allJobs)
+                        var allJobs = Job.GetAllEnabled(Int32.MaxValue).Where(j => j.Id != transformation.JobId); // Get all jobs for today except the current job
+                        foreach (DTO.Job j in allJobs)
                         {
                             var allTransformations = j.Transformations.Where(t => t.TransformationDef.TransformationDefNameAsEnum == TransformationDefName.TwitterToDatabase);
-                            foreach (Transformation t in allTransformations)
+                            foreach (DTO.Transformation t in allTransformations)
                             {
-                                if (Transformation.GetSources(t).Exists(s => s.TwitterAccountId == theSource.TwitterAccountId))
+                                if (Transformation.GetSources(t, 0, t.DataChangedDetector).Exists(s => s.TwitterAccountId == theSource.TwitterAccountId))
                                     sb.AppendLine("This Twitter account is already in use (see job: " + j.JobName + ")");
                             }
                         }
@@ -98,7 +98,7 @@ namespace BL.Transformations
                 }
                 else
                 {
-                    Filter f = transformation.Filters[0];
+                    DTO.Filter f = transformation.Filters[0];
                     if (f.FilterDefNameAsEnum == FilterDefName.TwitterSearch)
                     {
                         // These flags and texts are read only to validate; empty values become ""

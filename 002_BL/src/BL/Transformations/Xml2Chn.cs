@@ -1,6 +1,5 @@
 using DTO;
 using DTO.Enums;
-using log4net;
 using Cylerio.CommonLibrary.Extensions;
 using System;
 using System.IO;
@@ -19,7 +18,7 @@ namespace BL.Transformations
         /// Same sequence as the file copy, but only the first source is processed, because one run
         /// produces a single channel template file.
         /// </summary>
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
         {
             if (!Validate(dtoTransformation).IsNullOrBlanc()) return;
 
@@ -42,7 +41,7 @@ namespace BL.Transformations
             SourceProcessor.ProcessSource(dtoTransformation, dtoTransformation.Sources[0], token);
         }
 
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
 
@@ -66,7 +65,7 @@ namespace BL.Transformations
                     // or another ChannelTemplate is reported as an error, so all Xslt steps have
                     // to come before the single template.
                     bool foundChannelTemplate = false;
-                    foreach (Filter filter in transformation.Filters)
+                    foreach (DTO.Filter filter in transformation.Filters)
                     {
                         sb.Append(Transformation.ValidateFilter(transformation, filter));
 

@@ -19,7 +19,7 @@ namespace BL.Transformations
         /// dtoJob is not read here; the status fields of dtoTransformation carry the outcome back
         /// to the caller.
         /// </summary>
-        internal static void Process(Job dtoJob, Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
+        internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, System.Threading.CancellationToken token, bool overwriteTarget)
         {
             if (Validate(dtoTransformation).IsNullOrBlanc()) // If validation ok
             {
@@ -49,7 +49,7 @@ namespace BL.Transformations
 
                     // Only the first source is processed; ValidateSources is expected to have
                     // checked the source list.
-                    var mySourceProcessor = Transformation.SourceDef.GetSourceProcessorMethod(dtoTransformation);
+                    var mySourceProcessor = new Action<DTO.Transformation, DTO.Source, System.Threading.CancellationToken>(SourceProcessor.ProcessSource);
                     mySourceProcessor(dtoTransformation, dtoTransformation.Sources[0], token);
                 }
             }
@@ -59,7 +59,7 @@ namespace BL.Transformations
         /// Returns an empty string when valid; otherwise sets the status to Invalid and returns the
         /// error text prefixed with the transformation name.
         /// </summary>
-        internal static string Validate(Transformation transformation)
+        internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(Transformation.ValidateFileDestination(transformation, true));
@@ -75,7 +75,7 @@ namespace BL.Transformations
             }
             else
             {
-                foreach (Filter f in transformation.Filters)
+                foreach (DTO.Filter f in transformation.Filters)
                     sb.Append(Transformation.ValidateFilter(transformation, f));
 
                 if (transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbConnection) == null)
@@ -84,8 +84,8 @@ namespace BL.Transformations
                 if (transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbTable) == null)
                     sb.AppendLine(FilterDef.GetByFilterDefNameAsEnum(FilterDefName.DbTable).Label + " filter missing.");
 
-                Filter insF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbInsertQuery);
-                Filter updF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbUpdateQuery);
+                DTO.Filter insF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbInsertQuery);
+                DTO.Filter updF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbUpdateQuery);
                 // Either query alone is enough; both may be given.
                 if (insF == null && updF == null)
                     sb.AppendLine("Query filter missing. An insert and/or update query is required.");
@@ -106,11 +106,11 @@ namespace BL.Transformations
         /// Reads connection, table and query settings from the filters and loads the XML file at
         /// realsource into the table.
         /// </summary>
-        internal static void ExecuteXdFilters(Transformation transformation, string realsource)
+        internal static void ExecuteXdFilters(DTO.Transformation transformation, string realsource)
         {
             // Assumes Validate passed; a missing DbConnection or DbTable filter would cause a null
             // dereference here.
-            Filter dbConnF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbConnection);
+            DTO.Filter dbConnF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbConnection);
 
             // Database connection
             string dbType = dbConnF.GetPropertyByEnum(PropertyDefName.XdDbType).PropertyValue;
@@ -128,7 +128,7 @@ namespace BL.Transformations
             string dbPath = dbConnF.GetPropertyByEnum(PropertyDefName.XdPassword).PropertyValue;
 
             // Table
-            Filter dbTableF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbTable);
+            DTO.Filter dbTableF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbTable);
             string recordElement = dbTableF.GetPropertyByEnum(PropertyDefName.XdRecordElement).PropertyValue;
             // Strips one leading '<' and one trailing '>' so "<item>" and "item" name the same
             // element.
@@ -139,11 +139,11 @@ namespace BL.Transformations
             string idDataType = dbTableF.GetPropertyByEnum(PropertyDefName.XdIdDatatype).PropertyValue;
 
             // Query
-            Filter insQueryF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbInsertQuery);
+            DTO.Filter insQueryF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbInsertQuery);
             // Validate allows one of the two query filters to be absent, yet both are dereferenced
             // here.
             string iqFilter = insQueryF.GetPropertyByEnum(PropertyDefName.XdInsertQuery).PropertyValue;
-            Filter updQueryF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbUpdateQuery);
+            DTO.Filter updQueryF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbUpdateQuery);
             string uqFilter = updQueryF.GetPropertyByEnum(PropertyDefName.XdUpdateQuery).PropertyValue;
 
             // Execute Filters

@@ -39,6 +39,7 @@ namespace DTO.Enums
     ApiOauth2 = 27,
     EmbeddedSource = 28,
     FindAndReplace = 29,
-    DataSelection = 30
+    DataSelection = 30,
+    SetContentSize = 31
   }
 }
