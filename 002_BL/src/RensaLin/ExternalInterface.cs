@@ -30,9 +30,9 @@ namespace RensaLin
             try
             {
                 DTO.Enums.DatabaseType _databaseType;
-                // The result of TryParse is ignored, so an unknown type name leaves the enum at
-                // its default value and carries on.
-                Enum.TryParse(databaseType, true, out _databaseType);
+                // An unknown type name is an error of the call, reported in the reply.
+                if (!Enum.TryParse(databaseType, true, out _databaseType))
+                    throw new ArgumentException("Unknown database type [" + databaseType + "]");
 
                 // if we connect to MySql and we dont tell it ssl-mode = none. This is required as the
                 // connection string param in the properties file does not always have this.
