@@ -58,6 +58,7 @@ namespace Cylerio.Tests
 
             Assert.NotEqual(0, run.ExitCode);
             Assert.Contains("Database: Ok", run.Output);
+            Assert.DoesNotContain("Error reading MainConfiguration", run.Output);
             Assert.Contains("The server stopped: This application needs a valid license key.", run.Error);
             Assert.Contains("<Result>OK</Result>", externalInterface.IsMediaServerRunning());
         }

@@ -183,7 +183,7 @@ namespace BL
 				// left as they are.
 				if (mainConfiguration.Encrypted && mainConfiguration.Value.StartsWith("np$"))
 				{
-					mainConfiguration.Value = mainConfiguration.Value.Substring(3).Encrypted("<ENCRYPTION_KEY>");
+					mainConfiguration.Value = mainConfiguration.Value.Substring(3).Encrypted(DAL.MainConfiguration.ValueSecret);
 					// Writes the value to the store and also refreshes the cached entry, so later
 					// reads see the encrypted form.
 					UpdateValue(mainConfiguration);
