@@ -15,7 +15,7 @@ namespace Cylerio.Tests
     /// The media server's start, its external interface, a FileCopy run and the status query,
     /// each on a database of its own.
     /// </summary>
-    [Collection(MediaServerDatabase.Collection)]
+    [Collection("DataBaseSupport.DbInfo")]
     public class BlTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "bltests-" + Guid.NewGuid().ToString("N"));
@@ -30,12 +30,26 @@ namespace Cylerio.Tests
             Directory.Delete(_folder, true);
         }
 
+        /// <summary>
+        /// A new database with the media server's tables (DbInfo.CreateDbTables), which the data
+        /// layer then uses. Returns its connection string.
+        /// </summary>
+        private static string NewDatabase()
+        {
+            string connectionString = TestDatabase.Create();
+            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
+            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
+            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
+            BL.MainConfiguration.ClearCachedValues();
+            return connectionString;
+        }
+
         #region server start
 
         [Fact]
         public void ServerStart_WritesTheHeartbeatAndStopsAtTheLicenceCheck()
         {
-            string connectionString = MediaServerDatabase.Create();
+            string connectionString = NewDatabase();
             var externalInterface = new RensaLin.ExternalInterface();
             externalInterface.Initialize("MySql", connectionString);
             Assert.Contains("<Error>MediaServer is not running</Error>", externalInterface.IsMediaServerRunning());
@@ -127,7 +141,7 @@ namespace Cylerio.Tests
         [Fact]
         public void ExternalInterface_StoresChangesAndDeletesAnExportedJob()
         {
-            string connectionString = MediaServerDatabase.Create();
+            string connectionString = NewDatabase();
             var externalInterface = new RensaLin.ExternalInterface();
             Assert.Equal("<XML><Initialize /><Result>OK</Result></XML>", externalInterface.Initialize("MySql", connectionString));
             DTO.Job job = NewFileCopyJob("Exported job");
@@ -161,7 +175,7 @@ namespace Cylerio.Tests
         {
             var externalInterface = new RensaLin.ExternalInterface();
 
-            string reply = externalInterface.Initialize("Oracle", MediaServerDatabase.Create());
+            string reply = externalInterface.Initialize("Oracle", NewDatabase());
             Assert.Contains("<Error>Unknown database type [Oracle]</Error>", reply);
             Assert.Contains("<Result>NOK</Result>", reply);
 
@@ -185,7 +199,7 @@ namespace Cylerio.Tests
         [Fact]
         public void FileCopy_CopiesTheSourceAndSkipsAnExistingTarget()
         {
-            MediaServerDatabase.Use(MediaServerDatabase.Create());
+            NewDatabase();
             string source = Path.Combine(_folder, "in.txt");
             File.WriteAllText(source, "first");
             DTO.Job job = NewFileCopyJob("Copy job");
@@ -216,7 +230,7 @@ namespace Cylerio.Tests
         [Fact]
         public void JobGetStatusInfo_AnswersFromThePriorityList()
         {
-            MediaServerDatabase.Use(MediaServerDatabase.Create());
+            NewDatabase();
             DTO.Job job = NewFileCopyJob("Status job");
             job.Id = 7;
             DTO.Transformation tf = job.Transformations[0];
