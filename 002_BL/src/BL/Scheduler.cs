@@ -653,8 +653,9 @@ namespace BL
 							}
 						}
 						// Waits a total of CalcTotalMaxWaittime seconds for the required
-						// transformations. When that time runs out, only the timeout source is
-						// cancelled, which stops the required transformations but not the caller.
+						// transformations (-1: without limit). When that time runs out, only the
+						// timeout source is cancelled, which stops the required transformations but
+						// not the caller.
 						var iTotalMaxWaittime = Common.CalcTotalMaxWaittime(dtoJob, tfRoot);
 						if (linkedCtsRequiredTfs.Token.IsCancellationRequested)
 						{
@@ -666,7 +667,7 @@ namespace BL
 							try
 							{
 								Task[] awaitee = tfTasks.ToArray();
-								if (!Task.WaitAll(awaitee, iTotalMaxWaittime * 1000))
+								if (!Task.WaitAll(awaitee, iTotalMaxWaittime == -1 ? Timeout.Infinite : iTotalMaxWaittime * 1000))
 								{
 									try
 									{

@@ -1206,10 +1206,12 @@ namespace DAL {
                         // through ToString and long.Parse handles both.
                         insert=long.Parse(commandQueryCount.ExecuteScalar().ToString())==0;
                     }
+                    // A record whose query (insert or update) is not given is left out.
+                    if( string.IsNullOrWhiteSpace(insert?query:queryUpdate) ) {
+                        continue;
+                    }
                     using( DbCommand commandQuery=dbConnection.CreateCommand() ) {
                         if( insert ) {
-                            // When insert is chosen and insertQueryPattern was empty, query is ""
-                            // here. That case reaches ExecuteNonQuery with empty text.
                             commandQuery.CommandText=BindPlaceholders(commandQuery,query,values);
                         }
                         else {

@@ -53,25 +53,45 @@ namespace BL.Filters
         private readonly Dictionary<string, Slide> _slides = new Dictionary<string, Slide>();
 
         /// <summary>
-        /// The text written before the slides of a channel.
+        /// Text written once at the top of the channel file, before the slides.
         /// </summary>
         public string Header { get; private set; }
 
         /// <summary>
-        /// Reads a channeltemplate.chn file. Its format is not known yet, so nothing is read.
+        /// Reads a channel template: an xml file with one &lt;header&gt; element and one
+        /// &lt;slide tag="..."&gt; element per xml element name of the source. The text of a slide
+        /// holds [key] placeholders, where key is the xpath (relative to the source element) of
+        /// the value to put in its place.
         /// </summary>
         public void Load(string path)
         {
-            throw new NotImplementedException("Reading a channel template (.chn) is not written yet.");
+            System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument { XmlResolver = null };
+            xmlDoc.Load(path);
+            System.Xml.XmlNode headerNode = xmlDoc.SelectSingleNode("/*/header");
+            Header = headerNode == null ? "" : headerNode.InnerText;
+            _slides.Clear();
+            foreach (System.Xml.XmlElement slideNode in xmlDoc.SelectNodes("/*/slide"))
+            {
+                Slide slide = new Slide { OriginalContent = slideNode.InnerText };
+                foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(slide.OriginalContent, @"\[([^\[\]\r\n]+)\]"))
+                    slide.Tags[match.Groups[1].Value] = "";
+                _slides[slideNode.GetAttribute("tag")] = slide;
+            }
         }
 
         /// <summary>
-        /// The template slide for an XML element name, or null.
+        /// A fresh copy of the slide for the given element name (its Tags keys filled, values
+        /// empty), or null when the template has no slide for it.
         /// </summary>
         public Slide GetOriginalSlide(string tag)
         {
-            Slide slide;
-            return _slides.TryGetValue(tag, out slide) ? slide : null;
+            Slide original;
+            if (!_slides.TryGetValue(tag, out original))
+                return null;
+            Slide slide = new Slide { OriginalContent = original.OriginalContent };
+            foreach (string key in original.Tags.Keys)
+                slide.Tags[key] = "";
+            return slide;
         }
     }
 

@@ -19,6 +19,7 @@ namespace BL.Filters
                 switch (filter.FilterDefNameAsEnum)
                 {
                     case FilterDefName.JustWait:
+                        // Math.Abs as in Transformation.EstimateWaitTimeSec, which counts this wait.
                         int waitTimeSec = Math.Abs(int.Parse(filter.GetPropertyByEnum(PropertyDefName.WaitTimeSec).PropertyValue));
                         if (token.WaitHandle.WaitOne(waitTimeSec * 1000))
                             token.ThrowIfCancellationRequested();

@@ -406,6 +406,8 @@ namespace BL.Filters
                 System.Text.RegularExpressions.Regex rxReplace;
                 if (searchType == "normal")
                 {
+                    findWhat = System.Text.RegularExpressions.Regex.Escape(findWhat);
+                    replaceWith = replaceWith.Replace("$", "$$");
                     if (wordOnly) findWhat = @"\b" + findWhat + @"\b";
                     if (caseSensitive)
                         rxReplace = new System.Text.RegularExpressions.Regex(findWhat);
@@ -503,7 +505,7 @@ namespace BL.Filters
                     throw new ApplicationException("error during conversion: " + exception.Message, exception);
                 }
             }
-            return targetPath;
+            return Transformation.MoveToDestinationFolder(dtoTransformation, targetPath, fileName);
         }
 
         internal static void ReplaceEmptyPropertyNames(Newtonsoft.Json.Linq.JToken token, string replaceWithName)

@@ -7,8 +7,8 @@ using Cylerio.CommonLibrary.Extensions;
 namespace BL.Transformations
 {
     /// <summary>
-    /// Transformation: a JSON source to an XML file, optionally surrounded by a header and footer
-    /// (SurroundWith). The conversion is TextFilters.ApplyJsonToXmlConversion.
+    /// Transformation: a json file to an xml file (TextFilters.ApplyJsonToXmlConversion), inside
+    /// the header and footer of an optional SurroundWith filter.
     /// </summary>
     internal static class JsonToXml
     {
@@ -19,6 +19,7 @@ namespace BL.Transformations
             Transformation.CreateDestinationFolder(dtoTransformation);
 
             bool checkSourceTimeStamp = !Transformation.IgnoreCheckSourceTimestamp && dtoTransformation.CheckSourceTimestamp;
+
             bool targetExists = Common.TargetExists(dtoTransformation);
             if (!overwriteTarget && targetExists)
             {
@@ -29,6 +30,7 @@ namespace BL.Transformations
             if (!targetExists && checkSourceTimeStamp) Transformation.ResetLastFetchedFields(dtoTransformation);
 
             Transformation.CleanDestinationFolder(dtoTransformation);
+
             foreach (DTO.Source source in dtoTransformation.Sources)
             {
                 SourceProcessor.ProcessSource(dtoTransformation, source, token);
@@ -38,6 +40,7 @@ namespace BL.Transformations
         internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
+
             sb.Append(Transformation.ValidateFileDestination(transformation, true));
             sb.Append(Transformation.ValidateSources(transformation));
 
@@ -53,7 +56,7 @@ namespace BL.Transformations
                 {
                     sb.Append(Transformation.ValidateFilter(transformation, filter));
                     if (filter.FilterDefNameAsEnum != FilterDefName.SurroundWith)
-                        sb.AppendLine("This filtertype is not allowed: " + filter.FilterDefName);
+                        sb.AppendLine("Unexpected filter found: " + filter.FilterDefName);
                 }
             }
 

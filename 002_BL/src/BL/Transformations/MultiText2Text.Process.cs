@@ -1,17 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
-using System.Xml;
 using DTO.Enums;
 using Cylerio.CommonLibrary.Extensions;
 
 namespace BL.Transformations
 {
     /// <summary>
-    /// Transformation: every file of every source joined into one output, between the header
-    /// and footer of the SurroundWith (XML) or TextSurroundWith (text) filter. XML sources give
-    /// their root element, text sources their whole text.
+    /// Transformation: all files of all sources (wildcards allowed), in source order and by name,
+    /// joined into one file between the header and footer of the SurroundWith (xml) or
+    /// TextSurroundWith (text) filter. For xml the declaration of each part is left out.
     /// </summary>
     static partial class MultiText2Text
     {
@@ -21,7 +22,6 @@ namespace BL.Transformations
 
             Transformation.CreateDestinationFolder(dtoTransformation);
 
-            bool checkSourceTimeStamp = !Transformation.IgnoreCheckSourceTimestamp && dtoTransformation.CheckSourceTimestamp;
             bool targetExists = Common.TargetExists(dtoTransformation);
             if (!overwriteTarget && targetExists)
             {
@@ -29,51 +29,62 @@ namespace BL.Transformations
                 dtoTransformation.StatusInfo = "skipped";
                 return;
             }
-            if (!targetExists && checkSourceTimeStamp) Transformation.ResetLastFetchedFields(dtoTransformation);
-
             Transformation.CleanDestinationFolder(dtoTransformation);
 
-            DTO.Filter surround = dtoTransformation.Filters.Find(f => f.FilterDefNameAsEnum == (isXml ? FilterDefName.SurroundWith : FilterDefName.TextSurroundWith));
-            var content = new StringBuilder();
-            if (surround != null)
-                content.AppendLine(surround.GetPropertyByEnum(PropertyDefName.Header).PropertyValue);
-            foreach (DTO.Source source in dtoTransformation.Sources)
+            dtoTransformation.StatusAsEnum = TfStatus.Running;
+            dtoTransformation.StatusInfo = "Running since " + DateTime.Now.ToString("G");
+
+            DTO.Filter surroundWith = dtoTransformation.Filters.Find(f => f.FilterDefNameAsEnum == (isXml ? FilterDefName.SurroundWith : FilterDefName.TextSurroundWith));
+            string localCacheDir = Transformation.IsDestinationFolderDirectAccessible(dtoTransformation) ? dtoTransformation.DestinationDirectory : MainConfiguration.GetByKeyAsEnum(MainConfigKey.CacheDirectory).Value;
+            string targetFileName = null;
+            string tempFile = Path.Combine(MainConfiguration.GetByKeyAsEnum(MainConfigKey.CacheDirectory).Value, "np$" + dtoTransformation.Id.ToString("X") + "-" + Guid.NewGuid().ToString());
+            try
             {
-                foreach (string file in SourceProcessor.GetMatchingSources(source))
+                using (StreamWriter writer = new StreamWriter(tempFile, false, Encoding.Default))
                 {
-                    token.ThrowIfCancellationRequested();
-                    using (var cache = new LocalCache(file, dtoTransformation.Id, source, token))
+                    if (surroundWith != null)
+                        writer.WriteLine(surroundWith.GetPropertyByEnum(PropertyDefName.Header).PropertyValue);
+                    foreach (DTO.Source source in dtoTransformation.Sources)
                     {
-                        if (isXml)
+                        foreach (string sourceFile in SourceProcessor.GetMatchingSources(source))
                         {
-                            var xmlDocument = new XmlDocument { XmlResolver = null };
-                            xmlDocument.Load(cache.CachedFileName);
-                            if (xmlDocument.DocumentElement != null)
-                                content.AppendLine(xmlDocument.DocumentElement.OuterXml);
-                        }
-                        else
-                        {
+                            token.ThrowIfCancellationRequested();
+                            if (targetFileName == null)
+                                targetFileName = Common.ApplyWildcardNaming(sourceFile, dtoTransformation.FileName, 1);
+                            using (LocalCache cache = new LocalCache(sourceFile, dtoTransformation.Id, source, token, false))
                             using (StreamReader reader = Common.GetContainerStream(cache.CachedFileName))
-                                content.AppendLine(reader.ReadToEnd());
+                            {
+                                string content = reader.ReadToEnd();
+                                if (isXml)
+                                    content = Regex.Replace(content, @"^\s*<\?xml[^>]*\?>\s*", "");
+                                writer.WriteLine(content.TrimEnd('\r', '\n'));
+                            }
                         }
                     }
+                    if (surroundWith != null)
+                        writer.WriteLine(surroundWith.GetPropertyByEnum(PropertyDefName.Footer).PropertyValue);
                 }
+                if (targetFileName == null)
+                    throw new ApplicationException("Source not found.");
+                string targetPath = Path.Combine(localCacheDir, targetFileName);
+                File.Copy(tempFile, targetPath, true);
+                Transformation.MoveToDestinationFolder(dtoTransformation, targetPath, targetFileName);
             }
-            if (surround != null)
-                content.Append(surround.GetPropertyByEnum(PropertyDefName.Footer).PropertyValue);
+            finally
+            {
+                File.Delete(tempFile);
+            }
 
-            string workFolder = Transformation.IsDestinationFolderDirectAccessible(dtoTransformation) ? dtoTransformation.DestinationDirectory : MainConfiguration.GetByKeyAsEnum(MainConfigKey.CacheDirectory).Value;
-            string fileName = dtoTransformation.FileName;
-            string workPath = Path.Combine(workFolder, fileName);
-            File.WriteAllText(workPath, content.ToString());
-            Transformation.MoveToDestinationFolder(dtoTransformation, workPath, fileName);
+            dtoTransformation.StatusAsEnum = TfStatus.Ready;
             dtoTransformation.LastExecuted = DateTime.Now;
+            dtoTransformation.StatusInfo = "Successfully executed: " + dtoTransformation.LastExecuted.Value.ToString("G");
         }
 
         internal static string Validate(DTO.Transformation transformation, bool isXml)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append(Transformation.ValidateFileDestination(transformation, false));
+
+            sb.Append(Transformation.ValidateFileDestination(transformation, true));
             sb.Append(Transformation.ValidateSources(transformation));
 
             string repairedFilters = Transformation.RepairFilters(transformation);
@@ -88,7 +99,7 @@ namespace BL.Transformations
                 {
                     sb.Append(Transformation.ValidateFilter(transformation, filter));
                     if (filter.FilterDefNameAsEnum != (isXml ? FilterDefName.SurroundWith : FilterDefName.TextSurroundWith))
-                        sb.AppendLine("This filtertype is not allowed: " + filter.FilterDefName);
+                        sb.AppendLine("Unexpected filter found: " + filter.FilterDefName);
                 }
             }
 

@@ -140,11 +140,10 @@ namespace BL.Transformations
 
             // Query
             DTO.Filter insQueryF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbInsertQuery);
-            // Validate allows one of the two query filters to be absent, yet both are dereferenced
-            // here.
-            string iqFilter = insQueryF.GetPropertyByEnum(PropertyDefName.XdInsertQuery).PropertyValue;
+            // Validate allows one of the two query filters to be absent; the missing one gives "".
+            string iqFilter = insQueryF == null ? "" : insQueryF.GetPropertyByEnum(PropertyDefName.XdInsertQuery).PropertyValue;
             DTO.Filter updQueryF = transformation.Filters.Find(f => f.FilterDefNameAsEnum == FilterDefName.DbUpdateQuery);
-            string uqFilter = updQueryF.GetPropertyByEnum(PropertyDefName.XdUpdateQuery).PropertyValue;
+            string uqFilter = updQueryF == null ? "" : updQueryF.GetPropertyByEnum(PropertyDefName.XdUpdateQuery).PropertyValue;
 
             // Execute Filters
             DatabaseType dbTypeEnum = Common.GetEnumFromDescription<DatabaseType>(dbType);

@@ -7,11 +7,15 @@ using Cylerio.CommonLibrary.Extensions;
 namespace BL.Transformations
 {
     /// <summary>
-    /// Transformation: each XML source through its text filters (Xslt, Encryption,
-    /// FindAndReplace, EmbeddedSource, in order) to an XML file.
+    /// Transformation: an xml file through its filters (Xslt, Encryption, FindAndReplace,
+    /// EmbeddedSource), in their order, to another xml file.
     /// </summary>
     static partial class Xml2Xml
     {
+        /// <summary>
+        /// Same sequence as the file copy: validate, create the destination folder, skip an
+        /// existing target unless overwriting, clean, then run the filters on each source.
+        /// </summary>
         internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
         {
             if (!Validate(dtoTransformation).IsNullOrBlanc()) return;
@@ -19,6 +23,7 @@ namespace BL.Transformations
             Transformation.CreateDestinationFolder(dtoTransformation);
 
             bool checkSourceTimeStamp = !Transformation.IgnoreCheckSourceTimestamp && dtoTransformation.CheckSourceTimestamp;
+
             bool targetExists = Common.TargetExists(dtoTransformation);
             if (!overwriteTarget && targetExists)
             {
@@ -29,6 +34,7 @@ namespace BL.Transformations
             if (!targetExists && checkSourceTimeStamp) Transformation.ResetLastFetchedFields(dtoTransformation);
 
             Transformation.CleanDestinationFolder(dtoTransformation);
+
             foreach (DTO.Source source in dtoTransformation.Sources)
             {
                 SourceProcessor.ProcessSource(dtoTransformation, source, token);
@@ -38,6 +44,7 @@ namespace BL.Transformations
         internal static string Validate(DTO.Transformation transformation)
         {
             StringBuilder sb = new StringBuilder();
+
             sb.Append(Transformation.ValidateFileDestination(transformation, true));
             sb.Append(Transformation.ValidateSources(transformation));
 
@@ -57,14 +64,29 @@ namespace BL.Transformations
                         case FilterDefName.Xslt:
                             sb.Append(Common.ValidateXsl(filter.GetPropertyByEnum(PropertyDefName.Xslt).PropertyValue));
                             break;
+                        case FilterDefName.Encryption:
+                            try
+                            {
+                                if (BL.Filters.EncryptionAlgorithmConvertor.ToEnum(filter.GetPropertyByEnum(PropertyDefName.EncAlgorithm).PropertyValue) == EncryptionAlgorithm.AES256
+                                    && filter.GetPropertyByEnum(PropertyDefName.EncKey).PropertyValue.IsNullOrBlanc())
+                                    sb.AppendLine("Encryption key cannot be empty");
+                            }
+                            catch (ApplicationException ex)
+                            {
+                                sb.AppendLine(ex.Message);
+                            }
+                            break;
+                        case FilterDefName.FindAndReplace:
+                            if (string.IsNullOrEmpty(filter.GetPropertyByEnum(PropertyDefName.FindString).PropertyValue))
+                                sb.AppendLine("Find what cannot be empty");
+                            else if (filter.GetPropertyByEnum(PropertyDefName.SearchMode).PropertyValue == "regexp")
+                                sb.Append(Common.ValidateRegex(filter.GetPropertyByEnum(PropertyDefName.FindString).PropertyValue));
+                            break;
                         case FilterDefName.EmbeddedSource:
                             sb.Append(BL.Filters.EmbeddedSourceFilter.Validate(filter));
                             break;
-                        case FilterDefName.Encryption:
-                        case FilterDefName.FindAndReplace:
-                            break;
                         default:
-                            sb.AppendLine("This filtertype is not allowed: " + filter.FilterDefName);
+                            sb.AppendLine("Unexpected filter found: " + filter.FilterDefName);
                             break;
                     }
                 }
@@ -80,18 +102,18 @@ namespace BL.Transformations
         }
 
         /// <summary>
-        /// An imported XmlToXml transformation is checked for stylesheets that do not load.
+        /// Jobs exported by a version whose encryption algorithm list began with "Default" (the
+        /// value TextFilters once compared with) store that name; it is Base64 now.
         /// </summary>
         internal static string PrepareForImport(DTO.Transformation transformation)
         {
-            StringBuilder sb = new StringBuilder();
-            foreach (DTO.Filter filter in transformation.Filters.FindAll(f => f.FilterDefNameAsEnum == FilterDefName.Xslt))
+            foreach (DTO.Filter filter in transformation.Filters.FindAll(f => f.FilterDefNameAsEnum == FilterDefName.Encryption))
             {
-                DTO.Property xslt = filter.GetPropertyByEnum(PropertyDefName.Xslt);
-                if (xslt != null)
-                    sb.Append(Common.ValidateXsl(xslt.PropertyValue));
+                DTO.Property algorithm = filter.GetPropertyByEnum(PropertyDefName.EncAlgorithm);
+                if (algorithm != null && algorithm.PropertyValue == "Default")
+                    algorithm.PropertyValue = EncryptionAlgorithm.Base64.ToString();
             }
-            return sb.ToString();
+            return "";
         }
     }
 }

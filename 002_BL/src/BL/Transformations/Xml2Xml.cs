@@ -7,7 +7,7 @@ using OfficeOpenXml.Drawing;
 
 namespace BL.Transformations
 {
-    static class Xml2Xml
+    static partial class Xml2Xml
     {
 
 
