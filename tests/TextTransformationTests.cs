@@ -267,7 +267,8 @@ namespace Cylerio.Tests
                 DTO.Transformation tf = Run(ref job);
 
                 Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(4), "the run waited for the source");
-                Assert.Contains(tf.StatusAsEnum, new[] { TfStatus.EndedExceptionally, TfStatus.TimedOut });
+                Assert.Equal(TfStatus.EndedExceptionally, tf.StatusAsEnum);
+                Assert.Contains("timed out", tf.StatusInfo);
                 Assert.False(File.Exists(Out("slow.xml")));
             }
         }
@@ -361,6 +362,9 @@ namespace Cylerio.Tests
             job = NewJob(TransformationDefName.XmlToXml, source, "out.xml");
             job.Transformations[0].DestinationDirectory = "";
             cases.Add(Tuple.Create(job, "Destination directory is empty"));
+            job = NewJob(TransformationDefName.RegisterEmbeddedSources, source, "out.xml");
+            job.Transformations[0].Sources.Clear();
+            cases.Add(Tuple.Create(job, "Source required."));
 
             foreach (var c in cases)
             {

@@ -37,10 +37,9 @@ namespace BL.Transformations
             var message = new System.Text.StringBuilder();
             message.Append(Transformation.ValidateFileDestination(transformation, true));
             message.Append(Transformation.ValidateSources(transformation));
-            // An Id of 0 or below means the source has no stored record yet. This reads Sources[0]
-            // even when ValidateSources has just reported a problem with the sources, so an empty
-            // list throws here.
-            if (transformation.Sources[0].Id <= 0)
+            // An Id of 0 or below means the source has no stored record yet; a missing source is
+            // already reported by ValidateSources.
+            if (transformation.Sources.Count > 0 && transformation.Sources[0].Id <= 0)
                 message.Append(@"The job must be saved before you can test this transformation");
 
             var repaired = Transformation.RepairFilters(transformation);
