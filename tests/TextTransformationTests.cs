@@ -119,6 +119,15 @@ namespace Cylerio.Tests
 
             Assert.Equal(TfStatus.Ready, Run(ref job).StatusAsEnum);
             Assert.Equal(new[] { "BEGIN", "one", "two", "END" }, File.ReadAllLines(Out("all.txt")));
+
+            // A source that cannot be read ends the run in error.
+            using (var server = new TestHttpServer(context => context.Response.StatusCode = 404))
+            {
+                job = NewJob(TransformationDefName.MultipleTextToSingleText, server.Url + "missing.txt", "none.txt");
+                DTO.Transformation tf = Run(ref job);
+                Assert.Equal(TfStatus.EndedExceptionally, tf.StatusAsEnum);
+                Assert.Contains("404", tf.StatusInfo);
+            }
         }
 
         [Fact]
@@ -267,8 +276,9 @@ namespace Cylerio.Tests
                 DTO.Transformation tf = Run(ref job);
 
                 Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(4), "the run waited for the source");
-                Assert.Equal(TfStatus.EndedExceptionally, tf.StatusAsEnum);
-                Assert.Contains("timed out", tf.StatusInfo);
+                // The web request's own time out or, when that comes later, the run's.
+                Assert.Contains(tf.StatusAsEnum, new[] { TfStatus.EndedExceptionally, TfStatus.TimedOut });
+                Assert.Contains("timed out", tf.StatusInfo, StringComparison.OrdinalIgnoreCase);
                 Assert.False(File.Exists(Out("slow.xml")));
             }
         }

@@ -70,6 +70,12 @@ namespace BL.Transformations
                 File.Copy(tempFile, targetPath, true);
                 Transformation.MoveToDestinationFolder(dtoTransformation, targetPath, targetFileName);
             }
+            catch (Exception ex) when (!(ex is ApplicationException) && !(ex is OperationCanceledException))
+            {
+                // A source that cannot be read (web error, time out, file error) ends the
+                // transformation in error, as in the filters of the other transformations.
+                throw new ApplicationException(ex.Message, ex);
+            }
             finally
             {
                 File.Delete(tempFile);
