@@ -710,7 +710,7 @@ namespace BL
                 // The dependent side must accept another source, or have an empty or cache-fed
                 // source that the link can take over.
                 if (tfDependent.TransformationDef.MultipleSourcesAllowed
-                        || tfDependent.Sources.Exists(s => s.SourcePath.IsNullOrBlanc() || s.SourcePath.StartsWith(cacheDir + @"\np$", StringComparison.InvariantCultureIgnoreCase)))
+                        || tfDependent.Sources.Exists(s => s.SourcePath.IsNullOrBlanc() || s.SourcePath.StartsWith(Path.Combine(cacheDir, "np$"), StringComparison.InvariantCultureIgnoreCase)))
                     MakeLinkAuto(tfUpper, tfDependent);
             }
             // int.MaxValue puts this step last until SortAndRenumber assigns real numbers.
