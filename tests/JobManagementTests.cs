@@ -207,6 +207,9 @@ namespace Cylerio.Tests
             BL.Job.SortAndRenumberTransformations(job);
             Assert.Equal(new[] { dummy, upper, dependent }, job.Transformations);
             Assert.Equal(new[] { 10, 20, 30 }, job.Transformations.Select(t => t.SequenceNumber));
+            BL.Job.CalcDiagramPositions(job);
+            Assert.Equal(new[] { 0, 90, 190 }, job.Transformations.Select(t => t.DiagramPosY));
+            Assert.All(job.Transformations, t => Assert.Equal(50, t.DiagramPosX));
         }
 
         [Fact]
@@ -227,7 +230,10 @@ namespace Cylerio.Tests
             filter.Properties.Reverse();
             filter.Properties.RemoveAt(0);
             filter.Properties.Add(new DTO.Property(_cd) { PropertyDefName = "Unknown", PropertyDef = new DTO.PropertyDef { PropertyDefName = "Unknown" } });
+            tf.Filters.Add(new DTO.Filter(_cd) { FilterDefName = "Nothing", Properties = new List<DTO.Property>() });
             string repaired = BL.Job.Repair(job).ToString();
+            Assert.Contains("Invalid filtertype: [Nothing]; filter removed", repaired);
+            Assert.Equal(new[] { "Crop" }, tf.Filters.Select(f => f.FilterDefName));
             Assert.Contains("Property added: [Height]", repaired);
             Assert.Contains("unsupported filter(s) removed", repaired);
             Assert.Equal(new[] { "CropX", "CropY", "Width", "Height" }, filter.Properties.Select(p => p.PropertyDefName));
@@ -368,6 +374,9 @@ namespace Cylerio.Tests
             string result = BL.MainConfiguration.ValidateStoredValues();
 
             BL.MainConfiguration.ClearCachedValues();
+            // A value marked encrypted and still in plain text ("np$...") is now stored encrypted.
+            Assert.Equal("http://validation.example/license", BL.MainConfiguration.GetByKeyAsEnum(MainConfigKey.ConsumptionKey).Value);
+            Assert.Equal(0, BL.MainConfiguration.GetAll().Count(m => m.Value.StartsWith("np$")));
             string commonAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             Assert.Equal(commonAppData + "/cylerio-test", BL.MainConfiguration.GetByKeyAsEnum(MainConfigKey.ExportDirectory).Value);
             Assert.Equal("Export directory is invalid." + Environment.NewLine + "Job change polling interval is invalid. Must be > 0." + Environment.NewLine, result);
@@ -384,7 +393,7 @@ namespace Cylerio.Tests
             DTO.Job job = NewLinkedJob(jobCc, out DTO.Transformation upper, out _);
             BL.JobCc.Save(jobCc, true, false);
             var shown = new List<string>();
-            var writer = new BL.LogWriter(LogMode.Database | LogMode.UserInterface);
+            var writer = new BL.LogWriter(LogMode.Database | LogMode.UserInterface | LogMode.WindowsEventLog);
             writer.OnMessage += (id, info, data, severity) => shown.Add(id + " " + info + " " + severity);
 
             writer.WriteMessage(upper.Id, "step done", "details", SeverityFlag.Information);
