@@ -225,6 +225,11 @@ namespace Cylerio.Tests
             Assert.Contains("Pollinginterval and Dependent transformation are both empty", errors);
             Assert.Contains("Source [Source 1]: Sourcepath is empty.", errors);
             Assert.Equal(TfStatus.Invalid, tf.StatusAsEnum);
+            DTO.Source oauth = BL.Transformation.AddSource(tf, DTO.SourceKind.OAuth2, _cd);
+            Assert.IsType<DTO.OAuth2Source>(oauth);
+            Assert.Equal(("Source 2", 20, 30), (oauth.SourceName, oauth.SequenceNumber, oauth.TimeoutSec));
+            Assert.Contains("Multiple sources not allowed.", BL.Job.Validate(job));
+            tf.Sources.Remove(oauth);
 
             DTO.Filter filter = BL.Transformation.AddFilter(tf, BL.FilterDef.GetByFilterDefNameAsEnum(FilterDefName.Crop), _cd);
             filter.Properties.Reverse();
@@ -239,6 +244,15 @@ namespace Cylerio.Tests
             Assert.Equal(new[] { "CropX", "CropY", "Width", "Height" }, filter.Properties.Select(p => p.PropertyDefName));
             Assert.Equal("240", filter.Properties[3].PropertyValue);
             Assert.Equal(TfStatus.Repaired, tf.StatusAsEnum);
+
+            DTO.Job second = BL.JobCc.AddNewJob(jobCc, _cd);
+            Assert.Equal("Job 2", second.JobName);
+            Assert.True(second.Id < 0 && second.Id != job.Id);
+            second.JobName = "A job";
+            BL.JobCc.SortAndRenumberJobs(jobCc);
+            Assert.Equal(new[] { second, job }, jobCc.Jobs);
+            Assert.Equal(10, tf.SequenceNumber);
+            Assert.True(BL.Job.AddNewTransformation(job, BL.TransformationDef.GetByNameAsEnum(TransformationDefName.RegisterEmbeddedSources), _cd, true).Sources[0].Esi);
         }
 
         #endregion
