@@ -448,6 +448,15 @@ namespace Cylerio.Tests
             foreach (string f in new[] { expired, fresh, expiredOther }) File.WriteAllText(f, "x");
             File.SetLastAccessTime(expired, DateTime.Now.AddHours(-2));
             File.SetLastAccessTime(expiredOther, DateTime.Now.AddHours(-2));
+            // The download folder is emptied of every expired file; the user's own temp folders
+            // (under LocalApplicationData) are pointed into the test folder.
+            string internetCache = Directory.CreateDirectory(Path.Combine(_folder, "inet")).FullName;
+            SetConfig(MainConfigKey.InternetCacheDirectory, internetCache);
+            File.WriteAllText(Path.Combine(internetCache, "old.html"), "x");
+            File.WriteAllText(Path.Combine(internetCache, "new.html"), "x");
+            File.SetLastAccessTime(Path.Combine(internetCache, "old.html"), DateTime.Now.AddHours(-2));
+            string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _folder);
 
             var jobCc = new DTO.JobCc(_cd);
             DTO.Job job = BL.JobCc.AddNewJob(jobCc, _cd);
@@ -463,12 +472,20 @@ namespace Cylerio.Tests
             // What the hourly timer runs.
             using (var cleaner = new BL.CacheCleaner())
             {
-                typeof(BL.CacheCleaner).GetMethod("PollingTimerElapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cleaner, new object[] { null, null });
+                try
+                {
+                    typeof(BL.CacheCleaner).GetMethod("PollingTimerElapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cleaner, new object[] { null, null });
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+                }
             }
 
             Assert.False(File.Exists(expired));
             Assert.True(File.Exists(fresh));
             Assert.True(File.Exists(expiredOther));
+            Assert.Equal(new[] { "new.html" }, Directory.GetFiles(internetCache).Select(Path.GetFileName));
             Assert.Equal(new[] { "recent" }, DAL.ExecutedItem.GetByTransformationId(sendData.Id));
         }
 
