@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using BL.Enums;
 using Cylerio.CommonLibrary.Licensing;
@@ -61,7 +60,7 @@ namespace Cylerio.Tests
             return Path.Combine(new[] { Path.GetDirectoryName(typeof(JobManagementTests).Assembly.Location), "Data" }.Concat(parts).ToArray());
         }
 
-        /// <summary>A new job of the GUI's kind: an XML to XML step fed by a file copy over the cache.</summary>
+        /// <summary>A new job as the GUI builds it: an XML to XML step fed by a file copy over the cache.</summary>
         private DTO.Job NewLinkedJob(DTO.JobCc jobCc, out DTO.Transformation upper, out DTO.Transformation dependent)
         {
             DTO.Job job = BL.JobCc.AddNewJob(jobCc, _cd);
@@ -122,7 +121,7 @@ namespace Cylerio.Tests
             DTO.Job reloaded = BL.Job.GetById(job.Id, int.MaxValue);
             Assert.Equal(Describe(stored), Describe(reloaded));
 
-            // The job in hand was loaded before the save above: its change count is behind.
+            // The job in hand holds the change count of its first save, which the save above moved on.
             job.Description = "changed here";
             var refused = Assert.Throws<BL.MyLocalException>(() => BL.Job.Save(job, true, false));
             Assert.Equal("Job data has been changed by another process. Save is canceled.", refused.Message);
