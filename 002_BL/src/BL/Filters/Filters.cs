@@ -371,7 +371,16 @@ Values for the property 0x9C9E (type 0xE), written as unicode:
                         // terminator.
                         System.Drawing.Imaging.PropertyItem propItem = ImageUtils.CreatePropertyItem(0x9C9E, 0xE, 1, new byte[] { (byte)0x42, (byte)0x00, (byte)0x50, (byte)0x00, (byte)0x4F, (byte)0x00, (byte)0x53, (byte)0x00, (byte)0x3D, (byte)0x00, val, (byte)0x00, (byte)0x00, (byte)0x00 });
                         // use SetPropertyItem (adds or modifies the property item):
-                        image.SetPropertyItem(propItem);
+                        try
+                        {
+                            image.SetPropertyItem(propItem);
+                        }
+                        catch (NotSupportedException ex)
+                        {
+                            // Mono's libgdiplus takes no property items on a new bitmap (after
+                            // Border, Crop, Resize or Rotate): the picture is saved without it.
+                            System.Diagnostics.Trace.WriteLine("Displaymode not stored in [" + targetPath + "]: " + ex.Message);
+                        }
 
                         break;
                 }
