@@ -56,9 +56,7 @@ namespace BL.Transformations
 				}
 				else
 				{
-					// The bound is Count - 1, so the last filter in the list is never checked
-					// here.
-					for (var i = 0; i < transformation.Filters.Count - 1; i++)
+					for (var i = 0; i < transformation.Filters.Count; i++)
 					{
 						var filter = transformation.Filters[i];
 						result.Append(Transformation.ValidateFilter(transformation, filter));

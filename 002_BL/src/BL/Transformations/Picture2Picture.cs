@@ -95,8 +95,8 @@ namespace BL.Transformations
                         {
                             var mode = filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyValue;
                             // Unlike Webpage2Picture, the mode is checked against the property
-                            // definition's item list.
-                            if (!filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyDef.Items.Contains(mode))
+                            // definition's item list (one of its comma-separated items).
+                            if (!filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyDef.Items.Split(',').Contains(mode))
                                 message.AppendLine(String.Format("Invalid displaymode: {0}", mode));
                         }
                         else

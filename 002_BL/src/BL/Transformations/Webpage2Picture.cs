@@ -131,9 +131,7 @@ namespace BL.Transformations
                         if (filter.FilterDefNameAsEnum == FilterDefName.Displaymode)
                         {
                             var mode = filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyValue;
-                            // This is a substring test on one joined string, so any piece of it,
-                            // such as "Zoom", "ter" or an empty mode, is accepted.
-                            if (!"CenterNormalStretchTileZoom".Contains(mode))
+                            if (!new[] { "Center", "Normal", "Stretch", "Tile", "Zoom" }.Contains(mode))
                                 message.AppendLine(String.Format("Invalid displaymode: {0}", mode));
                         }
                         else
