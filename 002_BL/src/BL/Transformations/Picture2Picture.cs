@@ -87,7 +87,7 @@ namespace BL.Transformations
                             message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
 
                     }
-                    else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize)
+                    else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize && filter.FilterDefNameAsEnum != FilterDefName.Border)
                     {
                         // IndexOf finds the first equal item, so a repeated Displaymode filter may
                         // not be seen as last.

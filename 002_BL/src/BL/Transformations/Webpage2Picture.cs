@@ -121,7 +121,7 @@ namespace BL.Transformations
                             if (width < 1 || height < 1)
                                 message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
                         }
-                        else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize)
+                        else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize && filter.FilterDefNameAsEnum != FilterDefName.Border)
                             phase = 3; //Displaymode may follow at last
                     }
 
