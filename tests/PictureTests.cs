@@ -168,6 +168,22 @@ namespace Cylerio.Tests
             }
         }
 
+        [Fact]
+        public void ExcelToPicture_MissingWorksheet_EndsInErrorAndLogsTheReason()
+        {
+            string source = Path.Combine(_folder, "in.xlsx");
+            SaveWorkbook(new XSSFWorkbook(), source);
+            DTO.Job job = NewJob(TransformationDefName.ExcelToPicture, source, "sheet.png");
+            AddFilter(job, FilterDefName.ExcelView, PropertyDefName.ExcelWorksheet, "Missing");
+
+            DTO.Transformation tf = Run(job);
+
+            Assert.Equal(TfStatus.EndedExceptionally, tf.StatusAsEnum);
+            Assert.Contains("Unable to create file", tf.StatusInfo);
+            Assert.Contains(BL.ResultLog.GetAllWithParents(), log => log.Info == "Worksheet not found: Missing");
+            Assert.False(File.Exists(Path.Combine(_folder, "out", "sheet.png")));
+        }
+
         // sheet "First" (active) and sheet "Data": A1 "Name", B1 "Value", A2 0, B2 red fill
         private static void SaveWorkbook(IWorkbook workbook, string path)
         {
