@@ -101,6 +101,7 @@ namespace Cylerio.Tests
                 DTO.Job job = NewJob(TransformationDefName.HtmlToPicture, server.Url, "page.png");
                 job.Transformations[0].Sources[0].TimeoutSec = 60;
                 AddFilter(job, FilterDefName.Browsersize, PropertyDefName.Width, "400", PropertyDefName.Height, "300");
+                AddFilter(job, FilterDefName.Wait, PropertyDefName.WaitTimeSec, "1");
                 AddFilter(job, FilterDefName.Resize, PropertyDefName.Width, "200", PropertyDefName.Height, "150");
 
                 DTO.Transformation tf = Run(job);
