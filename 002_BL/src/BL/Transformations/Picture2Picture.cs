@@ -87,7 +87,7 @@ namespace BL.Transformations
                             message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
 
                     }
-                    else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize)
+                    else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize && filter.FilterDefNameAsEnum != FilterDefName.Border)
                     {
                         // IndexOf finds the first equal item, so a repeated Displaymode filter may
                         // not be seen as last.
@@ -95,8 +95,8 @@ namespace BL.Transformations
                         {
                             var mode = filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyValue;
                             // Unlike Webpage2Picture, the mode is checked against the property
-                            // definition's item list.
-                            if (!filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyDef.Items.Contains(mode))
+                            // definition's item list (one of its comma-separated items).
+                            if (!filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyDef.Items.Split(',').Contains(mode))
                                 message.AppendLine(String.Format("Invalid displaymode: {0}", mode));
                         }
                         else

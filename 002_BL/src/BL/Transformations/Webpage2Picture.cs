@@ -121,7 +121,7 @@ namespace BL.Transformations
                             if (width < 1 || height < 1)
                                 message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
                         }
-                        else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize)
+                        else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize && filter.FilterDefNameAsEnum != FilterDefName.Border)
                             phase = 3; //Displaymode may follow at last
                     }
 
@@ -131,9 +131,7 @@ namespace BL.Transformations
                         if (filter.FilterDefNameAsEnum == FilterDefName.Displaymode)
                         {
                             var mode = filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyValue;
-                            // This is a substring test on one joined string, so any piece of it,
-                            // such as "Zoom", "ter" or an empty mode, is accepted.
-                            if (!"CenterNormalStretchTileZoom".Contains(mode))
+                            if (!new[] { "Center", "Normal", "Stretch", "Tile", "Zoom" }.Contains(mode))
                                 message.AppendLine(String.Format("Invalid displaymode: {0}", mode));
                         }
                         else
