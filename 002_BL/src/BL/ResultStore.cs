@@ -57,9 +57,6 @@ namespace BL
             DTO.Filter insertFilter = transformation.Filters.Find((f => f.FilterDefNameAsEnum == DTO.Enums.FilterDefName.TdInsertQuery));
             _insertQuery = insertFilter.GetPropertyByEnum(DTO.Enums.PropertyDefName.TdInsertQuery).PropertyValue;
 
-            _dbf = new DatabaseFactory(_npDatabaseType);
-            _dbConnection = _dbf.CreateDbConnection();
-
             string connectionString;
             switch (dbType)
             {
@@ -116,6 +113,8 @@ namespace BL
                     throw new ArgumentException("Invalid databasetype in transformation");
             }
 
+            _dbf = new DatabaseFactory(_npDatabaseType);
+            _dbConnection = _dbf.CreateDbConnection();
             _dbConnection.ConnectionString = connectionString;
             // The table name is the first word after INSERT INTO, skipping surrounding non-word
             // characters. For example, "INSERT INTO [Tweets] (a) VALUES (<a>)" gives "Tweets". An

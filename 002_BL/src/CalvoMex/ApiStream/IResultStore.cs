@@ -1,0 +1,15 @@
+using System.Threading;
+
+namespace CalvoMex.ApiStream
+{
+    /// <summary>
+    /// Where the JSON objects of a StreamCollector are kept (BL.ResultStore).
+    /// </summary>
+    public interface IResultStore
+    {
+        /// <summary>Stores one object; answers the error text, empty when none.</summary>
+        string Write(JSONObject jsonObject, CancellationToken token);
+
+        void Close();
+    }
+}
