@@ -97,6 +97,13 @@ namespace Cylerio.Tests
 
             Assert.Equal(DTO.Enums.TfStatus.EndedExceptionally, tf.StatusAsEnum);
             Assert.Contains("There was an error processing Twitter-search: Could not authenticate you.", tf.StatusInfo);
+
+            // Without an account the transformation is invalid and does not run.
+            job.Transformations[0].Sources[0].TwitterAccountId = null;
+            tf = Run(Save(job));
+
+            Assert.Equal(DTO.Enums.TfStatus.Invalid, tf.StatusAsEnum);
+            Assert.Contains("No Twitter account specified", tf.StatusInfo);
         }
 
         private DTO.Job NewTwitterToXmlJob(DTO.TwitterAccount account, string outputType)

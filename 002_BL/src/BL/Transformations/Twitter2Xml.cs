@@ -40,8 +40,7 @@ namespace BL.Transformations
         }
 
         /// <summary>
-        /// Unlike the other validators, this one does not set the Invalid status; callers only see
-        /// the returned text.
+        /// Like the other validators, this one sets the Invalid status when it finds errors.
         /// </summary>
         internal static string Validate(DTO.Transformation transformation)
         {
@@ -195,6 +194,8 @@ namespace BL.Transformations
             // Result
             if (sb.Length > 0)
             {
+                transformation.StatusAsEnum = TfStatus.Invalid;
+                transformation.StatusInfo = sb.ToString();
                 return "Transformation [" + transformation.TransformationName + "] has errors:" + Environment.NewLine + sb.ToString();
             }
             else
