@@ -1,14 +1,15 @@
 namespace CalvoMex
 {
     /// <summary>
-    /// The XML layout of a tweet search: the json-style feed (Undefined, also named Json), RSS or
-    /// Atom.
+    /// Layout of the XML that Context.TweetSearchToXml writes: the plain result list ("json",
+    /// the same value as Undefined), an RSS channel or an Atom feed.
     /// </summary>
+    [System.Runtime.InteropServices.ComVisible(false)]
     public enum XmlOutputFormat
     {
-        Undefined = 0,
-        Rss = 1,
-        Atom = 2,
+        Undefined,
+        Rss,
+        Atom,
         Json = Undefined
     }
 }

@@ -1,9 +1,10 @@
 namespace BL.Transformations
 {
     /// <summary>
-    /// Limits of the Twitter API for the max-count property: a search returns at most 100
-    /// tweets, a home timeline at most 200 (SearchTweetsMaxCount2 + 1).
+    /// Twitter's limits on the number of tweets one request answers: search/tweets gives at
+    /// most 100, the home timeline at most 200 (SearchTweetsMaxCount2 + 1).
     /// </summary>
+    [System.Runtime.InteropServices.ComVisible(false)]
     internal static class Search
     {
         internal const int SearchTweetsMaxCount = 100;
