@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -15,12 +14,12 @@ namespace BL.Filters
     public static class SendDataFilters
     {
         /// <summary>
-        /// Sends the source's data to the target of the transformation's SendData settings. With a
-        /// DataSelection filter every match of its search pattern is sent as one item, identified
-        /// by the group named in UniqueIdentifier (or by the whole match). In execution mode "once"
-        /// each item sent is recorded as an executed item and not sent again; with cache mode
-        /// "source" the records of items that are no longer in the source are removed (cache mode
-        /// "time" is left to the CacheCleaner).
+        /// Sends the source's data to the target of the transformation's SendData settings, as one
+        /// item identified by the source path or, with a DataSelection search pattern, one item per
+        /// match identified by the group named in UniqueIdentifier (else by the whole match). In
+        /// execution mode "once" each item sent is recorded as an executed item and not sent again
+        /// (the records go with the transformation, or after ExpirationInterval days in cache mode
+        /// "time": CacheCleaner).
         /// </summary>
         internal static void ApplyFilters(DTO.Transformation dtoTransformation, DTO.Source accessSource, DTO.RealSource realSource, CancellationToken token)
         {
@@ -44,7 +43,7 @@ namespace BL.Filters
             // unique id -> data
             var items = new List<KeyValuePair<string, string>>();
             if (findString.IsNullOrBlanc())
-                items.Add(new KeyValuePair<string, string>(data, data));
+                items.Add(new KeyValuePair<string, string>(realSource.SourcePath, data));
             else
                 foreach (Match match in Regex.Matches(data, findString))
                     items.Add(new KeyValuePair<string, string>(uniqueIdentifier.IsNullOrBlanc() ? match.Value : match.Groups[uniqueIdentifier].Value, match.Value));
@@ -57,12 +56,6 @@ namespace BL.Filters
                 Send(dtoTransformation.SendData, item.Value, token);
                 if (once)
                     ExecutedItem.Insert(new DTO.ExecutedItem { TransformationId = dtoTransformation.Id, UniqueId = item.Key, ExecutionDateTime = DateTime.UtcNow });
-            }
-
-            if (once && filter.GetPropertyByEnum(PropertyDefName.CacheMode).PropertyValue == "source")
-            {
-                foreach (string uniqueId in ExecutedItem.GetByTransformationId(dtoTransformation.Id).Except(items.Select(i => i.Key)).ToList())
-                    ExecutedItem.DeleteByTransformationIdAndUniqueId(dtoTransformation.Id, uniqueId);
             }
         }
 
