@@ -107,9 +107,13 @@ namespace Cylerio.Tests
             using (Process process = Process.Start(startInfo))
             {
                 var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(120000), "the server did not stop");
-                return new ServerRun { ExitCode = process.ExitCode, Output = output, Error = error.Result };
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(120000))
+                {
+                    process.Kill();
+                    Assert.True(false, "the server did not stop");
+                }
+                return new ServerRun { ExitCode = process.ExitCode, Output = output.Result, Error = error.Result };
             }
         }
 

@@ -29,17 +29,23 @@ namespace BL
         #region Methods
 
         /// <summary>
-        /// Errors are only traced, so a failed write shows up as a stale timestamp.
+        /// Errors are only traced, so a failed write shows up as a stale timestamp. After Dispose
+        /// nothing is written.
         /// </summary>
         public void UpdateTimestamp(object state)
         {
-            try
+            lock (_writeLock)
             {
-                DAL.Common.UpdateTimestamp();
-            }
-            catch (Exception ex)
-            {
-                Trace.WriteLine(ex.Message);
+                if (_disposed)
+                    return;
+                try
+                {
+                    DAL.Common.UpdateTimestamp();
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex.Message);
+                }
             }
         }
 
@@ -47,9 +53,16 @@ namespace BL
 
         #region Dispose
 
+        /// <summary>
+        /// Waits for a write in progress, so none is cut off when the process ends.
+        /// </summary>
         public void Dispose()
         {
-            _timer.Dispose();
+            lock (_writeLock)
+            {
+                _disposed = true;
+                _timer.Dispose();
+            }
         }
 
         #endregion
@@ -57,6 +70,8 @@ namespace BL
         #region Fields
 
         private readonly Timer _timer;
+        private readonly object _writeLock = new object();
+        private bool _disposed;
 
         #endregion
     }
