@@ -230,6 +230,14 @@ namespace Cylerio.Tests
 
             Assert.Equal("first", File.ReadAllText(target));
             Assert.Equal(DTO.Enums.TfStatus.Skipped, fileCopy.StatusAsEnum);
+
+            // A source that is gone ends the run in error with the reason, not in an exception.
+            File.Delete(source);
+            fileCopy.LastExecuted = null;
+            processor.StartExecute(CancellationToken.None);
+
+            Assert.Equal(DTO.Enums.TfStatus.EndedExceptionally, fileCopy.StatusAsEnum);
+            Assert.Equal("Source not found.", fileCopy.StatusInfo);
         }
 
         [Fact]
