@@ -107,9 +107,13 @@ namespace Cylerio.Tests
             using (Process process = Process.Start(startInfo))
             {
                 var error = process.StandardError.ReadToEndAsync();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(120000), "the server did not stop");
-                return new ServerRun { ExitCode = process.ExitCode, Output = output, Error = error.Result };
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(120000))
+                {
+                    process.Kill();
+                    Assert.True(false, "the server did not stop");
+                }
+                return new ServerRun { ExitCode = process.ExitCode, Output = output.Result, Error = error.Result };
             }
         }
 
@@ -226,6 +230,14 @@ namespace Cylerio.Tests
 
             Assert.Equal("first", File.ReadAllText(target));
             Assert.Equal(DTO.Enums.TfStatus.Skipped, fileCopy.StatusAsEnum);
+
+            // A source that is gone ends the run in error with the reason, not in an exception.
+            File.Delete(source);
+            fileCopy.LastExecuted = null;
+            processor.StartExecute(CancellationToken.None);
+
+            Assert.Equal(DTO.Enums.TfStatus.EndedExceptionally, fileCopy.StatusAsEnum);
+            Assert.Equal("Source not found.", fileCopy.StatusInfo);
         }
 
         [Fact]
