@@ -8,7 +8,7 @@ tmp=$(mktemp -d)
 port=$((20000 + RANDOM % 20000))
 mariadb-install-db --no-defaults --datadir="$tmp/data" --user=root --auth-root-authentication-method=normal >"$tmp/install.log" 2>&1 || { cat "$tmp/install.log"; exit 1; }
 mariadbd --no-defaults --datadir="$tmp/data" --socket="$tmp/mysqld.sock" --pid-file="$tmp/mysqld.pid" \
-  --port="$port" --bind-address=127.0.0.1 --user=root --skip-log-bin >"$tmp/mysqld.log" 2>&1 &
+  --port="$port" --bind-address=127.0.0.1 --user=root --skip-log-bin --max-connections=2000 >"$tmp/mysqld.log" 2>&1 &
 pid=$!
 trap 'kill "$pid" 2>/dev/null; wait "$pid" 2>/dev/null; rm -rf "$tmp"' EXIT
 for _ in $(seq 60); do
