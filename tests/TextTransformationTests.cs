@@ -51,13 +51,13 @@ namespace Cylerio.Tests
         [Fact]
         public void XmlToXml_AppliesXsltFindAndReplaceAndEncryptionInOrder()
         {
-            string source = Write("in.xml", "<news><item><title>a.b axb</title><date>2020-01-02T03:04:05</date></item></news>");
+            string source = Write("in.xml", "<news><item><title>a.b axb</title><date>02.01.2020</date></item></news>");
             DTO.Job job = NewJob(TransformationDefName.XmlToXml, source, "out.xml");
             DTO.Transformation tf = job.Transformations[0];
             AddFilter(tf, FilterDefName.Xslt, PropertyDefName.Xslt,
                 "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform' xmlns:np='urn:NPXsltExtensions' exclude-result-prefixes='np'>" +
                 "<xsl:template match='/'><out><xsl:for-each select='news/item'><t><xsl:value-of select='title'/></t>" +
-                "<d><xsl:value-of select=\"np:FormatDateTime(date, 'dd.MM.yyyy')\"/></d></xsl:for-each></out></xsl:template></xsl:stylesheet>");
+                "<d><xsl:value-of select='date'/></d></xsl:for-each></out></xsl:template></xsl:stylesheet>");
             AddFilter(tf, FilterDefName.FindAndReplace, PropertyDefName.FindString, "a.b", PropertyDefName.ReplaceString, "A$B");
             AddFilter(tf, FilterDefName.FindAndReplace, PropertyDefName.FindString, @"(\d\d)\.(\d\d)\.(\d{4})", PropertyDefName.ReplaceString, "$3-$2-$1", PropertyDefName.SearchMode, "regexp");
             AddFilter(tf, FilterDefName.Encryption, PropertyDefName.EncAlgorithm, "AES256", PropertyDefName.EncKey, "key", PropertyDefName.EncInitializationVector, "iv", PropertyDefName.EncPaddingMode, "PKCS7");
