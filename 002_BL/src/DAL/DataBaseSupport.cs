@@ -793,7 +793,7 @@ namespace DAL {
         /// Requires an existing DatabaseVersion row. GetByKey's result is used without a null
         /// check.
         /// </summary>
-        private static void UpdateDbVersion(string vNew,DbContext dbContext) {
+        internal static void UpdateDbVersion(string vNew,DbContext dbContext) {
             DTO.MainConfiguration databaseVersion=MainConfiguration.GetByKey("DatabaseVersion",dbContext);
             databaseVersion.Value=vNew;
             MainConfiguration.UpdateValue(databaseVersion,dbContext);

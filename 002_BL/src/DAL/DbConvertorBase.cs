@@ -49,10 +49,7 @@ namespace DAL
                 try
                 {
                     ExecuteQueries(dbContext);
-
-                    DTO.MainConfiguration databaseVersion = MainConfiguration.GetByKey("DatabaseVersion", dbContext);
-                    databaseVersion.Value = vNew;
-                    MainConfiguration.UpdateValue(databaseVersion, dbContext);
+                    DataBaseSupport.UpdateDbVersion(vNew, dbContext);
                 }
                 catch (Exception ex)
                 {

@@ -125,7 +125,7 @@ namespace DAL
                     string restApiJson = JsonConvert.SerializeObject(dtoSource.RestApiData);
                     dbCommand.Parameters.Add(dbContext.CreateParameter("par5", DbType.String, true, restApiJson));
                 }
-                else if (dtoSource.Kind == DTO.SourceKind.OAuth2 && dtoSource is DTO.OAuth2Source)
+                else if (dtoSource.Kind == DTO.SourceKind.OAuth2)
                 {
 
                     
@@ -255,7 +255,7 @@ namespace DAL
                     string restApiJson = JsonConvert.SerializeObject(dtoSource.RestApiData);
                     dbCommand.Parameters.Add(dbContext.CreateParameter("par5", DbType.String, true, restApiJson));
                 }
-                else if (dtoSource.Kind == DTO.SourceKind.OAuth2 && dtoSource is DTO.OAuth2Source)
+                else if (dtoSource.Kind == DTO.SourceKind.OAuth2)
                 {
                    
                     if (dtoSource is DTO.OAuth2Source s)

@@ -7,12 +7,5 @@ namespace Cylerio.CommonLibrary.DataObjects
 	public abstract class NotifyPropertyChangedObject : INotifyPropertyChanged
 	{
 		public event PropertyChangedEventHandler PropertyChanged;
-
-		protected void OnPropertyChanged(string propertyName)
-		{
-			PropertyChangedEventHandler handler = PropertyChanged;
-			if (handler != null)
-				handler(this, new PropertyChangedEventArgs(propertyName));
-		}
 	}
 }

@@ -1,5 +1,8 @@
+using System.Runtime.InteropServices;
+
 namespace Cylerio.CommonLibrary.Database
 {
+	[ComVisible(false)]
 	public interface IDatabaseConnectionSettings
 	{
 		DatabaseType DatabaseType { get; set; }

@@ -1,8 +1,10 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Cylerio.CommonLibrary.Licensing
 {
     [Flags]
+    [ComVisible(false)]
     public enum LicenseStatus
     {
         Unknown = 0,
