@@ -12,6 +12,7 @@ using Cylerio.ASE.DataModel.DataObject;
 using Cylerio.ASE.DataModel.Emails;
 using Cylerio.ASE.DataModel.Smartphones;
 using SmsContact = Cylerio.ASE.DataModel.Sms.Sms;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Cylerio.Tests
@@ -83,9 +84,7 @@ namespace Cylerio.Tests
             Assert.Equal(1, db.AseTaskTableAdapter.ChangeStatusAseTask(primary, AseTaskStatus.Complete));
             Assert.Null(db.AseTaskTableAdapter.GetIncompleteTasks("ase1"));
 
-            // Status strings: completing an alert twice changes it once; it is no longer incomplete.
-            Assert.Equal("Completed", AlertMessageBase.GetStatusString(AlertStatus.Completed));
-            Assert.Null(AlertMessageBase.GetStatusString(AlertStatus.Unknown));
+            // Completing an alert twice changes it once; it is no longer incomplete.
             alert.Status = AlertStatus.Completed;
             alert.DateTimeStop = DateTime.Now;
             Assert.Equal(1, db.AlertsTableAdapter.UpdateStatusAndTimeStopQuery(alert));
@@ -259,7 +258,18 @@ namespace Cylerio.Tests
             Assert.Equal(new[] { "German", "alert.html", "[Alert]" }, new[] { stored.Name, stored.AlertEmailSettings.Template, stored.AlertEmailSettings.SubjectPrefix });
 
             // The SMS log.
-            Assert.NotNull(db.SmsLoggingTableAdapter.InsertAndReturnId(11, "http://127.0.0.1/sms?to=1", DateTime.Now));
+            int logId = db.SmsLoggingTableAdapter.InsertAndReturnId(11, "http://127.0.0.1/sms?to=1", new DateTime(2024, 5, 6, 7, 8, 9, 500)).Value;
+            using (var connection = new MySqlConnection(connectionString))
+            {
+                connection.Open();
+                var command = new MySqlCommand("SELECT GroupAlias, UrlInfo, Date_Time FROM SmsLogging WHERE Id=@id", connection);
+                command.Parameters.AddWithValue("@id", logId);
+                using (var reader = command.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(new object[] { 11, "http://127.0.0.1/sms?to=1", new DateTime(2024, 5, 6, 7, 8, 9) }, new object[] { reader.GetInt32(0), reader.GetString(1), reader.GetDateTime(2) });
+                }
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cylerio.ASE.DAL;
 using Cylerio.ASE.DataModel.Alerts;
 using Cylerio.ASE.DataModel.Emails;
@@ -34,7 +35,7 @@ namespace AseExample
             }
             // A fresh install: drops what is there and creates every table with the version row.
             manager.CreateDb();
-            Console.WriteLine("Schema created, version " + manager.AseConfigurationTableAdapter.GetASEConfiguration("Version")[0].ConfigValue);
+            Console.WriteLine("Schema created, version " + manager.AseConfigurationTableAdapter.GetASEConfiguration("Version").First().ConfigValue);
 
             int? groupId = manager.GroupsTableAdapter.InsertAndReturnId("Firemen", "Volunteer fire brigade", 1, null, ProgramType.All);
             var email = new Email(-1, 47.37, 8.54, null, "Duty officer", "CH", "de", groupId.Value, null, "officer@example.org");

@@ -24,8 +24,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn IdColumn { get { return this.columnId; } }
             public global::System.Data.DataColumn AlertIdColumn { get { return this.columnAlertId; } }
             public global::System.Data.DataColumn GisInformationColumn { get { return this.columnGisInformation; } }
-            public int Count { get { return this.Rows.Count; } }
-            public Alerts_GisinformationRow this[int index] { get { return ((Alerts_GisinformationRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 Alerts_GisinformationDataTable cln = ((Alerts_GisinformationDataTable)(base.Clone()));
                 cln.InitVars();
@@ -50,7 +48,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnGisInformation);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public Alerts_GisinformationRow NewAlerts_GisinformationRow() { return ((Alerts_GisinformationRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new Alerts_GisinformationRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(Alerts_GisinformationRow); }
         }
@@ -92,11 +89,8 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableAlerts_Gisinformation.GisInformationColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableAlerts_Gisinformation.IdColumn); }
-            public void SetIdNull() { this[this.tableAlerts_Gisinformation.IdColumn] = global::System.Convert.DBNull; }
             public bool IsAlertIdNull() { return this.IsNull(this.tableAlerts_Gisinformation.AlertIdColumn); }
-            public void SetAlertIdNull() { this[this.tableAlerts_Gisinformation.AlertIdColumn] = global::System.Convert.DBNull; }
             public bool IsGisInformationNull() { return this.IsNull(this.tableAlerts_Gisinformation.GisInformationColumn); }
-            public void SetGisInformationNull() { this[this.tableAlerts_Gisinformation.GisInformationColumn] = global::System.Convert.DBNull; }
         }
 
     }

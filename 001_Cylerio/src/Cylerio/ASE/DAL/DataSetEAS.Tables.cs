@@ -76,8 +76,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn SiteIdColumn { get { return this.columnSiteId; } }
             public global::System.Data.DataColumn GroupIdColumn { get { return this.columnGroupId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_Sites_GroupsRow this[int index] { get { return ((KP_Sites_GroupsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_Sites_GroupsDataTable cln = ((KP_Sites_GroupsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -96,7 +94,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnGroupId);
                 this.columnGroupId.AllowDBNull = false;
             }
-            public KP_Sites_GroupsRow NewKP_Sites_GroupsRow() { return ((KP_Sites_GroupsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_Sites_GroupsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_Sites_GroupsRow); }
         }
@@ -129,9 +126,7 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_Sites_Groups.GroupIdColumn] = value; }
             }
             public bool IsSiteIdNull() { return this.IsNull(this.tableKP_Sites_Groups.SiteIdColumn); }
-            public void SetSiteIdNull() { this[this.tableKP_Sites_Groups.SiteIdColumn] = global::System.Convert.DBNull; }
             public bool IsGroupIdNull() { return this.IsNull(this.tableKP_Sites_Groups.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableKP_Sites_Groups.GroupIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -160,8 +155,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn AliasColumn { get { return this.columnAlias; } }
             public global::System.Data.DataColumn DomainIdColumn { get { return this.columnDomainId; } }
             public global::System.Data.DataColumn ProgramTypeColumn { get { return this.columnProgramType; } }
-            public int Count { get { return this.Rows.Count; } }
-            public GroupsRow this[int index] { get { return ((GroupsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 GroupsDataTable cln = ((GroupsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -197,7 +190,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnProgramType.MaxLength = 50;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public GroupsRow NewGroupsRow() { return ((GroupsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new GroupsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(GroupsRow); }
         }
@@ -268,17 +260,11 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableGroups.ProgramTypeColumn] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableGroups.IDColumn); }
-            public void SetIDNull() { this[this.tableGroups.IDColumn] = global::System.Convert.DBNull; }
             public bool IsGroupNameNull() { return this.IsNull(this.tableGroups.GroupNameColumn); }
-            public void SetGroupNameNull() { this[this.tableGroups.GroupNameColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableGroups.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableGroups.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsAliasNull() { return this.IsNull(this.tableGroups.AliasColumn); }
-            public void SetAliasNull() { this[this.tableGroups.AliasColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableGroups.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableGroups.DomainIdColumn] = global::System.Convert.DBNull; }
             public bool IsProgramTypeNull() { return this.IsNull(this.tableGroups.ProgramTypeColumn); }
-            public void SetProgramTypeNull() { this[this.tableGroups.ProgramTypeColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -315,8 +301,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn CountryCodeColumn { get { return this.columnCountryCode; } }
             public global::System.Data.DataColumn LanguageCodeColumn { get { return this.columnLanguageCode; } }
             public global::System.Data.DataColumn UniqueIdentifier_Column { get { return this.columnUniqueIdentifier_; } }
-            public int Count { get { return this.Rows.Count; } }
-            public EmailsRow this[int index] { get { return ((EmailsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 EmailsDataTable cln = ((EmailsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -368,7 +352,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnUniqueIdentifier_.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public EmailsRow NewEmailsRow() { return ((EmailsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new EmailsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(EmailsRow); }
         }
@@ -479,25 +462,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableEmails.UniqueIdentifier_Column] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableEmails.IDColumn); }
-            public void SetIDNull() { this[this.tableEmails.IDColumn] = global::System.Convert.DBNull; }
             public bool IsGroupIdNull() { return this.IsNull(this.tableEmails.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableEmails.GroupIdColumn] = global::System.Convert.DBNull; }
             public bool IsEmailAddressNull() { return this.IsNull(this.tableEmails.EmailAddressColumn); }
-            public void SetEmailAddressNull() { this[this.tableEmails.EmailAddressColumn] = global::System.Convert.DBNull; }
             public bool IsUserIdNull() { return this.IsNull(this.tableEmails.UserIdColumn); }
-            public void SetUserIdNull() { this[this.tableEmails.UserIdColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableEmails.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableEmails.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableEmails.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableEmails.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableEmails.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableEmails.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableEmails.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableEmails.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableEmails.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableEmails.LanguageCodeColumn] = global::System.Convert.DBNull; }
             public bool IsUniqueIdentifier_Null() { return this.IsNull(this.tableEmails.UniqueIdentifier_Column); }
-            public void SetUniqueIdentifier_Null() { this[this.tableEmails.UniqueIdentifier_Column] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -534,8 +507,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn CountryCodeColumn { get { return this.columnCountryCode; } }
             public global::System.Data.DataColumn LanguageCodeColumn { get { return this.columnLanguageCode; } }
             public global::System.Data.DataColumn UniqueIdentifier_Column { get { return this.columnUniqueIdentifier_; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmsRow this[int index] { get { return ((SmsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmsDataTable cln = ((SmsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -587,7 +558,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnUniqueIdentifier_.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public SmsRow NewSmsRow() { return ((SmsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmsRow); }
         }
@@ -698,25 +668,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSms.UniqueIdentifier_Column] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableSms.IDColumn); }
-            public void SetIDNull() { this[this.tableSms.IDColumn] = global::System.Convert.DBNull; }
             public bool IsGroupIdNull() { return this.IsNull(this.tableSms.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableSms.GroupIdColumn] = global::System.Convert.DBNull; }
             public bool IsGSMNumberNull() { return this.IsNull(this.tableSms.GSMNumberColumn); }
-            public void SetGSMNumberNull() { this[this.tableSms.GSMNumberColumn] = global::System.Convert.DBNull; }
             public bool IsUserIdNull() { return this.IsNull(this.tableSms.UserIdColumn); }
-            public void SetUserIdNull() { this[this.tableSms.UserIdColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableSms.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableSms.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSms.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableSms.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSms.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableSms.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableSms.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableSms.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableSms.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableSms.LanguageCodeColumn] = global::System.Convert.DBNull; }
             public bool IsUniqueIdentifier_Null() { return this.IsNull(this.tableSms.UniqueIdentifier_Column); }
-            public void SetUniqueIdentifier_Null() { this[this.tableSms.UniqueIdentifier_Column] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -755,8 +715,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn SmsColumn { get { return this.columnSms; } }
             public global::System.Data.DataColumn SmartphoneColumn { get { return this.columnSmartphone; } }
             public global::System.Data.DataColumn EnableSocialMediaColumn { get { return this.columnEnableSocialMedia; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SitesRow this[int index] { get { return ((SitesRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SitesDataTable cln = ((SitesDataTable)(base.Clone()));
                 cln.InitVars();
@@ -806,7 +764,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnEnableSocialMedia);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public SitesRow NewSitesRow() { return ((SitesRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SitesRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SitesRow); }
         }
@@ -936,27 +893,16 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSites.EnableSocialMediaColumn] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableSites.IDColumn); }
-            public void SetIDNull() { this[this.tableSites.IDColumn] = global::System.Convert.DBNull; }
             public bool IsMsgServerSiteIdNull() { return this.IsNull(this.tableSites.MsgServerSiteIdColumn); }
-            public void SetMsgServerSiteIdNull() { this[this.tableSites.MsgServerSiteIdColumn] = global::System.Convert.DBNull; }
             public bool IsSiteNameNull() { return this.IsNull(this.tableSites.SiteNameColumn); }
-            public void SetSiteNameNull() { this[this.tableSites.SiteNameColumn] = global::System.Convert.DBNull; }
             public bool IsDefaultGroupIdNull() { return this.IsNull(this.tableSites.DefaultGroupIdColumn); }
-            public void SetDefaultGroupIdNull() { this[this.tableSites.DefaultGroupIdColumn] = global::System.Convert.DBNull; }
             public bool IsDefaultGroupMsIdNull() { return this.IsNull(this.tableSites.DefaultGroupMsIdColumn); }
-            public void SetDefaultGroupMsIdNull() { this[this.tableSites.DefaultGroupMsIdColumn] = global::System.Convert.DBNull; }
             public bool IsDefaultGroupAsIdNull() { return this.IsNull(this.tableSites.DefaultGroupAsIdColumn); }
-            public void SetDefaultGroupAsIdNull() { this[this.tableSites.DefaultGroupAsIdColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableSites.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableSites.DomainIdColumn] = global::System.Convert.DBNull; }
             public bool IsEmailNull() { return this.IsNull(this.tableSites.EmailColumn); }
-            public void SetEmailNull() { this[this.tableSites.EmailColumn] = global::System.Convert.DBNull; }
             public bool IsSmsNull() { return this.IsNull(this.tableSites.SmsColumn); }
-            public void SetSmsNull() { this[this.tableSites.SmsColumn] = global::System.Convert.DBNull; }
             public bool IsSmartphoneNull() { return this.IsNull(this.tableSites.SmartphoneColumn); }
-            public void SetSmartphoneNull() { this[this.tableSites.SmartphoneColumn] = global::System.Convert.DBNull; }
             public bool IsEnableSocialMediaNull() { return this.IsNull(this.tableSites.EnableSocialMediaColumn); }
-            public void SetEnableSocialMediaNull() { this[this.tableSites.EnableSocialMediaColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -993,8 +939,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn MailFromColumn { get { return this.columnMailFrom; } }
             public global::System.Data.DataColumn AliasColumn { get { return this.columnAlias; } }
             public global::System.Data.DataColumn SmtpDefaultColumn { get { return this.columnSmtpDefault; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmtpServersRow this[int index] { get { return ((SmtpServersRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmtpServersDataTable cln = ((SmtpServersDataTable)(base.Clone()));
                 cln.InitVars();
@@ -1045,7 +989,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnSmtpDefault);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public SmtpServersRow NewSmtpServersRow() { return ((SmtpServersRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmtpServersRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmtpServersRow); }
         }
@@ -1156,25 +1099,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmtpServers.SmtpDefaultColumn] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableSmtpServers.IDColumn); }
-            public void SetIDNull() { this[this.tableSmtpServers.IDColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpServerNameNull() { return this.IsNull(this.tableSmtpServers.SmtpServerNameColumn); }
-            public void SetSmtpServerNameNull() { this[this.tableSmtpServers.SmtpServerNameColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpServerNull() { return this.IsNull(this.tableSmtpServers.SmtpServerColumn); }
-            public void SetSmtpServerNull() { this[this.tableSmtpServers.SmtpServerColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpPortNull() { return this.IsNull(this.tableSmtpServers.SmtpPortColumn); }
-            public void SetSmtpPortNull() { this[this.tableSmtpServers.SmtpPortColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpAutNull() { return this.IsNull(this.tableSmtpServers.SmtpAutColumn); }
-            public void SetSmtpAutNull() { this[this.tableSmtpServers.SmtpAutColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpUsernameNull() { return this.IsNull(this.tableSmtpServers.SmtpUsernameColumn); }
-            public void SetSmtpUsernameNull() { this[this.tableSmtpServers.SmtpUsernameColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpPasswordNull() { return this.IsNull(this.tableSmtpServers.SmtpPasswordColumn); }
-            public void SetSmtpPasswordNull() { this[this.tableSmtpServers.SmtpPasswordColumn] = global::System.Convert.DBNull; }
             public bool IsMailFromNull() { return this.IsNull(this.tableSmtpServers.MailFromColumn); }
-            public void SetMailFromNull() { this[this.tableSmtpServers.MailFromColumn] = global::System.Convert.DBNull; }
             public bool IsAliasNull() { return this.IsNull(this.tableSmtpServers.AliasColumn); }
-            public void SetAliasNull() { this[this.tableSmtpServers.AliasColumn] = global::System.Convert.DBNull; }
             public bool IsSmtpDefaultNull() { return this.IsNull(this.tableSmtpServers.SmtpDefaultColumn); }
-            public void SetSmtpDefaultNull() { this[this.tableSmtpServers.SmtpDefaultColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -1195,8 +1128,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn SmtpServerIdColumn { get { return this.columnSmtpServerId; } }
             public global::System.Data.DataColumn DomainIdColumn { get { return this.columnDomainId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_SmtpServers_DomainsRow this[int index] { get { return ((KP_SmtpServers_DomainsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_SmtpServers_DomainsDataTable cln = ((KP_SmtpServers_DomainsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -1215,7 +1146,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDomainId);
                 this.columnDomainId.AllowDBNull = false;
             }
-            public KP_SmtpServers_DomainsRow NewKP_SmtpServers_DomainsRow() { return ((KP_SmtpServers_DomainsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_SmtpServers_DomainsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_SmtpServers_DomainsRow); }
         }
@@ -1248,9 +1178,7 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_SmtpServers_Domains.DomainIdColumn] = value; }
             }
             public bool IsSmtpServerIdNull() { return this.IsNull(this.tableKP_SmtpServers_Domains.SmtpServerIdColumn); }
-            public void SetSmtpServerIdNull() { this[this.tableKP_SmtpServers_Domains.SmtpServerIdColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableKP_SmtpServers_Domains.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableKP_SmtpServers_Domains.DomainIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -1337,8 +1265,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn NumberOfSendSocialMediaColumn { get { return this.columnNumberOfSendSocialMedia; } }
             public global::System.Data.DataColumn NumberOfErrorSocialMediaColumn { get { return this.columnNumberOfErrorSocialMedia; } }
             public global::System.Data.DataColumn NumberOfTotalSocialMediaColumn { get { return this.columnNumberOfTotalSocialMedia; } }
-            public int Count { get { return this.Rows.Count; } }
-            public AlertsRow this[int index] { get { return ((AlertsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 AlertsDataTable cln = ((AlertsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -1464,7 +1390,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnNumberOfTotalSocialMedia);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public AlertsRow NewAlertsRow() { return ((AlertsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new AlertsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(AlertsRow); }
         }
@@ -1842,75 +1767,40 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableAlerts.NumberOfTotalSocialMediaColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableAlerts.IdColumn); }
-            public void SetIdNull() { this[this.tableAlerts.IdColumn] = global::System.Convert.DBNull; }
             public bool IsMessageIdNull() { return this.IsNull(this.tableAlerts.MessageIdColumn); }
-            public void SetMessageIdNull() { this[this.tableAlerts.MessageIdColumn] = global::System.Convert.DBNull; }
             public bool IsStatusNull() { return this.IsNull(this.tableAlerts.StatusColumn); }
-            public void SetStatusNull() { this[this.tableAlerts.StatusColumn] = global::System.Convert.DBNull; }
             public bool IsDate_Time_StartNull() { return this.IsNull(this.tableAlerts.Date_Time_StartColumn); }
-            public void SetDate_Time_StartNull() { this[this.tableAlerts.Date_Time_StartColumn] = global::System.Convert.DBNull; }
             public bool IsDate_Time_StopNull() { return this.IsNull(this.tableAlerts.Date_Time_StopColumn); }
-            public void SetDate_Time_StopNull() { this[this.tableAlerts.Date_Time_StopColumn] = global::System.Convert.DBNull; }
             public bool IsXmlSourceNull() { return this.IsNull(this.tableAlerts.XmlSourceColumn); }
-            public void SetXmlSourceNull() { this[this.tableAlerts.XmlSourceColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableAlerts.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableAlerts.DomainIdColumn] = global::System.Convert.DBNull; }
             public bool IsProgramNull() { return this.IsNull(this.tableAlerts.ProgramColumn); }
-            public void SetProgramNull() { this[this.tableAlerts.ProgramColumn] = global::System.Convert.DBNull; }
             public bool IsOutputEmailNull() { return this.IsNull(this.tableAlerts.OutputEmailColumn); }
-            public void SetOutputEmailNull() { this[this.tableAlerts.OutputEmailColumn] = global::System.Convert.DBNull; }
             public bool IsOutputSmsNull() { return this.IsNull(this.tableAlerts.OutputSmsColumn); }
-            public void SetOutputSmsNull() { this[this.tableAlerts.OutputSmsColumn] = global::System.Convert.DBNull; }
             public bool IsOutputSmartphoneNull() { return this.IsNull(this.tableAlerts.OutputSmartphoneColumn); }
-            public void SetOutputSmartphoneNull() { this[this.tableAlerts.OutputSmartphoneColumn] = global::System.Convert.DBNull; }
             public bool IsGisInformationNull() { return this.IsNull(this.tableAlerts.GisInformationColumn); }
-            public void SetGisInformationNull() { this[this.tableAlerts.GisInformationColumn] = global::System.Convert.DBNull; }
             public bool IsSmsAccountIdNull() { return this.IsNull(this.tableAlerts.SmsAccountIdColumn); }
-            public void SetSmsAccountIdNull() { this[this.tableAlerts.SmsAccountIdColumn] = global::System.Convert.DBNull; }
             public bool IsSmsAccountFromNull() { return this.IsNull(this.tableAlerts.SmsAccountFromColumn); }
-            public void SetSmsAccountFromNull() { this[this.tableAlerts.SmsAccountFromColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfSendEmailsColumn); }
-            public void SetNumberOfSendEmailsNull() { this[this.tableAlerts.NumberOfSendEmailsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfErrorEmailsColumn); }
-            public void SetNumberOfErrorEmailsNull() { this[this.tableAlerts.NumberOfErrorEmailsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfTotalEmailsColumn); }
-            public void SetNumberOfTotalEmailsNull() { this[this.tableAlerts.NumberOfTotalEmailsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfSendSmsesColumn); }
-            public void SetNumberOfSendSmsesNull() { this[this.tableAlerts.NumberOfSendSmsesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorSmsesColumn); }
-            public void SetNumberOfErrorSmsesNull() { this[this.tableAlerts.NumberOfErrorSmsesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalSmsesColumn); }
-            public void SetNumberOfTotalSmsesNull() { this[this.tableAlerts.NumberOfTotalSmsesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendIphonesNull() { return this.IsNull(this.tableAlerts.NumberOfSendIphonesColumn); }
-            public void SetNumberOfSendIphonesNull() { this[this.tableAlerts.NumberOfSendIphonesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorIphonesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorIphonesColumn); }
-            public void SetNumberOfErrorIphonesNull() { this[this.tableAlerts.NumberOfErrorIphonesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalIphonesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalIphonesColumn); }
-            public void SetNumberOfTotalIphonesNull() { this[this.tableAlerts.NumberOfTotalIphonesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendAndroidsNull() { return this.IsNull(this.tableAlerts.NumberOfSendAndroidsColumn); }
-            public void SetNumberOfSendAndroidsNull() { this[this.tableAlerts.NumberOfSendAndroidsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorAndroidsNull() { return this.IsNull(this.tableAlerts.NumberOfErrorAndroidsColumn); }
-            public void SetNumberOfErrorAndroidsNull() { this[this.tableAlerts.NumberOfErrorAndroidsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalAndroidsNull() { return this.IsNull(this.tableAlerts.NumberOfTotalAndroidsColumn); }
-            public void SetNumberOfTotalAndroidsNull() { this[this.tableAlerts.NumberOfTotalAndroidsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendWindowsPhonesNull() { return this.IsNull(this.tableAlerts.NumberOfSendWindowsPhonesColumn); }
-            public void SetNumberOfSendWindowsPhonesNull() { this[this.tableAlerts.NumberOfSendWindowsPhonesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorWindowsPhonesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorWindowsPhonesColumn); }
-            public void SetNumberOfErrorWindowsPhonesNull() { this[this.tableAlerts.NumberOfErrorWindowsPhonesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalWindowsPhonesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalWindowsPhonesColumn); }
-            public void SetNumberOfTotalWindowsPhonesNull() { this[this.tableAlerts.NumberOfTotalWindowsPhonesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendWindowsAppsNull() { return this.IsNull(this.tableAlerts.NumberOfSendWindowsAppsColumn); }
-            public void SetNumberOfSendWindowsAppsNull() { this[this.tableAlerts.NumberOfSendWindowsAppsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorWindowsAppsNull() { return this.IsNull(this.tableAlerts.NumberOfErrorWindowsAppsColumn); }
-            public void SetNumberOfErrorWindowsAppsNull() { this[this.tableAlerts.NumberOfErrorWindowsAppsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalWindowsAppsNull() { return this.IsNull(this.tableAlerts.NumberOfTotalWindowsAppsColumn); }
-            public void SetNumberOfTotalWindowsAppsNull() { this[this.tableAlerts.NumberOfTotalWindowsAppsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendSocialMediaNull() { return this.IsNull(this.tableAlerts.NumberOfSendSocialMediaColumn); }
-            public void SetNumberOfSendSocialMediaNull() { this[this.tableAlerts.NumberOfSendSocialMediaColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorSocialMediaNull() { return this.IsNull(this.tableAlerts.NumberOfErrorSocialMediaColumn); }
-            public void SetNumberOfErrorSocialMediaNull() { this[this.tableAlerts.NumberOfErrorSocialMediaColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalSocialMediaNull() { return this.IsNull(this.tableAlerts.NumberOfTotalSocialMediaColumn); }
-            public void SetNumberOfTotalSocialMediaNull() { this[this.tableAlerts.NumberOfTotalSocialMediaColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -1937,8 +1827,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn KindColumn { get { return this.columnKind; } }
             public global::System.Data.DataColumn DescriptionColumn { get { return this.columnDescription; } }
             public global::System.Data.DataColumn DateTimeEventColumn { get { return this.columnDateTimeEvent; } }
-            public int Count { get { return this.Rows.Count; } }
-            public EventsRow this[int index] { get { return ((EventsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 EventsDataTable cln = ((EventsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -1971,7 +1859,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDateTimeEvent);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public EventsRow NewEventsRow() { return ((EventsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new EventsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(EventsRow); }
         }
@@ -2031,15 +1918,10 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableEvents.DateTimeEventColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableEvents.IdColumn); }
-            public void SetIdNull() { this[this.tableEvents.IdColumn] = global::System.Convert.DBNull; }
             public bool IsAlertIdNull() { return this.IsNull(this.tableEvents.AlertIdColumn); }
-            public void SetAlertIdNull() { this[this.tableEvents.AlertIdColumn] = global::System.Convert.DBNull; }
             public bool IsKindNull() { return this.IsNull(this.tableEvents.KindColumn); }
-            public void SetKindNull() { this[this.tableEvents.KindColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableEvents.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableEvents.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsDateTimeEventNull() { return this.IsNull(this.tableEvents.DateTimeEventColumn); }
-            public void SetDateTimeEventNull() { this[this.tableEvents.DateTimeEventColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -2076,8 +1958,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn MaximumNumberOfSmsColumn { get { return this.columnMaximumNumberOfSms; } }
             public global::System.Data.DataColumn AliasColumn { get { return this.columnAlias; } }
             public global::System.Data.DataColumn DomainIdColumn { get { return this.columnDomainId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmsAccountsRow this[int index] { get { return ((SmsAccountsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmsAccountsDataTable cln = ((SmsAccountsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -2127,7 +2007,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDomainId);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SmsAccountsRow NewSmsAccountsRow() { return ((SmsAccountsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmsAccountsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmsAccountsRow); }
         }
@@ -2238,25 +2117,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmsAccounts.DomainIdColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableSmsAccounts.IdColumn); }
-            public void SetIdNull() { this[this.tableSmsAccounts.IdColumn] = global::System.Convert.DBNull; }
             public bool IsAccountNameNull() { return this.IsNull(this.tableSmsAccounts.AccountNameColumn); }
-            public void SetAccountNameNull() { this[this.tableSmsAccounts.AccountNameColumn] = global::System.Convert.DBNull; }
             public bool IsProviderNull() { return this.IsNull(this.tableSmsAccounts.ProviderColumn); }
-            public void SetProviderNull() { this[this.tableSmsAccounts.ProviderColumn] = global::System.Convert.DBNull; }
             public bool IsAccountUserNameNull() { return this.IsNull(this.tableSmsAccounts.AccountUserNameColumn); }
-            public void SetAccountUserNameNull() { this[this.tableSmsAccounts.AccountUserNameColumn] = global::System.Convert.DBNull; }
             public bool IsAccountPasswordNull() { return this.IsNull(this.tableSmsAccounts.AccountPasswordColumn); }
-            public void SetAccountPasswordNull() { this[this.tableSmsAccounts.AccountPasswordColumn] = global::System.Convert.DBNull; }
             public bool IsAccountFromNull() { return this.IsNull(this.tableSmsAccounts.AccountFromColumn); }
-            public void SetAccountFromNull() { this[this.tableSmsAccounts.AccountFromColumn] = global::System.Convert.DBNull; }
             public bool IsAccountParametersNull() { return this.IsNull(this.tableSmsAccounts.AccountParametersColumn); }
-            public void SetAccountParametersNull() { this[this.tableSmsAccounts.AccountParametersColumn] = global::System.Convert.DBNull; }
             public bool IsMaximumNumberOfSmsNull() { return this.IsNull(this.tableSmsAccounts.MaximumNumberOfSmsColumn); }
-            public void SetMaximumNumberOfSmsNull() { this[this.tableSmsAccounts.MaximumNumberOfSmsColumn] = global::System.Convert.DBNull; }
             public bool IsAliasNull() { return this.IsNull(this.tableSmsAccounts.AliasColumn); }
-            public void SetAliasNull() { this[this.tableSmsAccounts.AliasColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableSmsAccounts.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableSmsAccounts.DomainIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -2281,8 +2150,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn GroupAliasColumn { get { return this.columnGroupAlias; } }
             public global::System.Data.DataColumn UrlInfoColumn { get { return this.columnUrlInfo; } }
             public global::System.Data.DataColumn Date_TimeColumn { get { return this.columnDate_Time; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmsLoggingRow this[int index] { get { return ((SmsLoggingRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmsLoggingDataTable cln = ((SmsLoggingDataTable)(base.Clone()));
                 cln.InitVars();
@@ -2310,7 +2177,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDate_Time);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SmsLoggingRow NewSmsLoggingRow() { return ((SmsLoggingRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmsLoggingRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmsLoggingRow); }
         }
@@ -2363,13 +2229,9 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmsLogging.Date_TimeColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableSmsLogging.IdColumn); }
-            public void SetIdNull() { this[this.tableSmsLogging.IdColumn] = global::System.Convert.DBNull; }
             public bool IsGroupAliasNull() { return this.IsNull(this.tableSmsLogging.GroupAliasColumn); }
-            public void SetGroupAliasNull() { this[this.tableSmsLogging.GroupAliasColumn] = global::System.Convert.DBNull; }
             public bool IsUrlInfoNull() { return this.IsNull(this.tableSmsLogging.UrlInfoColumn); }
-            public void SetUrlInfoNull() { this[this.tableSmsLogging.UrlInfoColumn] = global::System.Convert.DBNull; }
             public bool IsDate_TimeNull() { return this.IsNull(this.tableSmsLogging.Date_TimeColumn); }
-            public void SetDate_TimeNull() { this[this.tableSmsLogging.Date_TimeColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -2408,8 +2270,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn LanguageCodeColumn { get { return this.columnLanguageCode; } }
             public global::System.Data.DataColumn EmailGuidColumn { get { return this.columnEmailGuid; } }
             public global::System.Data.DataColumn Date_TimeColumn { get { return this.columnDate_Time; } }
-            public int Count { get { return this.Rows.Count; } }
-            public EmailConfirmationsRow this[int index] { get { return ((EmailConfirmationsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 EmailConfirmationsDataTable cln = ((EmailConfirmationsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -2464,7 +2324,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDate_Time);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public EmailConfirmationsRow NewEmailConfirmationsRow() { return ((EmailConfirmationsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new EmailConfirmationsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(EmailConfirmationsRow); }
         }
@@ -2586,27 +2445,16 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableEmailConfirmations.Date_TimeColumn] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableEmailConfirmations.IDColumn); }
-            public void SetIDNull() { this[this.tableEmailConfirmations.IDColumn] = global::System.Convert.DBNull; }
             public bool IsGroupIdNull() { return this.IsNull(this.tableEmailConfirmations.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableEmailConfirmations.GroupIdColumn] = global::System.Convert.DBNull; }
             public bool IsEmailAddressNull() { return this.IsNull(this.tableEmailConfirmations.EmailAddressColumn); }
-            public void SetEmailAddressNull() { this[this.tableEmailConfirmations.EmailAddressColumn] = global::System.Convert.DBNull; }
             public bool IsUserIdNull() { return this.IsNull(this.tableEmailConfirmations.UserIdColumn); }
-            public void SetUserIdNull() { this[this.tableEmailConfirmations.UserIdColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableEmailConfirmations.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableEmailConfirmations.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableEmailConfirmations.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableEmailConfirmations.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableEmailConfirmations.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableEmailConfirmations.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableEmailConfirmations.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableEmailConfirmations.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableEmailConfirmations.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableEmailConfirmations.LanguageCodeColumn] = global::System.Convert.DBNull; }
             public bool IsEmailGuidNull() { return this.IsNull(this.tableEmailConfirmations.EmailGuidColumn); }
-            public void SetEmailGuidNull() { this[this.tableEmailConfirmations.EmailGuidColumn] = global::System.Convert.DBNull; }
             public bool IsDate_TimeNull() { return this.IsNull(this.tableEmailConfirmations.Date_TimeColumn); }
-            public void SetDate_TimeNull() { this[this.tableEmailConfirmations.Date_TimeColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -2643,8 +2491,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn LanguageCodeColumn { get { return this.columnLanguageCode; } }
             public global::System.Data.DataColumn KeywordColumn { get { return this.columnKeyword; } }
             public global::System.Data.DataColumn Date_TimeColumn { get { return this.columnDate_Time; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmsConfirmationsRow this[int index] { get { return ((SmsConfirmationsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmsConfirmationsDataTable cln = ((SmsConfirmationsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -2691,7 +2537,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnDate_Time = new global::System.Data.DataColumn("Date_Time", typeof(global::System.DateTime), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnDate_Time);
             }
-            public SmsConfirmationsRow NewSmsConfirmationsRow() { return ((SmsConfirmationsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmsConfirmationsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmsConfirmationsRow); }
         }
@@ -2802,25 +2647,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmsConfirmations.Date_TimeColumn] = value; }
             }
             public bool IsGroupIdNull() { return this.IsNull(this.tableSmsConfirmations.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableSmsConfirmations.GroupIdColumn] = global::System.Convert.DBNull; }
             public bool IsGSMNumberNull() { return this.IsNull(this.tableSmsConfirmations.GSMNumberColumn); }
-            public void SetGSMNumberNull() { this[this.tableSmsConfirmations.GSMNumberColumn] = global::System.Convert.DBNull; }
             public bool IsUserIdNull() { return this.IsNull(this.tableSmsConfirmations.UserIdColumn); }
-            public void SetUserIdNull() { this[this.tableSmsConfirmations.UserIdColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableSmsConfirmations.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableSmsConfirmations.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSmsConfirmations.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableSmsConfirmations.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSmsConfirmations.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableSmsConfirmations.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableSmsConfirmations.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableSmsConfirmations.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableSmsConfirmations.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableSmsConfirmations.LanguageCodeColumn] = global::System.Convert.DBNull; }
             public bool IsKeywordNull() { return this.IsNull(this.tableSmsConfirmations.KeywordColumn); }
-            public void SetKeywordNull() { this[this.tableSmsConfirmations.KeywordColumn] = global::System.Convert.DBNull; }
             public bool IsDate_TimeNull() { return this.IsNull(this.tableSmsConfirmations.Date_TimeColumn); }
-            public void SetDate_TimeNull() { this[this.tableSmsConfirmations.Date_TimeColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -2845,8 +2680,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn ConfigKeyColumn { get { return this.columnConfigKey; } }
             public global::System.Data.DataColumn ConfigValueColumn { get { return this.columnConfigValue; } }
             public global::System.Data.DataColumn ConfigSectionColumn { get { return this.columnConfigSection; } }
-            public int Count { get { return this.Rows.Count; } }
-            public ASEConfigurationRow this[int index] { get { return ((ASEConfigurationRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 ASEConfigurationDataTable cln = ((ASEConfigurationDataTable)(base.Clone()));
                 cln.InitVars();
@@ -2876,7 +2709,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnConfigSection.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public ASEConfigurationRow NewASEConfigurationRow() { return ((ASEConfigurationRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new ASEConfigurationRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(ASEConfigurationRow); }
         }
@@ -2925,13 +2757,9 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableASEConfiguration.ConfigSectionColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableASEConfiguration.IdColumn); }
-            public void SetIdNull() { this[this.tableASEConfiguration.IdColumn] = global::System.Convert.DBNull; }
             public bool IsConfigKeyNull() { return this.IsNull(this.tableASEConfiguration.ConfigKeyColumn); }
-            public void SetConfigKeyNull() { this[this.tableASEConfiguration.ConfigKeyColumn] = global::System.Convert.DBNull; }
             public bool IsConfigValueNull() { return this.IsNull(this.tableASEConfiguration.ConfigValueColumn); }
-            public void SetConfigValueNull() { this[this.tableASEConfiguration.ConfigValueColumn] = global::System.Convert.DBNull; }
             public bool IsConfigSectionNull() { return this.IsNull(this.tableASEConfiguration.ConfigSectionColumn); }
-            public void SetConfigSectionNull() { this[this.tableASEConfiguration.ConfigSectionColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -2960,8 +2788,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn ServerConnectionColumn { get { return this.columnServerConnection; } }
             public global::System.Data.DataColumn StatusColumn { get { return this.columnStatus; } }
             public global::System.Data.DataColumn TaskColumn { get { return this.columnTask; } }
-            public int Count { get { return this.Rows.Count; } }
-            public ASETaskRow this[int index] { get { return ((ASETaskRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 ASETaskDataTable cln = ((ASETaskDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3000,7 +2826,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnTask.MaxLength = 50;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public ASETaskRow NewASETaskRow() { return ((ASETaskRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new ASETaskRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(ASETaskRow); }
         }
@@ -3069,17 +2894,11 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableASETask.TaskColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableASETask.IdColumn); }
-            public void SetIdNull() { this[this.tableASETask.IdColumn] = global::System.Convert.DBNull; }
             public bool IsAlertIdNull() { return this.IsNull(this.tableASETask.AlertIdColumn); }
-            public void SetAlertIdNull() { this[this.tableASETask.AlertIdColumn] = global::System.Convert.DBNull; }
             public bool IsServerNameNull() { return this.IsNull(this.tableASETask.ServerNameColumn); }
-            public void SetServerNameNull() { this[this.tableASETask.ServerNameColumn] = global::System.Convert.DBNull; }
             public bool IsServerConnectionNull() { return this.IsNull(this.tableASETask.ServerConnectionColumn); }
-            public void SetServerConnectionNull() { this[this.tableASETask.ServerConnectionColumn] = global::System.Convert.DBNull; }
             public bool IsStatusNull() { return this.IsNull(this.tableASETask.StatusColumn); }
-            public void SetStatusNull() { this[this.tableASETask.StatusColumn] = global::System.Convert.DBNull; }
             public bool IsTaskNull() { return this.IsNull(this.tableASETask.TaskColumn); }
-            public void SetTaskNull() { this[this.tableASETask.TaskColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3104,8 +2923,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn KindColumn { get { return this.columnKind; } }
             public global::System.Data.DataColumn KindIdColumn { get { return this.columnKindId; } }
             public global::System.Data.DataColumn AseIdColumn { get { return this.columnAseId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public ActiveOutputRow this[int index] { get { return ((ActiveOutputRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 ActiveOutputDataTable cln = ((ActiveOutputDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3130,7 +2947,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnAseId = new global::System.Data.DataColumn("AseId", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnAseId);
             }
-            public ActiveOutputRow NewActiveOutputRow() { return ((ActiveOutputRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new ActiveOutputRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(ActiveOutputRow); }
         }
@@ -3183,13 +2999,9 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableActiveOutput.AseIdColumn] = value; }
             }
             public bool IsAlertIdNull() { return this.IsNull(this.tableActiveOutput.AlertIdColumn); }
-            public void SetAlertIdNull() { this[this.tableActiveOutput.AlertIdColumn] = global::System.Convert.DBNull; }
             public bool IsKindNull() { return this.IsNull(this.tableActiveOutput.KindColumn); }
-            public void SetKindNull() { this[this.tableActiveOutput.KindColumn] = global::System.Convert.DBNull; }
             public bool IsKindIdNull() { return this.IsNull(this.tableActiveOutput.KindIdColumn); }
-            public void SetKindIdNull() { this[this.tableActiveOutput.KindIdColumn] = global::System.Convert.DBNull; }
             public bool IsAseIdNull() { return this.IsNull(this.tableActiveOutput.AseIdColumn); }
-            public void SetAseIdNull() { this[this.tableActiveOutput.AseIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3216,8 +3028,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn MsgServerDomainNameColumn { get { return this.columnMsgServerDomainName; } }
             public global::System.Data.DataColumn SmsAccountIdColumn { get { return this.columnSmsAccountId; } }
             public global::System.Data.DataColumn DefaultDomainEmailSettingsIdColumn { get { return this.columnDefaultDomainEmailSettingsId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public DomainsRow this[int index] { get { return ((DomainsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 DomainsDataTable cln = ((DomainsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3249,7 +3059,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDefaultDomainEmailSettingsId);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public DomainsRow NewDomainsRow() { return ((DomainsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new DomainsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(DomainsRow); }
         }
@@ -3313,15 +3122,10 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableDomains.DefaultDomainEmailSettingsIdColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableDomains.IdColumn); }
-            public void SetIdNull() { this[this.tableDomains.IdColumn] = global::System.Convert.DBNull; }
             public bool IsMsgServerDomainIdNull() { return this.IsNull(this.tableDomains.MsgServerDomainIdColumn); }
-            public void SetMsgServerDomainIdNull() { this[this.tableDomains.MsgServerDomainIdColumn] = global::System.Convert.DBNull; }
             public bool IsMsgServerDomainNameNull() { return this.IsNull(this.tableDomains.MsgServerDomainNameColumn); }
-            public void SetMsgServerDomainNameNull() { this[this.tableDomains.MsgServerDomainNameColumn] = global::System.Convert.DBNull; }
             public bool IsSmsAccountIdNull() { return this.IsNull(this.tableDomains.SmsAccountIdColumn); }
-            public void SetSmsAccountIdNull() { this[this.tableDomains.SmsAccountIdColumn] = global::System.Convert.DBNull; }
             public bool IsDefaultDomainEmailSettingsIdNull() { return this.IsNull(this.tableDomains.DefaultDomainEmailSettingsIdColumn); }
-            public void SetDefaultDomainEmailSettingsIdNull() { this[this.tableDomains.DefaultDomainEmailSettingsIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3350,8 +3154,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn KindColumn { get { return this.columnKind; } }
             public global::System.Data.DataColumn CountryCodeColumn { get { return this.columnCountryCode; } }
             public global::System.Data.DataColumn LanguageCodeColumn { get { return this.columnLanguageCode; } }
-            public int Count { get { return this.Rows.Count; } }
-            public TemplatesRow this[int index] { get { return ((TemplatesRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 TemplatesDataTable cln = ((TemplatesDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3388,7 +3190,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnLanguageCode.MaxLength = 10;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public TemplatesRow NewTemplatesRow() { return ((TemplatesRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new TemplatesRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(TemplatesRow); }
         }
@@ -3457,17 +3258,11 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableTemplates.LanguageCodeColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableTemplates.IdColumn); }
-            public void SetIdNull() { this[this.tableTemplates.IdColumn] = global::System.Convert.DBNull; }
             public bool IsIdentifierNull() { return this.IsNull(this.tableTemplates.IdentifierColumn); }
-            public void SetIdentifierNull() { this[this.tableTemplates.IdentifierColumn] = global::System.Convert.DBNull; }
             public bool IsPathNull() { return this.IsNull(this.tableTemplates.PathColumn); }
-            public void SetPathNull() { this[this.tableTemplates.PathColumn] = global::System.Convert.DBNull; }
             public bool IsKindNull() { return this.IsNull(this.tableTemplates.KindColumn); }
-            public void SetKindNull() { this[this.tableTemplates.KindColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableTemplates.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableTemplates.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableTemplates.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableTemplates.LanguageCodeColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3488,8 +3283,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn ServerNameIdColumn { get { return this.columnServerNameId; } }
             public global::System.Data.DataColumn TemplateIdColumn { get { return this.columnTemplateId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_ASEServers_TemplatesRow this[int index] { get { return ((KP_ASEServers_TemplatesRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_ASEServers_TemplatesDataTable cln = ((KP_ASEServers_TemplatesDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3508,7 +3301,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnTemplateId);
                 this.columnTemplateId.AllowDBNull = false;
             }
-            public KP_ASEServers_TemplatesRow NewKP_ASEServers_TemplatesRow() { return ((KP_ASEServers_TemplatesRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_ASEServers_TemplatesRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_ASEServers_TemplatesRow); }
         }
@@ -3541,9 +3333,7 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_ASEServers_Templates.TemplateIdColumn] = value; }
             }
             public bool IsServerNameIdNull() { return this.IsNull(this.tableKP_ASEServers_Templates.ServerNameIdColumn); }
-            public void SetServerNameIdNull() { this[this.tableKP_ASEServers_Templates.ServerNameIdColumn] = global::System.Convert.DBNull; }
             public bool IsTemplateIdNull() { return this.IsNull(this.tableKP_ASEServers_Templates.TemplateIdColumn); }
-            public void SetTemplateIdNull() { this[this.tableKP_ASEServers_Templates.TemplateIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3568,8 +3358,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn ServerNameColumn { get { return this.columnServerName; } }
             public global::System.Data.DataColumn IpAddressColumn { get { return this.columnIpAddress; } }
             public global::System.Data.DataColumn ServerPortColumn { get { return this.columnServerPort; } }
-            public int Count { get { return this.Rows.Count; } }
-            public ASEServersRow this[int index] { get { return ((ASEServersRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 ASEServersDataTable cln = ((ASEServersDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3599,7 +3387,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnServerPort);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public ASEServersRow NewASEServersRow() { return ((ASEServersRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new ASEServersRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(ASEServersRow); }
         }
@@ -3650,13 +3437,9 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableASEServers.ServerPortColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableASEServers.IdColumn); }
-            public void SetIdNull() { this[this.tableASEServers.IdColumn] = global::System.Convert.DBNull; }
             public bool IsServerNameNull() { return this.IsNull(this.tableASEServers.ServerNameColumn); }
-            public void SetServerNameNull() { this[this.tableASEServers.ServerNameColumn] = global::System.Convert.DBNull; }
             public bool IsIpAddressNull() { return this.IsNull(this.tableASEServers.IpAddressColumn); }
-            public void SetIpAddressNull() { this[this.tableASEServers.IpAddressColumn] = global::System.Convert.DBNull; }
             public bool IsServerPortNull() { return this.IsNull(this.tableASEServers.ServerPortColumn); }
-            public void SetServerPortNull() { this[this.tableASEServers.ServerPortColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3679,8 +3462,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn IdColumn { get { return this.columnId; } }
             public global::System.Data.DataColumn NameColumn { get { return this.columnName; } }
             public global::System.Data.DataColumn UrlColumn { get { return this.columnUrl; } }
-            public int Count { get { return this.Rows.Count; } }
-            public MSServersRow this[int index] { get { return ((MSServersRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 MSServersDataTable cln = ((MSServersDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3706,7 +3487,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnUrl);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public MSServersRow NewMSServersRow() { return ((MSServersRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new MSServersRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(MSServersRow); }
         }
@@ -3746,11 +3526,8 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableMSServers.UrlColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableMSServers.IdColumn); }
-            public void SetIdNull() { this[this.tableMSServers.IdColumn] = global::System.Convert.DBNull; }
             public bool IsNameNull() { return this.IsNull(this.tableMSServers.NameColumn); }
-            public void SetNameNull() { this[this.tableMSServers.NameColumn] = global::System.Convert.DBNull; }
             public bool IsUrlNull() { return this.IsNull(this.tableMSServers.UrlColumn); }
-            public void SetUrlNull() { this[this.tableMSServers.UrlColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3773,8 +3550,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn ServerNameIdColumn { get { return this.columnServerNameId; } }
             public global::System.Data.DataColumn MSServerIdColumn { get { return this.columnMSServerId; } }
             public global::System.Data.DataColumn ServerIndexColumn { get { return this.columnServerIndex; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_ASEServers_MSServersRow this[int index] { get { return ((KP_ASEServers_MSServersRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_ASEServers_MSServersDataTable cln = ((KP_ASEServers_MSServersDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3796,7 +3571,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnServerIndex = new global::System.Data.DataColumn("ServerIndex", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnServerIndex);
             }
-            public KP_ASEServers_MSServersRow NewKP_ASEServers_MSServersRow() { return ((KP_ASEServers_MSServersRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_ASEServers_MSServersRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_ASEServers_MSServersRow); }
         }
@@ -3840,11 +3614,8 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_ASEServers_MSServers.ServerIndexColumn] = value; }
             }
             public bool IsServerNameIdNull() { return this.IsNull(this.tableKP_ASEServers_MSServers.ServerNameIdColumn); }
-            public void SetServerNameIdNull() { this[this.tableKP_ASEServers_MSServers.ServerNameIdColumn] = global::System.Convert.DBNull; }
             public bool IsMSServerIdNull() { return this.IsNull(this.tableKP_ASEServers_MSServers.MSServerIdColumn); }
-            public void SetMSServerIdNull() { this[this.tableKP_ASEServers_MSServers.MSServerIdColumn] = global::System.Convert.DBNull; }
             public bool IsServerIndexNull() { return this.IsNull(this.tableKP_ASEServers_MSServers.ServerIndexColumn); }
-            public void SetServerIndexNull() { this[this.tableKP_ASEServers_MSServers.ServerIndexColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3867,8 +3638,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn ServerNameIdColumn { get { return this.columnServerNameId; } }
             public global::System.Data.DataColumn BackupServerNameIdColumn { get { return this.columnBackupServerNameId; } }
             public global::System.Data.DataColumn ServerIndexColumn { get { return this.columnServerIndex; } }
-            public int Count { get { return this.Rows.Count; } }
-            public BackupASEServersRow this[int index] { get { return ((BackupASEServersRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 BackupASEServersDataTable cln = ((BackupASEServersDataTable)(base.Clone()));
                 cln.InitVars();
@@ -3890,7 +3659,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnServerIndex = new global::System.Data.DataColumn("ServerIndex", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnServerIndex);
             }
-            public BackupASEServersRow NewBackupASEServersRow() { return ((BackupASEServersRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new BackupASEServersRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(BackupASEServersRow); }
         }
@@ -3934,11 +3702,8 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableBackupASEServers.ServerIndexColumn] = value; }
             }
             public bool IsServerNameIdNull() { return this.IsNull(this.tableBackupASEServers.ServerNameIdColumn); }
-            public void SetServerNameIdNull() { this[this.tableBackupASEServers.ServerNameIdColumn] = global::System.Convert.DBNull; }
             public bool IsBackupServerNameIdNull() { return this.IsNull(this.tableBackupASEServers.BackupServerNameIdColumn); }
-            public void SetBackupServerNameIdNull() { this[this.tableBackupASEServers.BackupServerNameIdColumn] = global::System.Convert.DBNull; }
             public bool IsServerIndexNull() { return this.IsNull(this.tableBackupASEServers.ServerIndexColumn); }
-            public void SetServerIndexNull() { this[this.tableBackupASEServers.ServerIndexColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -3993,8 +3758,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn LastTimeUpdatedColumn { get { return this.columnLastTimeUpdated; } }
             public global::System.Data.DataColumn NumberOfFailsColumn { get { return this.columnNumberOfFails; } }
             public global::System.Data.DataColumn SmartphoneAppNameColumn { get { return this.columnSmartphoneAppName; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmartphoneRow this[int index] { get { return ((SmartphoneRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmartphoneDataTable cln = ((SmartphoneDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4076,7 +3839,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnSmartphoneAppName.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SmartphoneRow NewSmartphoneRow() { return ((SmartphoneRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmartphoneRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmartphoneRow); }
         }
@@ -4274,43 +4036,24 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmartphone.SmartphoneAppNameColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableSmartphone.IdColumn); }
-            public void SetIdNull() { this[this.tableSmartphone.IdColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSmartphone.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableSmartphone.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSmartphone.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableSmartphone.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsRadiusNull() { return this.IsNull(this.tableSmartphone.RadiusColumn); }
-            public void SetRadiusNull() { this[this.tableSmartphone.RadiusColumn] = global::System.Convert.DBNull; }
             public bool IsDescriptionNull() { return this.IsNull(this.tableSmartphone.DescriptionColumn); }
-            public void SetDescriptionNull() { this[this.tableSmartphone.DescriptionColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableSmartphone.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableSmartphone.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableSmartphone.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableSmartphone.LanguageCodeColumn] = global::System.Convert.DBNull; }
             public bool IsKindNull() { return this.IsNull(this.tableSmartphone.KindColumn); }
-            public void SetKindNull() { this[this.tableSmartphone.KindColumn] = global::System.Convert.DBNull; }
             public bool IsSmartphoneUniqueIdentifierNull() { return this.IsNull(this.tableSmartphone.SmartphoneUniqueIdentifierColumn); }
-            public void SetSmartphoneUniqueIdentifierNull() { this[this.tableSmartphone.SmartphoneUniqueIdentifierColumn] = global::System.Convert.DBNull; }
             public bool IsDeviceIdNull() { return this.IsNull(this.tableSmartphone.DeviceIdColumn); }
-            public void SetDeviceIdNull() { this[this.tableSmartphone.DeviceIdColumn] = global::System.Convert.DBNull; }
             public bool IsDeviceNameNull() { return this.IsNull(this.tableSmartphone.DeviceNameColumn); }
-            public void SetDeviceNameNull() { this[this.tableSmartphone.DeviceNameColumn] = global::System.Convert.DBNull; }
             public bool IsAppIdNull() { return this.IsNull(this.tableSmartphone.AppIdColumn); }
-            public void SetAppIdNull() { this[this.tableSmartphone.AppIdColumn] = global::System.Convert.DBNull; }
             public bool IsAppVersionNull() { return this.IsNull(this.tableSmartphone.AppVersionColumn); }
-            public void SetAppVersionNull() { this[this.tableSmartphone.AppVersionColumn] = global::System.Convert.DBNull; }
             public bool IsPushIdNull() { return this.IsNull(this.tableSmartphone.PushIdColumn); }
-            public void SetPushIdNull() { this[this.tableSmartphone.PushIdColumn] = global::System.Convert.DBNull; }
             public bool IsCreationDateTimeNull() { return this.IsNull(this.tableSmartphone.CreationDateTimeColumn); }
-            public void SetCreationDateTimeNull() { this[this.tableSmartphone.CreationDateTimeColumn] = global::System.Convert.DBNull; }
             public bool IsLocationDateTimeNull() { return this.IsNull(this.tableSmartphone.LocationDateTimeColumn); }
-            public void SetLocationDateTimeNull() { this[this.tableSmartphone.LocationDateTimeColumn] = global::System.Convert.DBNull; }
             public bool IsLastTimeUpdatedNull() { return this.IsNull(this.tableSmartphone.LastTimeUpdatedColumn); }
-            public void SetLastTimeUpdatedNull() { this[this.tableSmartphone.LastTimeUpdatedColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfFailsNull() { return this.IsNull(this.tableSmartphone.NumberOfFailsColumn); }
-            public void SetNumberOfFailsNull() { this[this.tableSmartphone.NumberOfFailsColumn] = global::System.Convert.DBNull; }
             public bool IsSmartphoneAppNameNull() { return this.IsNull(this.tableSmartphone.SmartphoneAppNameColumn); }
-            public void SetSmartphoneAppNameNull() { this[this.tableSmartphone.SmartphoneAppNameColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -4345,8 +4088,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn WindowsPackageSIDColumn { get { return this.columnWindowsPackageSID; } }
             public global::System.Data.DataColumn WindowsCrypticKeyColumn { get { return this.columnWindowsCrypticKey; } }
             public global::System.Data.DataColumn UniqueAppNameColumn { get { return this.columnUniqueAppName; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmartphoneAppsRow this[int index] { get { return ((SmartphoneAppsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmartphoneAppsDataTable cln = ((SmartphoneAppsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4395,7 +4136,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnUniqueAppName.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SmartphoneAppsRow NewSmartphoneAppsRow() { return ((SmartphoneAppsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmartphoneAppsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmartphoneAppsRow); }
         }
@@ -4491,23 +4231,14 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmartphoneApps.UniqueAppNameColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableSmartphoneApps.IdColumn); }
-            public void SetIdNull() { this[this.tableSmartphoneApps.IdColumn] = global::System.Convert.DBNull; }
             public bool IsAliasNull() { return this.IsNull(this.tableSmartphoneApps.AliasColumn); }
-            public void SetAliasNull() { this[this.tableSmartphoneApps.AliasColumn] = global::System.Convert.DBNull; }
             public bool IsSmartphoneAppNameNull() { return this.IsNull(this.tableSmartphoneApps.SmartphoneAppNameColumn); }
-            public void SetSmartphoneAppNameNull() { this[this.tableSmartphoneApps.SmartphoneAppNameColumn] = global::System.Convert.DBNull; }
             public bool IsIphoneCertificateNull() { return this.IsNull(this.tableSmartphoneApps.IphoneCertificateColumn); }
-            public void SetIphoneCertificateNull() { this[this.tableSmartphoneApps.IphoneCertificateColumn] = global::System.Convert.DBNull; }
             public bool IsIphonePasswordNull() { return this.IsNull(this.tableSmartphoneApps.IphonePasswordColumn); }
-            public void SetIphonePasswordNull() { this[this.tableSmartphoneApps.IphonePasswordColumn] = global::System.Convert.DBNull; }
             public bool IsAndroidApiKeyNull() { return this.IsNull(this.tableSmartphoneApps.AndroidApiKeyColumn); }
-            public void SetAndroidApiKeyNull() { this[this.tableSmartphoneApps.AndroidApiKeyColumn] = global::System.Convert.DBNull; }
             public bool IsWindowsPackageSIDNull() { return this.IsNull(this.tableSmartphoneApps.WindowsPackageSIDColumn); }
-            public void SetWindowsPackageSIDNull() { this[this.tableSmartphoneApps.WindowsPackageSIDColumn] = global::System.Convert.DBNull; }
             public bool IsWindowsCrypticKeyNull() { return this.IsNull(this.tableSmartphoneApps.WindowsCrypticKeyColumn); }
-            public void SetWindowsCrypticKeyNull() { this[this.tableSmartphoneApps.WindowsCrypticKeyColumn] = global::System.Convert.DBNull; }
             public bool IsUniqueAppNameNull() { return this.IsNull(this.tableSmartphoneApps.UniqueAppNameColumn); }
-            public void SetUniqueAppNameNull() { this[this.tableSmartphoneApps.UniqueAppNameColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -4528,8 +4259,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn SmartphoneIdColumn { get { return this.columnSmartphoneId; } }
             public global::System.Data.DataColumn GroupIdColumn { get { return this.columnGroupId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_Smartphones_GroupsRow this[int index] { get { return ((KP_Smartphones_GroupsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_Smartphones_GroupsDataTable cln = ((KP_Smartphones_GroupsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4548,7 +4277,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnGroupId);
                 this.columnGroupId.AllowDBNull = false;
             }
-            public KP_Smartphones_GroupsRow NewKP_Smartphones_GroupsRow() { return ((KP_Smartphones_GroupsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_Smartphones_GroupsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_Smartphones_GroupsRow); }
         }
@@ -4581,9 +4309,7 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_Smartphones_Groups.GroupIdColumn] = value; }
             }
             public bool IsSmartphoneIdNull() { return this.IsNull(this.tableKP_Smartphones_Groups.SmartphoneIdColumn); }
-            public void SetSmartphoneIdNull() { this[this.tableKP_Smartphones_Groups.SmartphoneIdColumn] = global::System.Convert.DBNull; }
             public bool IsGroupIdNull() { return this.IsNull(this.tableKP_Smartphones_Groups.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableKP_Smartphones_Groups.GroupIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -4610,8 +4336,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn LatitudeColumn { get { return this.columnLatitude; } }
             public global::System.Data.DataColumn LongitudeColumn { get { return this.columnLongitude; } }
             public global::System.Data.DataColumn LocationDateTimeColumn { get { return this.columnLocationDateTime; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SmartphoneLocationHistoryRow this[int index] { get { return ((SmartphoneLocationHistoryRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SmartphoneLocationHistoryDataTable cln = ((SmartphoneLocationHistoryDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4643,7 +4367,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnLocationDateTime);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SmartphoneLocationHistoryRow NewSmartphoneLocationHistoryRow() { return ((SmartphoneLocationHistoryRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SmartphoneLocationHistoryRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SmartphoneLocationHistoryRow); }
         }
@@ -4709,22 +4432,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSmartphoneLocationHistory.LocationDateTimeColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableSmartphoneLocationHistory.IdColumn); }
-            public void SetIdNull() { this[this.tableSmartphoneLocationHistory.IdColumn] = global::System.Convert.DBNull; }
             public bool IsSmartphoneIdNull() { return this.IsNull(this.tableSmartphoneLocationHistory.SmartphoneIdColumn); }
-            public void SetSmartphoneIdNull() { this[this.tableSmartphoneLocationHistory.SmartphoneIdColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSmartphoneLocationHistory.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableSmartphoneLocationHistory.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSmartphoneLocationHistory.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableSmartphoneLocationHistory.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLocationDateTimeNull() { return this.IsNull(this.tableSmartphoneLocationHistory.LocationDateTimeColumn); }
-            public void SetLocationDateTimeNull() { this[this.tableSmartphoneLocationHistory.LocationDateTimeColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
         public partial class SocialMediaAccountsDataTable : global::System.Data.TypedTableBase<SocialMediaAccountsRow> {
             private global::System.Data.DataColumn columnId;
-            private global::System.Data.DataColumn columnSocialMediaAppId;
-            private global::System.Data.DataColumn columnAccountName;
             public SocialMediaAccountsDataTable() {
                 this.TableName = "SocialMediaAccounts";
                 this.BeginInit();
@@ -4738,10 +4454,6 @@ namespace Cylerio.ASE.DAL {
                 this.Prefix = table.Prefix;
             }
             public global::System.Data.DataColumn IdColumn { get { return this.columnId; } }
-            public global::System.Data.DataColumn SocialMediaAppIdColumn { get { return this.columnSocialMediaAppId; } }
-            public global::System.Data.DataColumn AccountNameColumn { get { return this.columnAccountName; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SocialMediaAccountsRow this[int index] { get { return ((SocialMediaAccountsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SocialMediaAccountsDataTable cln = ((SocialMediaAccountsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4750,8 +4462,6 @@ namespace Cylerio.ASE.DAL {
             protected override global::System.Data.DataTable CreateInstance() { return new SocialMediaAccountsDataTable(); }
             internal void InitVars() {
                 this.columnId = base.Columns["Id"];
-                this.columnSocialMediaAppId = base.Columns["SocialMediaAppId"];
-                this.columnAccountName = base.Columns["AccountName"];
             }
             private void InitClass() {
                 this.columnId = new global::System.Data.DataColumn("Id", typeof(int), null, global::System.Data.MappingType.Element);
@@ -4760,14 +4470,8 @@ namespace Cylerio.ASE.DAL {
                 this.columnId.AutoIncrementSeed = -1;
                 this.columnId.AutoIncrementStep = -1;
                 this.columnId.AllowDBNull = false;
-                this.columnSocialMediaAppId = new global::System.Data.DataColumn("SocialMediaAppId", typeof(int), null, global::System.Data.MappingType.Element);
-                base.Columns.Add(this.columnSocialMediaAppId);
-                this.columnAccountName = new global::System.Data.DataColumn("AccountName", typeof(string), null, global::System.Data.MappingType.Element);
-                base.Columns.Add(this.columnAccountName);
-                this.columnAccountName.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SocialMediaAccountsRow NewSocialMediaAccountsRow() { return ((SocialMediaAccountsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SocialMediaAccountsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SocialMediaAccountsRow); }
         }
@@ -4788,32 +4492,7 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSocialMediaAccounts.IdColumn] = value; }
             }
-            public int SocialMediaAppId {
-                get {
-                    try {
-                        return ((int)(this[this.tableSocialMediaAccounts.SocialMediaAppIdColumn]));
-                    }
-                    catch (global::System.InvalidCastException e) {
-                        throw new global::System.Data.StrongTypingException("The value for column 'SocialMediaAppId' in table 'SocialMediaAccounts' is DBNull.", e);
-                    }
-                }
-                set { this[this.tableSocialMediaAccounts.SocialMediaAppIdColumn] = value; }
-            }
-            public string AccountName {
-                get {
-                    if (this.IsAccountNameNull()) {
-                        return null;
-                    }
-                    return ((string)(this[this.tableSocialMediaAccounts.AccountNameColumn]));
-                }
-                set { this[this.tableSocialMediaAccounts.AccountNameColumn] = value; }
-            }
             public bool IsIdNull() { return this.IsNull(this.tableSocialMediaAccounts.IdColumn); }
-            public void SetIdNull() { this[this.tableSocialMediaAccounts.IdColumn] = global::System.Convert.DBNull; }
-            public bool IsSocialMediaAppIdNull() { return this.IsNull(this.tableSocialMediaAccounts.SocialMediaAppIdColumn); }
-            public void SetSocialMediaAppIdNull() { this[this.tableSocialMediaAccounts.SocialMediaAppIdColumn] = global::System.Convert.DBNull; }
-            public bool IsAccountNameNull() { return this.IsNull(this.tableSocialMediaAccounts.AccountNameColumn); }
-            public void SetAccountNameNull() { this[this.tableSocialMediaAccounts.AccountNameColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -4834,8 +4513,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn SocialMediaAccountIdColumn { get { return this.columnSocialMediaAccountId; } }
             public global::System.Data.DataColumn GroupIdColumn { get { return this.columnGroupId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_SocialMediaAccounts_GroupsRow this[int index] { get { return ((KP_SocialMediaAccounts_GroupsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_SocialMediaAccounts_GroupsDataTable cln = ((KP_SocialMediaAccounts_GroupsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4854,7 +4531,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnGroupId);
                 this.columnGroupId.AllowDBNull = false;
             }
-            public KP_SocialMediaAccounts_GroupsRow NewKP_SocialMediaAccounts_GroupsRow() { return ((KP_SocialMediaAccounts_GroupsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_SocialMediaAccounts_GroupsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_SocialMediaAccounts_GroupsRow); }
         }
@@ -4887,15 +4563,12 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_SocialMediaAccounts_Groups.GroupIdColumn] = value; }
             }
             public bool IsSocialMediaAccountIdNull() { return this.IsNull(this.tableKP_SocialMediaAccounts_Groups.SocialMediaAccountIdColumn); }
-            public void SetSocialMediaAccountIdNull() { this[this.tableKP_SocialMediaAccounts_Groups.SocialMediaAccountIdColumn] = global::System.Convert.DBNull; }
             public bool IsGroupIdNull() { return this.IsNull(this.tableKP_SocialMediaAccounts_Groups.GroupIdColumn); }
-            public void SetGroupIdNull() { this[this.tableKP_SocialMediaAccounts_Groups.GroupIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
         public partial class SocialMediaAppsDataTable : global::System.Data.TypedTableBase<SocialMediaAppsRow> {
             private global::System.Data.DataColumn columnId;
-            private global::System.Data.DataColumn columnName;
             public SocialMediaAppsDataTable() {
                 this.TableName = "SocialMediaApps";
                 this.BeginInit();
@@ -4909,9 +4582,6 @@ namespace Cylerio.ASE.DAL {
                 this.Prefix = table.Prefix;
             }
             public global::System.Data.DataColumn IdColumn { get { return this.columnId; } }
-            public global::System.Data.DataColumn NameColumn { get { return this.columnName; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SocialMediaAppsRow this[int index] { get { return ((SocialMediaAppsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SocialMediaAppsDataTable cln = ((SocialMediaAppsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -4920,7 +4590,6 @@ namespace Cylerio.ASE.DAL {
             protected override global::System.Data.DataTable CreateInstance() { return new SocialMediaAppsDataTable(); }
             internal void InitVars() {
                 this.columnId = base.Columns["Id"];
-                this.columnName = base.Columns["Name"];
             }
             private void InitClass() {
                 this.columnId = new global::System.Data.DataColumn("Id", typeof(int), null, global::System.Data.MappingType.Element);
@@ -4929,12 +4598,8 @@ namespace Cylerio.ASE.DAL {
                 this.columnId.AutoIncrementSeed = -1;
                 this.columnId.AutoIncrementStep = -1;
                 this.columnId.AllowDBNull = false;
-                this.columnName = new global::System.Data.DataColumn("Name", typeof(string), null, global::System.Data.MappingType.Element);
-                base.Columns.Add(this.columnName);
-                this.columnName.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public SocialMediaAppsRow NewSocialMediaAppsRow() { return ((SocialMediaAppsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SocialMediaAppsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SocialMediaAppsRow); }
         }
@@ -4955,19 +4620,7 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSocialMediaApps.IdColumn] = value; }
             }
-            public string Name {
-                get {
-                    if (this.IsNameNull()) {
-                        return null;
-                    }
-                    return ((string)(this[this.tableSocialMediaApps.NameColumn]));
-                }
-                set { this[this.tableSocialMediaApps.NameColumn] = value; }
-            }
             public bool IsIdNull() { return this.IsNull(this.tableSocialMediaApps.IdColumn); }
-            public void SetIdNull() { this[this.tableSocialMediaApps.IdColumn] = global::System.Convert.DBNull; }
-            public bool IsNameNull() { return this.IsNull(this.tableSocialMediaApps.NameColumn); }
-            public void SetNameNull() { this[this.tableSocialMediaApps.NameColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -4998,8 +4651,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn LatitudeColumn { get { return this.columnLatitude; } }
             public global::System.Data.DataColumn LongitudeColumn { get { return this.columnLongitude; } }
             public global::System.Data.DataColumn RadiusColumn { get { return this.columnRadius; } }
-            public int Count { get { return this.Rows.Count; } }
-            public GisInformationRow this[int index] { get { return ((GisInformationRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 GisInformationDataTable cln = ((GisInformationDataTable)(base.Clone()));
                 cln.InitVars();
@@ -5038,7 +4689,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnRadius);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public GisInformationRow NewGisInformationRow() { return ((GisInformationRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new GisInformationRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(GisInformationRow); }
         }
@@ -5122,19 +4772,12 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableGisInformation.RadiusColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableGisInformation.IdColumn); }
-            public void SetIdNull() { this[this.tableGisInformation.IdColumn] = global::System.Convert.DBNull; }
             public bool IsNameNull() { return this.IsNull(this.tableGisInformation.NameColumn); }
-            public void SetNameNull() { this[this.tableGisInformation.NameColumn] = global::System.Convert.DBNull; }
             public bool IsKindNull() { return this.IsNull(this.tableGisInformation.KindColumn); }
-            public void SetKindNull() { this[this.tableGisInformation.KindColumn] = global::System.Convert.DBNull; }
             public bool IsKindIdNull() { return this.IsNull(this.tableGisInformation.KindIdColumn); }
-            public void SetKindIdNull() { this[this.tableGisInformation.KindIdColumn] = global::System.Convert.DBNull; }
             public bool IsLatitudeNull() { return this.IsNull(this.tableGisInformation.LatitudeColumn); }
-            public void SetLatitudeNull() { this[this.tableGisInformation.LatitudeColumn] = global::System.Convert.DBNull; }
             public bool IsLongitudeNull() { return this.IsNull(this.tableGisInformation.LongitudeColumn); }
-            public void SetLongitudeNull() { this[this.tableGisInformation.LongitudeColumn] = global::System.Convert.DBNull; }
             public bool IsRadiusNull() { return this.IsNull(this.tableGisInformation.RadiusColumn); }
-            public void SetRadiusNull() { this[this.tableGisInformation.RadiusColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -5171,8 +4814,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn NewsletterSubjectPrefixColumn { get { return this.columnNewsletterSubjectPrefix; } }
             public global::System.Data.DataColumn EmailTemplateColumn { get { return this.columnEmailTemplate; } }
             public global::System.Data.DataColumn EmailSubjectPrefixColumn { get { return this.columnEmailSubjectPrefix; } }
-            public int Count { get { return this.Rows.Count; } }
-            public EmailSettingsRow this[int index] { get { return ((EmailSettingsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 EmailSettingsDataTable cln = ((EmailSettingsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -5224,7 +4865,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnEmailSubjectPrefix.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public EmailSettingsRow NewEmailSettingsRow() { return ((EmailSettingsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new EmailSettingsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(EmailSettingsRow); }
         }
@@ -5327,25 +4967,15 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableEmailSettings.EmailSubjectPrefixColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableEmailSettings.IdColumn); }
-            public void SetIdNull() { this[this.tableEmailSettings.IdColumn] = global::System.Convert.DBNull; }
             public bool IsNameNull() { return this.IsNull(this.tableEmailSettings.NameColumn); }
-            public void SetNameNull() { this[this.tableEmailSettings.NameColumn] = global::System.Convert.DBNull; }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableEmailSettings.CountryCodeColumn); }
-            public void SetCountryCodeNull() { this[this.tableEmailSettings.CountryCodeColumn] = global::System.Convert.DBNull; }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableEmailSettings.LanguageCodeColumn); }
-            public void SetLanguageCodeNull() { this[this.tableEmailSettings.LanguageCodeColumn] = global::System.Convert.DBNull; }
             public bool IsAlertTemplateNull() { return this.IsNull(this.tableEmailSettings.AlertTemplateColumn); }
-            public void SetAlertTemplateNull() { this[this.tableEmailSettings.AlertTemplateColumn] = global::System.Convert.DBNull; }
             public bool IsAlertSubjectPrefixNull() { return this.IsNull(this.tableEmailSettings.AlertSubjectPrefixColumn); }
-            public void SetAlertSubjectPrefixNull() { this[this.tableEmailSettings.AlertSubjectPrefixColumn] = global::System.Convert.DBNull; }
             public bool IsNewsletterTemplateNull() { return this.IsNull(this.tableEmailSettings.NewsletterTemplateColumn); }
-            public void SetNewsletterTemplateNull() { this[this.tableEmailSettings.NewsletterTemplateColumn] = global::System.Convert.DBNull; }
             public bool IsNewsletterSubjectPrefixNull() { return this.IsNull(this.tableEmailSettings.NewsletterSubjectPrefixColumn); }
-            public void SetNewsletterSubjectPrefixNull() { this[this.tableEmailSettings.NewsletterSubjectPrefixColumn] = global::System.Convert.DBNull; }
             public bool IsEmailTemplateNull() { return this.IsNull(this.tableEmailSettings.EmailTemplateColumn); }
-            public void SetEmailTemplateNull() { this[this.tableEmailSettings.EmailTemplateColumn] = global::System.Convert.DBNull; }
             public bool IsEmailSubjectPrefixNull() { return this.IsNull(this.tableEmailSettings.EmailSubjectPrefixColumn); }
-            public void SetEmailSubjectPrefixNull() { this[this.tableEmailSettings.EmailSubjectPrefixColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -5366,8 +4996,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn EmailSettingsIdColumn { get { return this.columnEmailSettingsId; } }
             public global::System.Data.DataColumn DomainIdColumn { get { return this.columnDomainId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_EmailSettings_DomainsRow this[int index] { get { return ((KP_EmailSettings_DomainsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_EmailSettings_DomainsDataTable cln = ((KP_EmailSettings_DomainsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -5386,7 +5014,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDomainId);
                 this.columnDomainId.AllowDBNull = false;
             }
-            public KP_EmailSettings_DomainsRow NewKP_EmailSettings_DomainsRow() { return ((KP_EmailSettings_DomainsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_EmailSettings_DomainsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_EmailSettings_DomainsRow); }
         }
@@ -5419,9 +5046,7 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_EmailSettings_Domains.DomainIdColumn] = value; }
             }
             public bool IsEmailSettingsIdNull() { return this.IsNull(this.tableKP_EmailSettings_Domains.EmailSettingsIdColumn); }
-            public void SetEmailSettingsIdNull() { this[this.tableKP_EmailSettings_Domains.EmailSettingsIdColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableKP_EmailSettings_Domains.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableKP_EmailSettings_Domains.DomainIdColumn] = global::System.Convert.DBNull; }
         }
 
     }

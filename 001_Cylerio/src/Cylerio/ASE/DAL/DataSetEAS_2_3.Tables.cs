@@ -34,8 +34,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn SmsAccountIdColumn { get { return this.columnSmsAccountId; } }
             public global::System.Data.DataColumn DefaultGroupIdColumn { get { return this.columnDefaultGroupId; } }
             public global::System.Data.DataColumn DomainIdColumn { get { return this.columnDomainId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public SitesRow this[int index] { get { return ((SitesRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 SitesDataTable cln = ((SitesDataTable)(base.Clone()));
                 cln.InitVars();
@@ -77,7 +75,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnDomainId);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnID}, true));
             }
-            public SitesRow NewSitesRow() { return ((SitesRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new SitesRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(SitesRow); }
         }
@@ -170,21 +167,13 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableSites.DomainIdColumn] = value; }
             }
             public bool IsIDNull() { return this.IsNull(this.tableSites.IDColumn); }
-            public void SetIDNull() { this[this.tableSites.IDColumn] = global::System.Convert.DBNull; }
             public bool IsMsgServerSiteIdNull() { return this.IsNull(this.tableSites.MsgServerSiteIdColumn); }
-            public void SetMsgServerSiteIdNull() { this[this.tableSites.MsgServerSiteIdColumn] = global::System.Convert.DBNull; }
             public bool IsSiteNameNull() { return this.IsNull(this.tableSites.SiteNameColumn); }
-            public void SetSiteNameNull() { this[this.tableSites.SiteNameColumn] = global::System.Convert.DBNull; }
             public bool IsEmailTemplateNull() { return this.IsNull(this.tableSites.EmailTemplateColumn); }
-            public void SetEmailTemplateNull() { this[this.tableSites.EmailTemplateColumn] = global::System.Convert.DBNull; }
             public bool IsKeywordNull() { return this.IsNull(this.tableSites.KeywordColumn); }
-            public void SetKeywordNull() { this[this.tableSites.KeywordColumn] = global::System.Convert.DBNull; }
             public bool IsSmsAccountIdNull() { return this.IsNull(this.tableSites.SmsAccountIdColumn); }
-            public void SetSmsAccountIdNull() { this[this.tableSites.SmsAccountIdColumn] = global::System.Convert.DBNull; }
             public bool IsDefaultGroupIdNull() { return this.IsNull(this.tableSites.DefaultGroupIdColumn); }
-            public void SetDefaultGroupIdNull() { this[this.tableSites.DefaultGroupIdColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableSites.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableSites.DomainIdColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -205,8 +194,6 @@ namespace Cylerio.ASE.DAL {
             }
             public global::System.Data.DataColumn SmtpServerIdColumn { get { return this.columnSmtpServerId; } }
             public global::System.Data.DataColumn SiteIdColumn { get { return this.columnSiteId; } }
-            public int Count { get { return this.Rows.Count; } }
-            public KP_SmtpServers_SitesRow this[int index] { get { return ((KP_SmtpServers_SitesRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 KP_SmtpServers_SitesDataTable cln = ((KP_SmtpServers_SitesDataTable)(base.Clone()));
                 cln.InitVars();
@@ -225,7 +212,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnSiteId);
                 this.columnSiteId.AllowDBNull = false;
             }
-            public KP_SmtpServers_SitesRow NewKP_SmtpServers_SitesRow() { return ((KP_SmtpServers_SitesRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new KP_SmtpServers_SitesRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(KP_SmtpServers_SitesRow); }
         }
@@ -258,9 +244,7 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableKP_SmtpServers_Sites.SiteIdColumn] = value; }
             }
             public bool IsSmtpServerIdNull() { return this.IsNull(this.tableKP_SmtpServers_Sites.SmtpServerIdColumn); }
-            public void SetSmtpServerIdNull() { this[this.tableKP_SmtpServers_Sites.SmtpServerIdColumn] = global::System.Convert.DBNull; }
             public bool IsSiteIdNull() { return this.IsNull(this.tableKP_SmtpServers_Sites.SiteIdColumn); }
-            public void SetSiteIdNull() { this[this.tableKP_SmtpServers_Sites.SiteIdColumn] = global::System.Convert.DBNull; }
         }
 
     }

@@ -26,8 +26,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn ConfigKeyColumn { get { return this.columnConfigKey; } }
             public global::System.Data.DataColumn ConfigValueColumn { get { return this.columnConfigValue; } }
             public global::System.Data.DataColumn ConfigSectionColumn { get { return this.columnConfigSection; } }
-            public int Count { get { return this.Rows.Count; } }
-            public ASEConfigurationRow this[int index] { get { return ((ASEConfigurationRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 ASEConfigurationDataTable cln = ((ASEConfigurationDataTable)(base.Clone()));
                 cln.InitVars();
@@ -57,7 +55,6 @@ namespace Cylerio.ASE.DAL {
                 this.columnConfigSection.MaxLength = 255;
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public ASEConfigurationRow NewASEConfigurationRow() { return ((ASEConfigurationRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new ASEConfigurationRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(ASEConfigurationRow); }
         }
@@ -106,13 +103,9 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableASEConfiguration.ConfigSectionColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableASEConfiguration.IdColumn); }
-            public void SetIdNull() { this[this.tableASEConfiguration.IdColumn] = global::System.Convert.DBNull; }
             public bool IsConfigKeyNull() { return this.IsNull(this.tableASEConfiguration.ConfigKeyColumn); }
-            public void SetConfigKeyNull() { this[this.tableASEConfiguration.ConfigKeyColumn] = global::System.Convert.DBNull; }
             public bool IsConfigValueNull() { return this.IsNull(this.tableASEConfiguration.ConfigValueColumn); }
-            public void SetConfigValueNull() { this[this.tableASEConfiguration.ConfigValueColumn] = global::System.Convert.DBNull; }
             public bool IsConfigSectionNull() { return this.IsNull(this.tableASEConfiguration.ConfigSectionColumn); }
-            public void SetConfigSectionNull() { this[this.tableASEConfiguration.ConfigSectionColumn] = global::System.Convert.DBNull; }
         }
 
         [global::System.Serializable()]
@@ -163,8 +156,6 @@ namespace Cylerio.ASE.DAL {
             public global::System.Data.DataColumn NumberOfSendSmsesColumn { get { return this.columnNumberOfSendSmses; } }
             public global::System.Data.DataColumn NumberOfErrorSmsesColumn { get { return this.columnNumberOfErrorSmses; } }
             public global::System.Data.DataColumn NumberOfTotalSmsesColumn { get { return this.columnNumberOfTotalSmses; } }
-            public int Count { get { return this.Rows.Count; } }
-            public AlertsRow this[int index] { get { return ((AlertsRow)(this.Rows[index])); } }
             public override global::System.Data.DataTable Clone() {
                 AlertsDataTable cln = ((AlertsDataTable)(base.Clone()));
                 cln.InitVars();
@@ -235,7 +226,6 @@ namespace Cylerio.ASE.DAL {
                 base.Columns.Add(this.columnNumberOfTotalSmses);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnId}, true));
             }
-            public AlertsRow NewAlertsRow() { return ((AlertsRow)(this.NewRow())); }
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) { return new AlertsRow(builder); }
             protected override global::System.Type GetRowType() { return typeof(AlertsRow); }
         }
@@ -419,39 +409,22 @@ namespace Cylerio.ASE.DAL {
                 set { this[this.tableAlerts.NumberOfTotalSmsesColumn] = value; }
             }
             public bool IsIdNull() { return this.IsNull(this.tableAlerts.IdColumn); }
-            public void SetIdNull() { this[this.tableAlerts.IdColumn] = global::System.Convert.DBNull; }
             public bool IsMessageIdNull() { return this.IsNull(this.tableAlerts.MessageIdColumn); }
-            public void SetMessageIdNull() { this[this.tableAlerts.MessageIdColumn] = global::System.Convert.DBNull; }
             public bool IsStatusNull() { return this.IsNull(this.tableAlerts.StatusColumn); }
-            public void SetStatusNull() { this[this.tableAlerts.StatusColumn] = global::System.Convert.DBNull; }
             public bool IsDate_Time_StartNull() { return this.IsNull(this.tableAlerts.Date_Time_StartColumn); }
-            public void SetDate_Time_StartNull() { this[this.tableAlerts.Date_Time_StartColumn] = global::System.Convert.DBNull; }
             public bool IsDate_Time_StopNull() { return this.IsNull(this.tableAlerts.Date_Time_StopColumn); }
-            public void SetDate_Time_StopNull() { this[this.tableAlerts.Date_Time_StopColumn] = global::System.Convert.DBNull; }
             public bool IsXmlSourceNull() { return this.IsNull(this.tableAlerts.XmlSourceColumn); }
-            public void SetXmlSourceNull() { this[this.tableAlerts.XmlSourceColumn] = global::System.Convert.DBNull; }
             public bool IsAdditionalInformationNull() { return this.IsNull(this.tableAlerts.AdditionalInformationColumn); }
-            public void SetAdditionalInformationNull() { this[this.tableAlerts.AdditionalInformationColumn] = global::System.Convert.DBNull; }
             public bool IsDomainIdNull() { return this.IsNull(this.tableAlerts.DomainIdColumn); }
-            public void SetDomainIdNull() { this[this.tableAlerts.DomainIdColumn] = global::System.Convert.DBNull; }
             public bool IsProgramNull() { return this.IsNull(this.tableAlerts.ProgramColumn); }
-            public void SetProgramNull() { this[this.tableAlerts.ProgramColumn] = global::System.Convert.DBNull; }
             public bool IsOutputEmailNull() { return this.IsNull(this.tableAlerts.OutputEmailColumn); }
-            public void SetOutputEmailNull() { this[this.tableAlerts.OutputEmailColumn] = global::System.Convert.DBNull; }
             public bool IsOutputSmsNull() { return this.IsNull(this.tableAlerts.OutputSmsColumn); }
-            public void SetOutputSmsNull() { this[this.tableAlerts.OutputSmsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfSendEmailsColumn); }
-            public void SetNumberOfSendEmailsNull() { this[this.tableAlerts.NumberOfSendEmailsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfErrorEmailsColumn); }
-            public void SetNumberOfErrorEmailsNull() { this[this.tableAlerts.NumberOfErrorEmailsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfTotalEmailsColumn); }
-            public void SetNumberOfTotalEmailsNull() { this[this.tableAlerts.NumberOfTotalEmailsColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfSendSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfSendSmsesColumn); }
-            public void SetNumberOfSendSmsesNull() { this[this.tableAlerts.NumberOfSendSmsesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfErrorSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorSmsesColumn); }
-            public void SetNumberOfErrorSmsesNull() { this[this.tableAlerts.NumberOfErrorSmsesColumn] = global::System.Convert.DBNull; }
             public bool IsNumberOfTotalSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalSmsesColumn); }
-            public void SetNumberOfTotalSmsesNull() { this[this.tableAlerts.NumberOfTotalSmsesColumn] = global::System.Convert.DBNull; }
         }
 
     }

@@ -11,7 +11,7 @@ namespace Cylerio.ASE.DataModel.Configuration
     }
 
     /// <summary>
-    /// A message template file for one country and language, and the ASE servers it is available to.
+    /// A message template file for one country and language.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
     public class Template
@@ -24,7 +24,6 @@ namespace Cylerio.ASE.DataModel.Configuration
             Kind = kind;
             CountryCode = countryCode;
             LanguageCode = languageCode;
-            AseServerIdList = aseServerIdList ?? new List<int>();
         }
 
         public int Id { get; set; }
@@ -33,6 +32,5 @@ namespace Cylerio.ASE.DataModel.Configuration
         public TemplateType Kind { get; set; }
         public string CountryCode { get; set; }
         public string LanguageCode { get; set; }
-        public List<int> AseServerIdList { get; private set; }
     }
 }
