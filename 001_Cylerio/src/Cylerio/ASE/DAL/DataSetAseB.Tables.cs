@@ -88,7 +88,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableAlerts_Gisinformation.GisInformationColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableAlerts_Gisinformation.IdColumn); }
             public bool IsAlertIdNull() { return this.IsNull(this.tableAlerts_Gisinformation.AlertIdColumn); }
             public bool IsGisInformationNull() { return this.IsNull(this.tableAlerts_Gisinformation.GisInformationColumn); }
         }

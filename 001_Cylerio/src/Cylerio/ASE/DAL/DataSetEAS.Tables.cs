@@ -125,8 +125,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_Sites_Groups.GroupIdColumn] = value; }
             }
-            public bool IsSiteIdNull() { return this.IsNull(this.tableKP_Sites_Groups.SiteIdColumn); }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableKP_Sites_Groups.GroupIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -259,11 +257,8 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableGroups.ProgramTypeColumn] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableGroups.IDColumn); }
             public bool IsGroupNameNull() { return this.IsNull(this.tableGroups.GroupNameColumn); }
             public bool IsDescriptionNull() { return this.IsNull(this.tableGroups.DescriptionColumn); }
-            public bool IsAliasNull() { return this.IsNull(this.tableGroups.AliasColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableGroups.DomainIdColumn); }
             public bool IsProgramTypeNull() { return this.IsNull(this.tableGroups.ProgramTypeColumn); }
         }
 
@@ -461,10 +456,7 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableEmails.UniqueIdentifier_Column] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableEmails.IDColumn); }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableEmails.GroupIdColumn); }
             public bool IsEmailAddressNull() { return this.IsNull(this.tableEmails.EmailAddressColumn); }
-            public bool IsUserIdNull() { return this.IsNull(this.tableEmails.UserIdColumn); }
             public bool IsDescriptionNull() { return this.IsNull(this.tableEmails.DescriptionColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableEmails.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableEmails.LongitudeColumn); }
@@ -667,10 +659,7 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSms.UniqueIdentifier_Column] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableSms.IDColumn); }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableSms.GroupIdColumn); }
             public bool IsGSMNumberNull() { return this.IsNull(this.tableSms.GSMNumberColumn); }
-            public bool IsUserIdNull() { return this.IsNull(this.tableSms.UserIdColumn); }
             public bool IsDescriptionNull() { return this.IsNull(this.tableSms.DescriptionColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSms.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSms.LongitudeColumn); }
@@ -892,17 +881,8 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSites.EnableSocialMediaColumn] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableSites.IDColumn); }
             public bool IsMsgServerSiteIdNull() { return this.IsNull(this.tableSites.MsgServerSiteIdColumn); }
             public bool IsSiteNameNull() { return this.IsNull(this.tableSites.SiteNameColumn); }
-            public bool IsDefaultGroupIdNull() { return this.IsNull(this.tableSites.DefaultGroupIdColumn); }
-            public bool IsDefaultGroupMsIdNull() { return this.IsNull(this.tableSites.DefaultGroupMsIdColumn); }
-            public bool IsDefaultGroupAsIdNull() { return this.IsNull(this.tableSites.DefaultGroupAsIdColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableSites.DomainIdColumn); }
-            public bool IsEmailNull() { return this.IsNull(this.tableSites.EmailColumn); }
-            public bool IsSmsNull() { return this.IsNull(this.tableSites.SmsColumn); }
-            public bool IsSmartphoneNull() { return this.IsNull(this.tableSites.SmartphoneColumn); }
-            public bool IsEnableSocialMediaNull() { return this.IsNull(this.tableSites.EnableSocialMediaColumn); }
         }
 
         [global::System.Serializable()]
@@ -1098,16 +1078,11 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmtpServers.SmtpDefaultColumn] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableSmtpServers.IDColumn); }
             public bool IsSmtpServerNameNull() { return this.IsNull(this.tableSmtpServers.SmtpServerNameColumn); }
             public bool IsSmtpServerNull() { return this.IsNull(this.tableSmtpServers.SmtpServerColumn); }
-            public bool IsSmtpPortNull() { return this.IsNull(this.tableSmtpServers.SmtpPortColumn); }
-            public bool IsSmtpAutNull() { return this.IsNull(this.tableSmtpServers.SmtpAutColumn); }
             public bool IsSmtpUsernameNull() { return this.IsNull(this.tableSmtpServers.SmtpUsernameColumn); }
             public bool IsSmtpPasswordNull() { return this.IsNull(this.tableSmtpServers.SmtpPasswordColumn); }
             public bool IsMailFromNull() { return this.IsNull(this.tableSmtpServers.MailFromColumn); }
-            public bool IsAliasNull() { return this.IsNull(this.tableSmtpServers.AliasColumn); }
-            public bool IsSmtpDefaultNull() { return this.IsNull(this.tableSmtpServers.SmtpDefaultColumn); }
         }
 
         [global::System.Serializable()]
@@ -1177,8 +1152,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_SmtpServers_Domains.DomainIdColumn] = value; }
             }
-            public bool IsSmtpServerIdNull() { return this.IsNull(this.tableKP_SmtpServers_Domains.SmtpServerIdColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableKP_SmtpServers_Domains.DomainIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -1766,13 +1739,11 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableAlerts.NumberOfTotalSocialMediaColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableAlerts.IdColumn); }
             public bool IsMessageIdNull() { return this.IsNull(this.tableAlerts.MessageIdColumn); }
             public bool IsStatusNull() { return this.IsNull(this.tableAlerts.StatusColumn); }
             public bool IsDate_Time_StartNull() { return this.IsNull(this.tableAlerts.Date_Time_StartColumn); }
             public bool IsDate_Time_StopNull() { return this.IsNull(this.tableAlerts.Date_Time_StopColumn); }
             public bool IsXmlSourceNull() { return this.IsNull(this.tableAlerts.XmlSourceColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableAlerts.DomainIdColumn); }
             public bool IsProgramNull() { return this.IsNull(this.tableAlerts.ProgramColumn); }
             public bool IsOutputEmailNull() { return this.IsNull(this.tableAlerts.OutputEmailColumn); }
             public bool IsOutputSmsNull() { return this.IsNull(this.tableAlerts.OutputSmsColumn); }
@@ -1780,12 +1751,6 @@ namespace Cylerio.ASE.DAL {
             public bool IsGisInformationNull() { return this.IsNull(this.tableAlerts.GisInformationColumn); }
             public bool IsSmsAccountIdNull() { return this.IsNull(this.tableAlerts.SmsAccountIdColumn); }
             public bool IsSmsAccountFromNull() { return this.IsNull(this.tableAlerts.SmsAccountFromColumn); }
-            public bool IsNumberOfSendEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfSendEmailsColumn); }
-            public bool IsNumberOfErrorEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfErrorEmailsColumn); }
-            public bool IsNumberOfTotalEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfTotalEmailsColumn); }
-            public bool IsNumberOfSendSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfSendSmsesColumn); }
-            public bool IsNumberOfErrorSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorSmsesColumn); }
-            public bool IsNumberOfTotalSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalSmsesColumn); }
             public bool IsNumberOfSendIphonesNull() { return this.IsNull(this.tableAlerts.NumberOfSendIphonesColumn); }
             public bool IsNumberOfErrorIphonesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorIphonesColumn); }
             public bool IsNumberOfTotalIphonesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalIphonesColumn); }
@@ -1917,7 +1882,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableEvents.DateTimeEventColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableEvents.IdColumn); }
             public bool IsAlertIdNull() { return this.IsNull(this.tableEvents.AlertIdColumn); }
             public bool IsKindNull() { return this.IsNull(this.tableEvents.KindColumn); }
             public bool IsDescriptionNull() { return this.IsNull(this.tableEvents.DescriptionColumn); }
@@ -2116,16 +2080,11 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmsAccounts.DomainIdColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSmsAccounts.IdColumn); }
             public bool IsAccountNameNull() { return this.IsNull(this.tableSmsAccounts.AccountNameColumn); }
-            public bool IsProviderNull() { return this.IsNull(this.tableSmsAccounts.ProviderColumn); }
             public bool IsAccountUserNameNull() { return this.IsNull(this.tableSmsAccounts.AccountUserNameColumn); }
             public bool IsAccountPasswordNull() { return this.IsNull(this.tableSmsAccounts.AccountPasswordColumn); }
             public bool IsAccountFromNull() { return this.IsNull(this.tableSmsAccounts.AccountFromColumn); }
             public bool IsAccountParametersNull() { return this.IsNull(this.tableSmsAccounts.AccountParametersColumn); }
-            public bool IsMaximumNumberOfSmsNull() { return this.IsNull(this.tableSmsAccounts.MaximumNumberOfSmsColumn); }
-            public bool IsAliasNull() { return this.IsNull(this.tableSmsAccounts.AliasColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableSmsAccounts.DomainIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -2228,10 +2187,7 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmsLogging.Date_TimeColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSmsLogging.IdColumn); }
-            public bool IsGroupAliasNull() { return this.IsNull(this.tableSmsLogging.GroupAliasColumn); }
             public bool IsUrlInfoNull() { return this.IsNull(this.tableSmsLogging.UrlInfoColumn); }
-            public bool IsDate_TimeNull() { return this.IsNull(this.tableSmsLogging.Date_TimeColumn); }
         }
 
         [global::System.Serializable()]
@@ -2444,17 +2400,13 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableEmailConfirmations.Date_TimeColumn] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableEmailConfirmations.IDColumn); }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableEmailConfirmations.GroupIdColumn); }
             public bool IsEmailAddressNull() { return this.IsNull(this.tableEmailConfirmations.EmailAddressColumn); }
-            public bool IsUserIdNull() { return this.IsNull(this.tableEmailConfirmations.UserIdColumn); }
             public bool IsDescriptionNull() { return this.IsNull(this.tableEmailConfirmations.DescriptionColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableEmailConfirmations.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableEmailConfirmations.LongitudeColumn); }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableEmailConfirmations.CountryCodeColumn); }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableEmailConfirmations.LanguageCodeColumn); }
             public bool IsEmailGuidNull() { return this.IsNull(this.tableEmailConfirmations.EmailGuidColumn); }
-            public bool IsDate_TimeNull() { return this.IsNull(this.tableEmailConfirmations.Date_TimeColumn); }
         }
 
         [global::System.Serializable()]
@@ -2646,16 +2598,13 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmsConfirmations.Date_TimeColumn] = value; }
             }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableSmsConfirmations.GroupIdColumn); }
             public bool IsGSMNumberNull() { return this.IsNull(this.tableSmsConfirmations.GSMNumberColumn); }
-            public bool IsUserIdNull() { return this.IsNull(this.tableSmsConfirmations.UserIdColumn); }
             public bool IsDescriptionNull() { return this.IsNull(this.tableSmsConfirmations.DescriptionColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSmsConfirmations.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSmsConfirmations.LongitudeColumn); }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableSmsConfirmations.CountryCodeColumn); }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableSmsConfirmations.LanguageCodeColumn); }
             public bool IsKeywordNull() { return this.IsNull(this.tableSmsConfirmations.KeywordColumn); }
-            public bool IsDate_TimeNull() { return this.IsNull(this.tableSmsConfirmations.Date_TimeColumn); }
         }
 
         [global::System.Serializable()]
@@ -2756,7 +2705,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableASEConfiguration.ConfigSectionColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableASEConfiguration.IdColumn); }
             public bool IsConfigKeyNull() { return this.IsNull(this.tableASEConfiguration.ConfigKeyColumn); }
             public bool IsConfigValueNull() { return this.IsNull(this.tableASEConfiguration.ConfigValueColumn); }
             public bool IsConfigSectionNull() { return this.IsNull(this.tableASEConfiguration.ConfigSectionColumn); }
@@ -2893,7 +2841,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableASETask.TaskColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableASETask.IdColumn); }
             public bool IsAlertIdNull() { return this.IsNull(this.tableASETask.AlertIdColumn); }
             public bool IsServerNameNull() { return this.IsNull(this.tableASETask.ServerNameColumn); }
             public bool IsServerConnectionNull() { return this.IsNull(this.tableASETask.ServerConnectionColumn); }
@@ -3000,8 +2947,6 @@ namespace Cylerio.ASE.DAL {
             }
             public bool IsAlertIdNull() { return this.IsNull(this.tableActiveOutput.AlertIdColumn); }
             public bool IsKindNull() { return this.IsNull(this.tableActiveOutput.KindColumn); }
-            public bool IsKindIdNull() { return this.IsNull(this.tableActiveOutput.KindIdColumn); }
-            public bool IsAseIdNull() { return this.IsNull(this.tableActiveOutput.AseIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -3121,11 +3066,8 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableDomains.DefaultDomainEmailSettingsIdColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableDomains.IdColumn); }
-            public bool IsMsgServerDomainIdNull() { return this.IsNull(this.tableDomains.MsgServerDomainIdColumn); }
             public bool IsMsgServerDomainNameNull() { return this.IsNull(this.tableDomains.MsgServerDomainNameColumn); }
             public bool IsSmsAccountIdNull() { return this.IsNull(this.tableDomains.SmsAccountIdColumn); }
-            public bool IsDefaultDomainEmailSettingsIdNull() { return this.IsNull(this.tableDomains.DefaultDomainEmailSettingsIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -3257,8 +3199,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableTemplates.LanguageCodeColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableTemplates.IdColumn); }
-            public bool IsIdentifierNull() { return this.IsNull(this.tableTemplates.IdentifierColumn); }
             public bool IsPathNull() { return this.IsNull(this.tableTemplates.PathColumn); }
             public bool IsKindNull() { return this.IsNull(this.tableTemplates.KindColumn); }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableTemplates.CountryCodeColumn); }
@@ -3332,8 +3272,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_ASEServers_Templates.TemplateIdColumn] = value; }
             }
-            public bool IsServerNameIdNull() { return this.IsNull(this.tableKP_ASEServers_Templates.ServerNameIdColumn); }
-            public bool IsTemplateIdNull() { return this.IsNull(this.tableKP_ASEServers_Templates.TemplateIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -3436,10 +3374,8 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableASEServers.ServerPortColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableASEServers.IdColumn); }
             public bool IsServerNameNull() { return this.IsNull(this.tableASEServers.ServerNameColumn); }
             public bool IsIpAddressNull() { return this.IsNull(this.tableASEServers.IpAddressColumn); }
-            public bool IsServerPortNull() { return this.IsNull(this.tableASEServers.ServerPortColumn); }
         }
 
         [global::System.Serializable()]
@@ -3525,7 +3461,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableMSServers.UrlColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableMSServers.IdColumn); }
             public bool IsNameNull() { return this.IsNull(this.tableMSServers.NameColumn); }
             public bool IsUrlNull() { return this.IsNull(this.tableMSServers.UrlColumn); }
         }
@@ -3613,9 +3548,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_ASEServers_MSServers.ServerIndexColumn] = value; }
             }
-            public bool IsServerNameIdNull() { return this.IsNull(this.tableKP_ASEServers_MSServers.ServerNameIdColumn); }
-            public bool IsMSServerIdNull() { return this.IsNull(this.tableKP_ASEServers_MSServers.MSServerIdColumn); }
-            public bool IsServerIndexNull() { return this.IsNull(this.tableKP_ASEServers_MSServers.ServerIndexColumn); }
         }
 
         [global::System.Serializable()]
@@ -3701,9 +3633,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableBackupASEServers.ServerIndexColumn] = value; }
             }
-            public bool IsServerNameIdNull() { return this.IsNull(this.tableBackupASEServers.ServerNameIdColumn); }
-            public bool IsBackupServerNameIdNull() { return this.IsNull(this.tableBackupASEServers.BackupServerNameIdColumn); }
-            public bool IsServerIndexNull() { return this.IsNull(this.tableBackupASEServers.ServerIndexColumn); }
         }
 
         [global::System.Serializable()]
@@ -4035,7 +3964,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmartphone.SmartphoneAppNameColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSmartphone.IdColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSmartphone.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSmartphone.LongitudeColumn); }
             public bool IsRadiusNull() { return this.IsNull(this.tableSmartphone.RadiusColumn); }
@@ -4052,7 +3980,6 @@ namespace Cylerio.ASE.DAL {
             public bool IsCreationDateTimeNull() { return this.IsNull(this.tableSmartphone.CreationDateTimeColumn); }
             public bool IsLocationDateTimeNull() { return this.IsNull(this.tableSmartphone.LocationDateTimeColumn); }
             public bool IsLastTimeUpdatedNull() { return this.IsNull(this.tableSmartphone.LastTimeUpdatedColumn); }
-            public bool IsNumberOfFailsNull() { return this.IsNull(this.tableSmartphone.NumberOfFailsColumn); }
             public bool IsSmartphoneAppNameNull() { return this.IsNull(this.tableSmartphone.SmartphoneAppNameColumn); }
         }
 
@@ -4230,8 +4157,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmartphoneApps.UniqueAppNameColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSmartphoneApps.IdColumn); }
-            public bool IsAliasNull() { return this.IsNull(this.tableSmartphoneApps.AliasColumn); }
             public bool IsSmartphoneAppNameNull() { return this.IsNull(this.tableSmartphoneApps.SmartphoneAppNameColumn); }
             public bool IsIphoneCertificateNull() { return this.IsNull(this.tableSmartphoneApps.IphoneCertificateColumn); }
             public bool IsIphonePasswordNull() { return this.IsNull(this.tableSmartphoneApps.IphonePasswordColumn); }
@@ -4308,8 +4233,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_Smartphones_Groups.GroupIdColumn] = value; }
             }
-            public bool IsSmartphoneIdNull() { return this.IsNull(this.tableKP_Smartphones_Groups.SmartphoneIdColumn); }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableKP_Smartphones_Groups.GroupIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -4431,8 +4354,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSmartphoneLocationHistory.LocationDateTimeColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSmartphoneLocationHistory.IdColumn); }
-            public bool IsSmartphoneIdNull() { return this.IsNull(this.tableSmartphoneLocationHistory.SmartphoneIdColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableSmartphoneLocationHistory.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableSmartphoneLocationHistory.LongitudeColumn); }
             public bool IsLocationDateTimeNull() { return this.IsNull(this.tableSmartphoneLocationHistory.LocationDateTimeColumn); }
@@ -4492,7 +4413,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSocialMediaAccounts.IdColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSocialMediaAccounts.IdColumn); }
         }
 
         [global::System.Serializable()]
@@ -4562,8 +4482,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_SocialMediaAccounts_Groups.GroupIdColumn] = value; }
             }
-            public bool IsSocialMediaAccountIdNull() { return this.IsNull(this.tableKP_SocialMediaAccounts_Groups.SocialMediaAccountIdColumn); }
-            public bool IsGroupIdNull() { return this.IsNull(this.tableKP_SocialMediaAccounts_Groups.GroupIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -4620,7 +4538,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSocialMediaApps.IdColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableSocialMediaApps.IdColumn); }
         }
 
         [global::System.Serializable()]
@@ -4771,10 +4688,8 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableGisInformation.RadiusColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableGisInformation.IdColumn); }
             public bool IsNameNull() { return this.IsNull(this.tableGisInformation.NameColumn); }
             public bool IsKindNull() { return this.IsNull(this.tableGisInformation.KindColumn); }
-            public bool IsKindIdNull() { return this.IsNull(this.tableGisInformation.KindIdColumn); }
             public bool IsLatitudeNull() { return this.IsNull(this.tableGisInformation.LatitudeColumn); }
             public bool IsLongitudeNull() { return this.IsNull(this.tableGisInformation.LongitudeColumn); }
             public bool IsRadiusNull() { return this.IsNull(this.tableGisInformation.RadiusColumn); }
@@ -4966,7 +4881,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableEmailSettings.EmailSubjectPrefixColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableEmailSettings.IdColumn); }
             public bool IsNameNull() { return this.IsNull(this.tableEmailSettings.NameColumn); }
             public bool IsCountryCodeNull() { return this.IsNull(this.tableEmailSettings.CountryCodeColumn); }
             public bool IsLanguageCodeNull() { return this.IsNull(this.tableEmailSettings.LanguageCodeColumn); }
@@ -5045,8 +4959,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_EmailSettings_Domains.DomainIdColumn] = value; }
             }
-            public bool IsEmailSettingsIdNull() { return this.IsNull(this.tableKP_EmailSettings_Domains.EmailSettingsIdColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableKP_EmailSettings_Domains.DomainIdColumn); }
         }
 
     }

@@ -166,14 +166,11 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableSites.DomainIdColumn] = value; }
             }
-            public bool IsIDNull() { return this.IsNull(this.tableSites.IDColumn); }
             public bool IsMsgServerSiteIdNull() { return this.IsNull(this.tableSites.MsgServerSiteIdColumn); }
             public bool IsSiteNameNull() { return this.IsNull(this.tableSites.SiteNameColumn); }
             public bool IsEmailTemplateNull() { return this.IsNull(this.tableSites.EmailTemplateColumn); }
             public bool IsKeywordNull() { return this.IsNull(this.tableSites.KeywordColumn); }
             public bool IsSmsAccountIdNull() { return this.IsNull(this.tableSites.SmsAccountIdColumn); }
-            public bool IsDefaultGroupIdNull() { return this.IsNull(this.tableSites.DefaultGroupIdColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableSites.DomainIdColumn); }
         }
 
         [global::System.Serializable()]
@@ -243,8 +240,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableKP_SmtpServers_Sites.SiteIdColumn] = value; }
             }
-            public bool IsSmtpServerIdNull() { return this.IsNull(this.tableKP_SmtpServers_Sites.SmtpServerIdColumn); }
-            public bool IsSiteIdNull() { return this.IsNull(this.tableKP_SmtpServers_Sites.SiteIdColumn); }
         }
 
     }

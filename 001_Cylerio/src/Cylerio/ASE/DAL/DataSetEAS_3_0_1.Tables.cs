@@ -102,7 +102,6 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableASEConfiguration.ConfigSectionColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableASEConfiguration.IdColumn); }
             public bool IsConfigKeyNull() { return this.IsNull(this.tableASEConfiguration.ConfigKeyColumn); }
             public bool IsConfigValueNull() { return this.IsNull(this.tableASEConfiguration.ConfigValueColumn); }
             public bool IsConfigSectionNull() { return this.IsNull(this.tableASEConfiguration.ConfigSectionColumn); }
@@ -408,23 +407,15 @@ namespace Cylerio.ASE.DAL {
                 }
                 set { this[this.tableAlerts.NumberOfTotalSmsesColumn] = value; }
             }
-            public bool IsIdNull() { return this.IsNull(this.tableAlerts.IdColumn); }
             public bool IsMessageIdNull() { return this.IsNull(this.tableAlerts.MessageIdColumn); }
             public bool IsStatusNull() { return this.IsNull(this.tableAlerts.StatusColumn); }
             public bool IsDate_Time_StartNull() { return this.IsNull(this.tableAlerts.Date_Time_StartColumn); }
             public bool IsDate_Time_StopNull() { return this.IsNull(this.tableAlerts.Date_Time_StopColumn); }
             public bool IsXmlSourceNull() { return this.IsNull(this.tableAlerts.XmlSourceColumn); }
             public bool IsAdditionalInformationNull() { return this.IsNull(this.tableAlerts.AdditionalInformationColumn); }
-            public bool IsDomainIdNull() { return this.IsNull(this.tableAlerts.DomainIdColumn); }
             public bool IsProgramNull() { return this.IsNull(this.tableAlerts.ProgramColumn); }
             public bool IsOutputEmailNull() { return this.IsNull(this.tableAlerts.OutputEmailColumn); }
             public bool IsOutputSmsNull() { return this.IsNull(this.tableAlerts.OutputSmsColumn); }
-            public bool IsNumberOfSendEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfSendEmailsColumn); }
-            public bool IsNumberOfErrorEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfErrorEmailsColumn); }
-            public bool IsNumberOfTotalEmailsNull() { return this.IsNull(this.tableAlerts.NumberOfTotalEmailsColumn); }
-            public bool IsNumberOfSendSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfSendSmsesColumn); }
-            public bool IsNumberOfErrorSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfErrorSmsesColumn); }
-            public bool IsNumberOfTotalSmsesNull() { return this.IsNull(this.tableAlerts.NumberOfTotalSmsesColumn); }
         }
 
     }
