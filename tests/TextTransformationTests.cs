@@ -300,6 +300,17 @@ namespace Cylerio.Tests
             var copy = new XmlDocument();
             copy.Load(Out("list_1.xml"));
             Assert.Equal(new[] { "item1.txt", "item2.txt" }, copy.SelectNodes("//f").Cast<XmlNode>().Select(n => n.InnerText));
+
+            // A container that cannot be fetched ends the run in error, and the server goes on.
+            using (var server = new TestHttpServer(context => context.Response.StatusCode = 404))
+            {
+                job = NewJob(TransformationDefName.FileCopy, server.Url + "list.xml", "missing.xml");
+                job.Transformations[0].Sources[0].Esi = true;
+                job.Transformations[0].Sources[0].EsiXpath = "//f/text()";
+                DTO.Transformation tf = Run(ref job);
+                Assert.Equal(TfStatus.EndedExceptionally, tf.StatusAsEnum);
+                Assert.Contains("404", tf.StatusInfo);
+            }
         }
 
         [Fact]

@@ -202,7 +202,7 @@ namespace BL
         }
 
         /// <summary>
-        /// A file path without invalid characters, taken relative to basePath when that is given.
+        /// A file path without invalid characters.
         /// </summary>
         public static bool IsValidPath(string path, string basePath)
         {
@@ -210,7 +210,7 @@ namespace BL
                 return false;
             try
             {
-                Path.GetFullPath(basePath.IsNullOrBlanc() ? path : Path.Combine(basePath, path));
+                Path.GetFullPath(path);
                 return Path.GetFileName(path).IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
             }
             catch (Exception)
@@ -437,74 +437,88 @@ namespace BL
         /// Copies or downloads the source to target and returns target. Urls are fetched with the
         /// source's credentials, proxy and timeout; files on a share with credentials are reached
         /// by mapping it. With checkTimestamp the source is only fetched when it changed since
-        /// source.LastFetched (else FileNotModifiedException), and LastFetched is updated.
+        /// source.LastFetched (else FileNotModifiedException), and LastFetched is updated. Any other
+        /// failure is an ApplicationException.
         /// </summary>
         public static string DownloadSource(string sourcePath, int id, string target, DownloadMode mode, DTO.Source source, CancellationToken token, bool checkTimestamp)
         {
             token.ThrowIfCancellationRequested();
-            DTO.Authentication authentication = source.DtoAuthentication;
-            DateTime? lastFetched = checkTimestamp ? source.LastFetched : null;
-            Uri uri = new Uri(sourcePath);
-            if (uri.Scheme == Uri.UriSchemeFile)
-            {
-                NetworkDrive networkDrive = null;
-                if (authentication != null && authentication.AuthenticationEnabled)
-                {
-                    networkDrive = new NetworkDrive { ShareName = Path.GetDirectoryName(sourcePath) };
-                    networkDrive.MapDrive(authentication.UserId, authentication.PassWord);
-                }
-                try
-                {
-                    DateTime modified = File.GetLastWriteTime(sourcePath);
-                    if (lastFetched.HasValue && modified <= lastFetched.Value)
-                        throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched.Value);
-                    File.Copy(sourcePath, target, true);
-                    if (checkTimestamp)
-                        source.LastFetched = modified;
-                }
-                finally
-                {
-                    if (networkDrive != null)
-                        networkDrive.UnMapDrive();
-                }
-                return target;
-            }
-
-            WebRequest request = WebRequest.Create(uri);
-            if (source.TimeoutSec > 0)
-                request.Timeout = source.TimeoutSec * 1000;
-            if (authentication != null && authentication.AuthenticationEnabled)
-                request.Credentials = FileRequestUtil.CreateCredentials(authentication.UserId, authentication.PassWord);
-            DTO.Proxy proxy = source.DtoProxy;
-            if (proxy != null && proxy.ProxyEnabled)
-            {
-                var proxyUri = new UriBuilder(proxy.ProxyAddress);
-                if (proxy.ProxyPort != null)
-                    proxyUri.Port = proxy.ProxyPort.Value;
-                request.Proxy = proxy.ProxyAuthenticationEnabled
-                    ? FileRequestUtil.CreateProxy(proxyUri.Uri.ToString(), proxy.ProxyUserName, proxy.ProxyPassword)
-                    : FileRequestUtil.CreateProxy(proxyUri.Uri.ToString(), null, null);
-            }
-            var httpRequest = request as HttpWebRequest;
-            if (httpRequest != null && lastFetched.HasValue)
-                httpRequest.IfModifiedSince = lastFetched.Value;
             try
             {
-                using (token.Register(request.Abort))
-                using (WebResponse response = request.GetResponse())
+                DTO.Authentication authentication = source.DtoAuthentication;
+                DateTime? lastFetched = checkTimestamp ? source.LastFetched : null;
+                Uri uri = new Uri(sourcePath);
+                if (uri.Scheme == Uri.UriSchemeFile)
                 {
-                    var httpResponse = response as HttpWebResponse;
-                    DateTime modified = httpResponse != null ? httpResponse.LastModified : DateTime.Now;
-                    if (httpResponse == null && lastFetched.HasValue && response is FtpWebResponse ftpResponse && ftpResponse.LastModified <= lastFetched.Value)
-                        throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched.Value);
-                    FileRequestUtil.WriteStreamToFile(response.GetResponseStream(), target);
-                    if (checkTimestamp)
-                        source.LastFetched = modified;
+                    NetworkDrive networkDrive = null;
+                    if (authentication != null && authentication.AuthenticationEnabled)
+                    {
+                        networkDrive = new NetworkDrive { ShareName = Path.GetDirectoryName(sourcePath) };
+                        networkDrive.MapDrive(authentication.UserId, authentication.PassWord);
+                    }
+                    try
+                    {
+                        DateTime modified = File.GetLastWriteTime(sourcePath);
+                        if (lastFetched.HasValue && modified <= lastFetched.Value)
+                            throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched.Value);
+                        File.Copy(sourcePath, target, true);
+                        if (checkTimestamp)
+                            source.LastFetched = modified;
+                    }
+                    finally
+                    {
+                        if (networkDrive != null)
+                            networkDrive.UnMapDrive();
+                    }
+                    return target;
+                }
+
+                WebRequest request = WebRequest.Create(uri);
+                if (source.TimeoutSec > 0)
+                    request.Timeout = source.TimeoutSec * 1000;
+                if (authentication != null && authentication.AuthenticationEnabled)
+                    request.Credentials = FileRequestUtil.CreateCredentials(authentication.UserId, authentication.PassWord);
+                DTO.Proxy proxy = source.DtoProxy;
+                if (proxy != null && proxy.ProxyEnabled)
+                {
+                    var proxyUri = new UriBuilder(proxy.ProxyAddress);
+                    if (proxy.ProxyPort != null)
+                        proxyUri.Port = proxy.ProxyPort.Value;
+                    request.Proxy = proxy.ProxyAuthenticationEnabled
+                        ? FileRequestUtil.CreateProxy(proxyUri.Uri.ToString(), proxy.ProxyUserName, proxy.ProxyPassword)
+                        : FileRequestUtil.CreateProxy(proxyUri.Uri.ToString(), null, null);
+                }
+                var httpRequest = request as HttpWebRequest;
+                if (httpRequest != null && lastFetched.HasValue)
+                    httpRequest.IfModifiedSince = lastFetched.Value;
+                try
+                {
+                    using (token.Register(request.Abort))
+                    using (WebResponse response = request.GetResponse())
+                    {
+                        var httpResponse = response as HttpWebResponse;
+                        DateTime modified = httpResponse != null ? httpResponse.LastModified : DateTime.Now;
+                        if (httpResponse == null && lastFetched.HasValue && response is FtpWebResponse ftpResponse && ftpResponse.LastModified <= lastFetched.Value)
+                            throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched.Value);
+                        FileRequestUtil.WriteStreamToFile(response.GetResponseStream(), target);
+                        if (checkTimestamp)
+                            source.LastFetched = modified;
+                    }
+                }
+                catch (WebException ex) when (ex.Response is HttpWebResponse r && r.StatusCode == HttpStatusCode.NotModified)
+                {
+                    throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched);
                 }
             }
-            catch (WebException ex) when (ex.Response is HttpWebResponse r && r.StatusCode == HttpStatusCode.NotModified)
+            catch (FileNotModifiedException)
             {
-                throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched);
+                throw;
+            }
+            catch (Exception ex)
+            {
+                // Cancellation aborts the request; it is rethrown as such, not as a failed download.
+                token.ThrowIfCancellationRequested();
+                throw new ApplicationException("Failed to download source " + sourcePath + ". Error: " + ex.Message);
             }
             token.ThrowIfCancellationRequested();
             return target;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
-using DTO;
 using DTO.Constants;
 using DTO.Enums;
 using Cylerio.CommonLibrary.Extensions;
@@ -35,10 +34,10 @@ namespace BL.Filters
             string downloadMode = filter.GetPropertyByEnum(PropertyDefName.EsDownloadMode).PropertyValue;
             bool json = downloadMode == DownloadModeConstants.RestApiJson;
 
-            List<RealSource> items = SourceProcessor.FindEmbeddedSources(file, dtoSource, isRegExpr, searchPattern);
+            List<DTO.RealSource> items = SourceProcessor.FindEmbeddedSources(file, dtoSource, isRegExpr, searchPattern);
             string cacheDir = MainConfiguration.GetByKeyAsEnum(MainConfigKey.CacheDirectory).Value;
             int itemNumber = 0;
-            foreach (RealSource item in items)
+            foreach (DTO.RealSource item in items)
             {
                 token.ThrowIfCancellationRequested();
                 itemNumber++;
@@ -58,8 +57,6 @@ namespace BL.Filters
                         item.TargetPath = item.SourcePath;
                         using (StreamReader reader = Common.GetContainerStream(downloaded))
                             item.Data = reader.ReadToEnd();
-                        if (json)
-                            item.Data = new System.Xml.XmlDocument { InnerXml = item.Data }.DocumentElement.OuterXml;
                     }
                     else
                     {
@@ -102,7 +99,7 @@ namespace BL.Filters
                 return;
             }
 
-            RestApiData restApiData = new RestApiData
+            DTO.RestApiData restApiData = new DTO.RestApiData
             {
                 Url = url + item,
                 Verb = filter.GetPropertyByEnum(PropertyDefName.ApiVerb).PropertyValue,
@@ -118,7 +115,7 @@ namespace BL.Filters
             else if (oauth2Mode == "custom")
             {
                 restApiData.OAuth2Enabled = true;
-                restApiData.Oauth2Data = new Oauth2Data
+                restApiData.Oauth2Data = new DTO.Oauth2Data
                 {
                     Url = filter.GetPropertyByEnum(PropertyDefName.ApiOauth2Url).PropertyValue,
                     Body = filter.GetPropertyByEnum(PropertyDefName.ApiOauth2Body).PropertyValue,
@@ -160,7 +157,7 @@ namespace BL.Filters
 
             if (filter.GetPropertyByEnum(PropertyDefName.EsSaveMode).PropertyValue != SaveModeEmbed)
             {
-                RealSource realSource = new RealSource { ContainerPath = "dummy.xml", SourcePath = "dummy.txt", EsiNaming = filter.GetPropertyByEnum(PropertyDefName.EsNaming).PropertyValue };
+                DTO.RealSource realSource = new DTO.RealSource { ContainerPath = "dummy.xml", SourcePath = "dummy.txt", EsiNaming = filter.GetPropertyByEnum(PropertyDefName.EsNaming).PropertyValue };
                 try
                 {
                     if (!Common.IsValidPath(Common.ApplyEsiNaming(realSource.SourcePath, realSource), ""))

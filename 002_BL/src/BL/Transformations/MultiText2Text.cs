@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace BL.Transformations
 {
-    static partial class MultiText2Text
+    static class MultiText2Text
     {
         /// <summary>
         /// Left empty, so filters of this transformation type report nothing.

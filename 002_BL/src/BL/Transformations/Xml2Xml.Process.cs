@@ -101,18 +101,9 @@ namespace BL.Transformations
             return "";
         }
 
-        /// <summary>
-        /// Jobs exported by a version whose encryption algorithm list began with "Default" (the
-        /// value TextFilters once compared with) store that name; it is Base64 now.
-        /// </summary>
+        /// <summary>XmlToXml needs no preparation on import.</summary>
         internal static string PrepareForImport(DTO.Transformation transformation)
         {
-            foreach (DTO.Filter filter in transformation.Filters.FindAll(f => f.FilterDefNameAsEnum == FilterDefName.Encryption))
-            {
-                DTO.Property algorithm = filter.GetPropertyByEnum(PropertyDefName.EncAlgorithm);
-                if (algorithm != null && algorithm.PropertyValue == "Default")
-                    algorithm.PropertyValue = EncryptionAlgorithm.Base64.ToString();
-            }
             return "";
         }
     }

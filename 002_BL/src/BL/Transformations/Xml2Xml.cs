@@ -7,7 +7,7 @@ using OfficeOpenXml.Drawing;
 
 namespace BL.Transformations
 {
-    static partial class Xml2Xml
+    static class Xml2Xml
     {
 
 
