@@ -52,7 +52,7 @@ namespace Cylerio.Tests
                 var source = (DTO.OAuth2Source)BL.Transformation.AddSource(tf, DTO.SourceKind.OAuth2, tf.DataChangedDetector);
                 source.OAuth2SourceData.Oauth2Data.AccessToken = "EAAtestpagetoken1";
                 job = SaveAndReload(job);
-            tf = job.Transformations.Single();
+                tf = job.Transformations.Single();
 
                 Run(job, tf);
 
@@ -119,6 +119,17 @@ namespace Cylerio.Tests
                 Assert.Equal(DTO.Enums.TfStatus.Ready, tf.StatusAsEnum);
                 Assert.Equal(new[] { "3;gamma" }, Take(received, 1));
                 Assert.False(received.TryTake(out string more, 500), "resent: " + more);
+
+                // Cache mode "source": an item gone from the source is forgotten and sent again
+                // when it comes back.
+                File.WriteAllText(input, "1;alpha\n3;gamma\n");
+                Run(job, tf);
+                File.WriteAllText(input, "1;alpha\n2;beta\n3;gamma\n");
+                Run(job, tf);
+
+                Assert.Equal(DTO.Enums.TfStatus.Ready, tf.StatusAsEnum);
+                Assert.Equal(new[] { "2;beta" }, Take(received, 1));
+                Assert.False(received.TryTake(out more, 500), "resent: " + more);
             }
             finally
             {

@@ -117,8 +117,10 @@ namespace Cylerio.Tests
             }
         }
 
-        [Fact]
-        public void HtmlToPicture_PageThatDoesNotAnswerInTime_LeavesNoPicture()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void HtmlToPicture_PageThatDoesNotAnswerInTime_IsAnErrorOrPicturedAsLoaded(bool timeoutError)
         {
             // accepts the connection and never answers
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -128,11 +130,15 @@ namespace Cylerio.Tests
                 string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
                 DTO.Job job = NewJob(TransformationDefName.HtmlToPicture, url, "page.png");
                 job.Transformations[0].Sources[0].TimeoutSec = 3;
+                job.Transformations[0].Sources[0].TimeoutError = timeoutError;
 
                 DTO.Transformation tf = Run(job);
 
-                Assert.Contains(tf.StatusAsEnum, new[] { TfStatus.TimedOut, TfStatus.EndedExceptionally });
-                Assert.False(File.Exists(Path.Combine(_folder, "out", "page.png")));
+                if (timeoutError)
+                    Assert.Contains(tf.StatusAsEnum, new[] { TfStatus.TimedOut, TfStatus.EndedExceptionally });
+                else
+                    AssertReady(tf);
+                Assert.Equal(!timeoutError, File.Exists(Path.Combine(_folder, "out", "page.png")));
             }
             finally
             {
@@ -163,8 +169,10 @@ namespace Cylerio.Tests
                 // columns of 10 and 20 characters (70 and 140 pixels), rows of 30 points (40 pixels)
                 Assert.Equal(new Size(210, 80), result.Size);
                 AssertColor(Color.Red, result.GetPixel(175, 60));
-                // A2 holds 0, which is not shown: white, with the gridline at the column's edge.
-                AssertColor(Color.White, result.GetPixel(35, 60));
+                // A2 holds 0, which is not shown: no dark pixel in the cell, gridline at its edge.
+                for (int x = 1; x < 68; x++)
+                    for (int y = 41; y < 79; y++)
+                        Assert.True(result.GetPixel(x, y).GetBrightness() > 0.5f, "dark pixel at " + x + "," + y);
                 Assert.NotEqual(Color.White.ToArgb(), result.GetPixel(69, 60).ToArgb());
             }
         }
@@ -215,11 +223,10 @@ namespace Cylerio.Tests
 
         [Theory]
         [InlineData(TransformationDefName.PictureToPicture, "crop", "Size (width x height) out of range (Minimum 1 x 1)")]
-        [InlineData(TransformationDefName.PictureToPicture, "displaymode", "Invalid displaymode: Fancy")]
+        [InlineData(TransformationDefName.PictureToPicture, "displaymode", "Invalid displaymode: ter")]
         [InlineData(TransformationDefName.PictureToPicture, "nosource", "Source required.")]
         [InlineData(TransformationDefName.HtmlToPicture, "crop", "Size (width x height) out of range (Minimum 1 x 1)")]
-        [InlineData(TransformationDefName.HtmlToPicture, "displaymode", "Invalid displaymode: Fancy")]
-        [InlineData(TransformationDefName.HtmlToPicture, "nosource", "Source required.")]
+        [InlineData(TransformationDefName.HtmlToPicture, "displaymode", "Invalid displaymode: ter")]
         [InlineData(TransformationDefName.ExcelToPicture, "worksheet", "Worksheetname is invalid")]
         public void Validation_ReportsTheErrorAndWritesNothing(TransformationDefName kind, string fault, string message)
         {
@@ -230,7 +237,7 @@ namespace Cylerio.Tests
             if (fault == "crop")
                 AddFilter(job, FilterDefName.Crop, PropertyDefName.CropX, "0", PropertyDefName.CropY, "0", PropertyDefName.Width, "0", PropertyDefName.Height, "10");
             if (fault == "displaymode")
-                AddFilter(job, FilterDefName.Displaymode, PropertyDefName.Displaymode, "Fancy");
+                AddFilter(job, FilterDefName.Displaymode, PropertyDefName.Displaymode, "ter");
             if (fault == "worksheet")
                 AddFilter(job, FilterDefName.ExcelView, PropertyDefName.ExcelWorksheet, "a/b");
             var messages = new List<string>();

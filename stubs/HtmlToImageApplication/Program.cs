@@ -9,7 +9,8 @@
 //
 // The picture is written as PNG. Exit codes: 0 picture written, 1 error, 2 timed out. On error
 // or time out the output file is removed, as Do_Html2Picture judges the result only by whether
-// that file exists.
+// that file exists. With "no" a time out is no error: Chromium stops loading and the part of
+// the page that has loaded is pictured (as the older in-process FormWebBrowser went on).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -35,8 +36,9 @@ namespace HtmlToImageApplication
             try
             {
                 string url = args[1];
-                // args[2] says whether a time out counts as an error; Chromium is killed at the
-                // time out and leaves nothing to picture, so it ends as a time out either way.
+                // args[2] says whether a time out counts as an error ("yes") or the page is
+                // pictured as far as it has loaded ("no").
+                bool timeoutError = args[2] != "no";
                 int timeoutSec = Int32.Parse(args[3]);
                 // Without -b the page gets 1024x768, the size FormWebBrowser (the older renderer) used.
                 int width = 1024, height = 768, waitSec = 0;
@@ -71,7 +73,7 @@ namespace HtmlToImageApplication
                     }
                 }
                 string target = user != null ? AddCredentials(new Uri(url), user, password) : url;
-                return Render(target, url, destination, timeoutSec, width, height, waitSec, proxy);
+                return Render(target, url, destination, timeoutError, timeoutSec, width, height, waitSec, proxy);
             }
             catch (Exception ex)
             {
@@ -89,7 +91,7 @@ namespace HtmlToImageApplication
                 + uri.Authority + uri.PathAndQuery + uri.Fragment;
         }
 
-        static int Render(string target, string url, string destination, int timeoutSec, int width, int height, int waitSec, string proxy)
+        static int Render(string target, string url, string destination, bool timeoutError, int timeoutSec, int width, int height, int waitSec, string proxy)
         {
             // Chromium picks the picture format by the extension, so it writes into its own
             // temporary folder and the picture is copied to the output file afterwards.
@@ -101,6 +103,11 @@ namespace HtmlToImageApplication
             arguments.AppendFormat(" --user-data-dir=\"{0}\" --window-size={1},{2} --screenshot=\"{3}\"", profileDir, width, height, screenshot);
             if (waitSec > 0)
                 arguments.AppendFormat(" --virtual-time-budget={0}", waitSec * 1000);
+            // Chromium stops loading at its --timeout and still takes the screenshot. It stops
+            // 2 s early (at least 1 s in), so the picture is written before Do_Html2Picture ends
+            // this process at the same time out.
+            if (!timeoutError)
+                arguments.AppendFormat(" --timeout={0}", Math.Max(1, timeoutSec - 2) * 1000);
             if (proxy != null)
                 arguments.AppendFormat(" --proxy-server=\"{0}\"", proxy);
             arguments.AppendFormat(" \"{0}\"", target);

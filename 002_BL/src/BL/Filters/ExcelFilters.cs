@@ -30,7 +30,7 @@ namespace BL.Filters
 
             // The picture cannot keep the workbook's extension: a name without a picture extension
             // gets ".jpg", e.g. "sales.xls" becomes "sales.xls.jpg".
-            if (!new[] { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tif", ".tiff" }.Contains(Path.GetExtension(targetFileName).ToLowerInvariant()))
+            if (!WebpageFilters.PictureExtensions.Contains(Path.GetExtension(targetFileName).ToLowerInvariant()))
                 targetFileName += ".jpg";
 
             realSource.TargetPath = Path.Combine(workFolder, targetFileName);

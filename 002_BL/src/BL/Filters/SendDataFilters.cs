@@ -17,9 +17,9 @@ namespace BL.Filters
         /// Sends the source's data to the target of the transformation's SendData settings, as one
         /// item identified by the source path or, with a DataSelection search pattern, one item per
         /// match identified by the group named in UniqueIdentifier (else by the whole match). In
-        /// execution mode "once" each item sent is recorded as an executed item and not sent again
-        /// (the records go with the transformation, or after ExpirationInterval days in cache mode
-        /// "time": CacheCleaner).
+        /// execution mode "once" each item sent is recorded as an executed item and not sent again;
+        /// in cache mode "source" the records of items no longer in the source are deleted after
+        /// each run, in cache mode "time" after ExpirationInterval days (CacheCleaner).
         /// </summary>
         internal static void ApplyFilters(DTO.Transformation dtoTransformation, DTO.Source accessSource, DTO.RealSource realSource, CancellationToken token)
         {
@@ -57,6 +57,11 @@ namespace BL.Filters
                 if (once)
                     ExecutedItem.Insert(new DTO.ExecutedItem { TransformationId = dtoTransformation.Id, UniqueId = item.Key, ExecutionDateTime = DateTime.UtcNow });
             }
+
+            if (once && filter.GetPropertyByEnum(PropertyDefName.CacheMode).PropertyValue == "source")
+                foreach (string uniqueId in ExecutedItem.GetByTransformationId(dtoTransformation.Id))
+                    if (!items.Exists(i => i.Key == uniqueId))
+                        ExecutedItem.DeleteByTransformationIdAndUniqueId(dtoTransformation.Id, uniqueId);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using BL.Transformations;
 using DTO.Enums;
@@ -10,6 +11,9 @@ namespace BL.Filters
   [System.Runtime.InteropServices.ComVisible(false)]
   public static class WebpageFilters
     {
+        // the extensions a picture target keeps (ExcelFilters too); any other name gets ".jpg"
+        internal static readonly string[] PictureExtensions = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".raw", ".tif", ".tiff" };
+
         internal static string ApplyFilters(DTO.Transformation dtoTransformation, DTO.Source accessSource,  DTO.RealSource realSource, CancellationToken token)
         {
             token.ThrowIfCancellationRequested();
@@ -26,7 +30,7 @@ namespace BL.Filters
                 targetFileName = Common.ApplyWildcardNaming(realSource.SourcePath, dtoTransformation.FileName, realSource.SourceNumber);
             else targetFileName = Common.ApplyEsiNaming(baseFileName, realSource);
 
-            if (! Path.HasExtension(targetFileName ) || !(".jpg.jpeg.png.bmp.gif.raw.tiff").Contains(Path.GetExtension(targetFileName) ) )
+            if (! Path.HasExtension(targetFileName ) || !PictureExtensions.Contains(Path.GetExtension(targetFileName).ToLowerInvariant() ) )
                targetFileName += ".jpg";
 
             realSource.TargetPath = Path.Combine(localCacheDir, targetFileName);

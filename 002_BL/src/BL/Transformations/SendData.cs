@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Cylerio.CommonLibrary.Extensions;
 using DTO.Enums;
@@ -22,8 +21,8 @@ namespace BL.Transformations
         }
 
         /// <summary>
-        /// Requires one valid source, at most one filter and a complete target; returns an empty
-        /// string when valid.
+        /// Requires one valid source, at most one filter and a target address or URL; returns an
+        /// empty string when valid.
         /// </summary>
         internal static string Validate(DTO.Transformation transformation)
         {
@@ -40,47 +39,20 @@ namespace BL.Transformations
                     message.AppendLine(@"Repaired: ");
                     message.AppendLine(repaired);
                 }
-                else
-                {
-                    // DataSelection: the search pattern is a regular expression, the unique
-                    // identifier the name of one of its groups.
-                    var filter = transformation.Filters[0];
-                    var findString = filter.GetPropertyByEnum(PropertyDefName.FindString).PropertyValue;
-                    var uniqueIdentifier = filter.GetPropertyByEnum(PropertyDefName.UniqueIdentifier).PropertyValue;
-                    if (!findString.IsNullOrBlanc())
-                    {
-                        var regexError = Common.ValidateRegex(findString);
-                        message.Append(regexError);
-                        if (regexError.IsNullOrBlanc() && !uniqueIdentifier.IsNullOrBlanc() && Array.IndexOf(new Regex(findString).GetGroupNames(), uniqueIdentifier) < 0)
-                            message.AppendLine("Unique identifier must be the name of a group in the search pattern.");
-                    }
-                }
             }
 
             DTO.SendData sendData = transformation.SendData;
             if (sendData == null)
                 message.AppendLine("No target specified");
-            else
+            else if (sendData.ProtocolType == ProtocolType.Tcp)
             {
-                if (sendData.TimeoutSec < 1)
-                    message.AppendLine("Timeout value must be at least 1 second.");
-                if (sendData.ProtocolType == ProtocolType.Tcp)
-                {
-                    if (sendData.TcpData.IpAddress.IsNullOrBlanc())
-                        message.AppendLine("IP address is empty.");
-                    if (sendData.TcpData.Port < 1 || sendData.TcpData.Port > 65535)
-                        message.AppendLine("Port must be between 1 and 65535.");
-                }
-                else
-                {
-                    if (sendData.RestApiData.Url.IsNullOrBlanc())
-                        message.AppendLine("Url is empty.");
-                    if (sendData.RestApiData.Verb != "POST" && sendData.RestApiData.Verb != "PUT")
-                        message.AppendLine("Verb must be POST or PUT to send data.");
-                    if (sendData.RestApiData.OAuth2Enabled && sendData.RestApiData.Oauth2Data.Url.IsNullOrBlanc())
-                        message.AppendLine("OAuth2 Url is empty.");
-                }
+                if (sendData.TcpData.IpAddress.IsNullOrBlanc())
+                    message.AppendLine("IP address is empty.");
+                if (sendData.TcpData.Port == 0)
+                    message.AppendLine("Port is empty.");
             }
+            else if (sendData.RestApiData.Url.IsNullOrBlanc())
+                message.AppendLine("Url is empty.");
 
             if (message.Length > 0)
             {
