@@ -106,7 +106,26 @@ namespace Cylerio.Tests
             Assert.Contains("No Twitter account specified", tf.StatusInfo);
         }
 
-        private DTO.Job NewTwitterToXmlJob(DTO.TwitterAccount account, string outputType)
+        /// <summary>
+        /// With "Exclude replies" left at its default the search (here also lang:en) leaves out the
+        /// reply of the two #CityLibrary statuses.
+        /// </summary>
+        [Fact]
+        public void TwitterToXml_LeavesOutRepliesByDefault()
+        {
+            NewDatabase();
+            DTO.Job job = NewTwitterToXmlJob(SaveAccount("mediaserver_test", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret), "json", false);
+            job.Transformations[0].Filters[0].GetPropertyByEnum(DTO.Enums.PropertyDefName.TwitterLanguage).PropertyValue = "en";
+
+            DTO.Transformation tf = Run(Save(job));
+
+            Assert.Equal(DTO.Enums.TfStatus.Ready, tf.StatusAsEnum);
+            string xml = File.ReadAllText(Path.Combine(_folder, "out", "tweets.xml"));
+            Assert.Contains("1335860000000000001", xml);
+            Assert.DoesNotContain("1335930000000000002", xml);
+        }
+
+        private DTO.Job NewTwitterToXmlJob(DTO.TwitterAccount account, string outputType, bool includeReplies = true)
         {
             DTO.Job job = NewJob("Twitter search", DTO.Enums.TransformationDefName.TwitterToXml, account);
             DTO.Transformation tf = job.Transformations[0];
@@ -114,7 +133,8 @@ namespace Cylerio.Tests
             DTO.Filter search = tf.Filters.Single(f => f.FilterDefNameAsEnum == DTO.Enums.FilterDefName.TwitterSearch);
             search.GetPropertyByEnum(DTO.Enums.PropertyDefName.TwitterHashTags).PropertyValue = "CityLibrary";
             search.GetPropertyByEnum(DTO.Enums.PropertyDefName.TwitterOutputFormat).PropertyValue = outputType;
-            search.GetPropertyByEnum(DTO.Enums.PropertyDefName.TwitterReplies).PropertyValue = "False";
+            if (includeReplies)
+                search.GetPropertyByEnum(DTO.Enums.PropertyDefName.TwitterReplies).PropertyValue = "False";
             return Save(job);
         }
 
@@ -160,6 +180,18 @@ namespace Cylerio.Tests
             Assert.StartsWith("The Twitter stream refused the connection: 401", tf.StatusInfo);
             Assert.Contains("Could not authenticate you.", tf.StatusInfo);
             Assert.Equal(0, Count(target, "SELECT COUNT(*) FROM Tweets"));
+        }
+
+        [Fact]
+        public void TwitterToDatabase_RefusesAnAccountAnotherJobStreams()
+        {
+            NewDatabase();
+            DTO.TwitterAccount account = SaveAccount("mediaserver_test", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret);
+            NewTwitterToDatabaseJob(account, TestDatabase.Create());
+
+            DTO.Job second = NewTwitterToDatabaseJob(account, TestDatabase.Create());
+
+            Assert.Contains("This Twitter account is already in use (see job: Twitter stream)", BL.Transformation.Validate(second.Transformations[0]));
         }
 
         /// <summary>

@@ -41,8 +41,6 @@ namespace Stubs
         /// <summary>"http://127.0.0.1:port/" once started.</summary>
         public string BaseUrl { get; private set; }
 
-        public int Port { get; private set; }
-
         /// <summary>Where each request is written as one line ("GET /path?query -> 200"); none when null.</summary>
         public TextWriter Log
         {
@@ -68,7 +66,6 @@ namespace Stubs
                     continue;
                 }
                 _listener = listener;
-                Port = port;
                 BaseUrl = "http://127.0.0.1:" + port + "/";
                 break;
             }
@@ -165,7 +162,9 @@ namespace Stubs
                 case "/1.1/application/rate_limit_status.json":
                     return TwitterRateLimitStatus(request, response);
                 case "/1.1/statuses/filter.json":
-                    return TwitterStream(request, response);
+                    if (request.Method == "POST")
+                        return TwitterStream(request, response);
+                    break;
                 case "/oauth/request_token":
                     return OAuthRequestToken(request, response);
                 case "/oauth/authorize":

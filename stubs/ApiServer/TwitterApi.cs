@@ -44,8 +44,7 @@ namespace Stubs
             JObject account = Authenticate(request, response, out int status);
             if (account == null)
                 return status;
-            if (!CountCall(account, "search", "/search/tweets", response, out status))
-                return status;
+            CountCall(account, "search", "/search/tweets");
 
             string q = request["q"];
             if (String.IsNullOrWhiteSpace(q))
@@ -102,7 +101,9 @@ namespace Stubs
 
         /// <summary>
         /// Twitter's search syntax: terms must all match; "a OR b" either; "-term" must not;
-        /// "exact phrase"; from:name and to:name. A term matches a whole word of the text, case ignored.
+        /// "exact phrase"; from:name and to:name; lang:xx, geocode:lat,long,radius(km|mi),
+        /// since:yyyy-mm-dd, filter:retweets and filter:replies. A word matches a whole word of the
+        /// text, case ignored.
         /// </summary>
         private static Func<JObject, bool> QueryMatcher(string q)
         {
@@ -136,8 +137,57 @@ namespace Stubs
                 return status => String.Equals((string)status.SelectToken("user.screen_name"), token.Substring(5), StringComparison.OrdinalIgnoreCase);
             if (token.StartsWith("to:", StringComparison.OrdinalIgnoreCase))
                 return status => String.Equals((string)status["in_reply_to_screen_name"], token.Substring(3), StringComparison.OrdinalIgnoreCase);
+            if (token.StartsWith("lang:", StringComparison.OrdinalIgnoreCase))
+                return status => String.Equals((string)status["lang"], token.Substring(5), StringComparison.OrdinalIgnoreCase);
+            if (token.StartsWith("since:", StringComparison.OrdinalIgnoreCase))
+            {
+                DateTime since = DateTime.ParseExact(token.Substring(6), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+                return status => CreatedAt(status) >= since;
+            }
+            if (token.StartsWith("geocode:", StringComparison.OrdinalIgnoreCase))
+            {
+                string[] parts = token.Substring(8).Split(',');
+                double latitude = Double.Parse(parts[0], CultureInfo.InvariantCulture), longitude = Double.Parse(parts[1], CultureInfo.InvariantCulture);
+                double radiusKm = Double.Parse(parts[2].Substring(0, parts[2].Length - 2), CultureInfo.InvariantCulture) * (parts[2].EndsWith("mi", StringComparison.OrdinalIgnoreCase) ? 1.609344 : 1);
+                return status =>
+                {
+                    double[] point = PointOf(status);
+                    return point != null && DistanceKm(point[1], point[0], latitude, longitude) <= radiusKm;
+                };
+            }
+            if (token.Equals("filter:retweets", StringComparison.OrdinalIgnoreCase))
+                return status => status["retweeted_status"] != null && status["retweeted_status"].Type != JTokenType.Null;
+            if (token.Equals("filter:replies", StringComparison.OrdinalIgnoreCase))
+                return status => status["in_reply_to_status_id"] != null && status["in_reply_to_status_id"].Type != JTokenType.Null;
             Regex word = WordRegex(token.Trim('"'));
             return status => word.IsMatch(TextOf(status));
+        }
+
+        private static DateTime CreatedAt(JObject status)
+        {
+            return DateTimeOffset.ParseExact((string)status["created_at"], "ddd MMM dd HH:mm:ss zzz yyyy", CultureInfo.InvariantCulture).UtcDateTime;
+        }
+
+        /// <summary>
+        /// The status's place as [longitude, latitude]: its coordinates, else the middle of its
+        /// place's bounding box; null when it has neither.
+        /// </summary>
+        private static double[] PointOf(JObject status)
+        {
+            if (status.SelectToken("coordinates.coordinates") is JArray point)
+                return new[] { (double)point[0], (double)point[1] };
+            if (status.SelectToken("place.bounding_box.coordinates[0]") is JArray box && box.Count > 0)
+                return new[] { box.Average(c => (double)c[0]), box.Average(c => (double)c[1]) };
+            return null;
+        }
+
+        /// <summary>Great-circle distance (haversine, earth radius 6371 km).</summary>
+        private static double DistanceKm(double latitude1, double longitude1, double latitude2, double longitude2)
+        {
+            double toRadians = Math.PI / 180;
+            double a = Math.Pow(Math.Sin((latitude2 - latitude1) * toRadians / 2), 2) +
+                Math.Cos(latitude1 * toRadians) * Math.Cos(latitude2 * toRadians) * Math.Pow(Math.Sin((longitude2 - longitude1) * toRadians / 2), 2);
+            return 2 * 6371 * Math.Asin(Math.Sqrt(a));
         }
 
         private static Regex WordRegex(string words)
@@ -190,8 +240,7 @@ namespace Stubs
             JObject account = Authenticate(request, response, out int status);
             if (account == null)
                 return status;
-            if (!CountCall(account, "application", "/application/rate_limit_status", response, out status))
-                return status;
+            CountCall(account, "application", "/application/rate_limit_status");
 
             string[] wanted = request["resources"]?.Split(',').Select(r => r.Trim()).ToArray();
             var resources = new JObject();
@@ -220,28 +269,14 @@ namespace Stubs
 
         /// <summary>
         /// Counts a call in the account's 15-minute window of a resource that has a limit in the data
-        /// file; past the limit the call gets 429 "Rate limit exceeded".
+        /// file, for the remaining calls the rate limit status answers.
         /// </summary>
-        private bool CountCall(JObject account, string category, string resource, HttpListenerResponse response, out int status)
+        private void CountCall(JObject account, string category, string resource)
         {
-            status = 0;
-            JToken limit = _twitter.SelectToken("rate_limits." + category)?[resource];
-            if (limit == null)
-                return true;
-            RateWindow window;
+            if (_twitter.SelectToken("rate_limits." + category)?[resource] == null)
+                return;
             lock (_lock)
-            {
-                window = Window(account, resource);
-                window.Used++;
-            }
-            int remaining = (int)limit - window.Used;
-            response.Headers["x-rate-limit-limit"] = ((int)limit).ToString(CultureInfo.InvariantCulture);
-            response.Headers["x-rate-limit-remaining"] = Math.Max(0, remaining).ToString(CultureInfo.InvariantCulture);
-            response.Headers["x-rate-limit-reset"] = Epoch(window.Start.AddMinutes(15)).ToString(CultureInfo.InvariantCulture);
-            if (remaining >= 0)
-                return true;
-            status = TwitterError(response, 429, 88, "Rate limit exceeded");
-            return false;
+                Window(account, resource).Used++;
         }
 
         private RateWindow Window(JObject account, string resource)
@@ -266,8 +301,10 @@ namespace Stubs
 
         /// <summary>
         /// The filter stream: writes each status that matches track (comma-separated phrases, each
-        /// phrase's words all in the text) or follow (user ids) as one JSON object a line, then keeps
-        /// the connection open with blank keep-alive lines until the client closes it or the server stops.
+        /// phrase's words all in the text), follow (user ids) or locations (bounding boxes
+        /// sw-long,sw-lat,ne-long,ne-lat around its place), and is in one of the languages when they
+        /// are given, as one JSON object a line, then keeps the connection open with blank keep-alive
+        /// lines until the client closes it or the server stops.
         /// </summary>
         private int TwitterStream(Request request, HttpListenerResponse response)
         {
@@ -278,7 +315,10 @@ namespace Stubs
             var phrases = (request["track"] ?? "").Split(',').Where(p => p.Trim().Length > 0)
                 .Select(p => p.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(WordRegex).ToList()).ToList();
             var follow = (request["follow"] ?? "").Split(',').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
-            if (phrases.Count == 0 && follow.Count == 0)
+            double[] corners = (request["locations"] ?? "").Split(',').Where(c => c.Trim().Length > 0).Select(c => Double.Parse(c, CultureInfo.InvariantCulture)).ToArray();
+            var boxes = Enumerable.Range(0, corners.Length / 4).Select(i => corners.Skip(4 * i).Take(4).ToArray()).ToList();
+            var languages = (request["language"] ?? "").Split(',').Select(l => l.Trim()).Where(l => l.Length > 0).ToList();
+            if (phrases.Count == 0 && follow.Count == 0 && boxes.Count == 0)
                 return Answer(response, 406, "text/plain", "No filter parameters found. Expect at least one parameter: follow track locations");
 
             response.StatusCode = 200;
@@ -290,7 +330,9 @@ namespace Stubs
                 {
                     bool tracked = phrases.Any(words => words.All(w => w.IsMatch(TextOf(s))));
                     bool followed = follow.Contains((string)s.SelectToken("user.id_str")) || follow.Contains((string)s["in_reply_to_user_id_str"]);
-                    if (tracked || followed)
+                    double[] point = PointOf(s);
+                    bool located = point != null && boxes.Any(b => point[0] >= b[0] && point[1] >= b[1] && point[0] <= b[2] && point[1] <= b[3]);
+                    if ((tracked || followed || located) && (languages.Count == 0 || languages.Contains((string)s["lang"])))
                         WriteLine(response, Shape(s, false, true, true).ToString(Formatting.None));
                 }
                 while (!_stopped.WaitOne(5000))

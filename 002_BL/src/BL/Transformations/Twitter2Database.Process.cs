@@ -15,6 +15,7 @@ namespace BL.Transformations
     /// filtered by the stream parameters, into the table of the insert query (BL.ResultStore)
     /// until the run's token is cancelled.
     /// </summary>
+    [global::System.Runtime.InteropServices.ComVisible(false)]
     public static partial class Twitter2Database
     {
         internal static void Process(DTO.Job dtoJob, DTO.Transformation dtoTransformation, CancellationToken token, bool overwriteTarget)
@@ -53,8 +54,9 @@ namespace BL.Transformations
         }
 
         /// <summary>
-        /// One source with a known Twitter account; the database connection, target table and
-        /// insert query filters; stream parameters that track, follow or locate something.
+        /// One source with a known Twitter account that no other enabled job's TwitterToDatabase
+        /// transformation uses; the database connection, target table and insert query filters;
+        /// stream parameters that track, follow or locate something.
         /// </summary>
         internal static string Validate(DTO.Transformation transformation)
         {
@@ -68,6 +70,8 @@ namespace BL.Transformations
                 sb.AppendLine("No Twitter account specified");
             else if (TwitterAccount.GetById((int)transformation.Sources[0].TwitterAccountId) == null)
                 sb.AppendLine("Invalid Twitter account (unknown)");
+            else
+                sb.Append(Twitter2Xml.ValidateAccountNotInUse(transformation, transformation.Sources[0]));
 
             string repairResult = Transformation.RepairFilters(transformation);
             if (!repairResult.IsNullOrBlanc())

@@ -63,21 +63,7 @@ namespace BL.Transformations
                     if (TwitterAccount.GetById((int)theSource.TwitterAccountId) == null)
                         sb.AppendLine("Invalid Twitter account (unknown");
                     else
-                    {
-                        // One Twitter account may feed only one TwitterToDatabase transformation
-                        // among the other jobs enabled for the configured day; one error line is
-                        // added per conflicting transformation.
-                        var allJobs = Job.GetAllEnabled(Int32.MaxValue).Where(j => j.Id != transformation.JobId); // Get all jobs for today except the current job
-                        foreach (DTO.Job j in allJobs)
-                        {
-                            var allTransformations = j.Transformations.Where(t => t.TransformationDef.TransformationDefNameAsEnum == TransformationDefName.TwitterToDatabase);
-                            foreach (DTO.Transformation t in allTransformations)
-                            {
-                                if (Transformation.GetSources(t, 0, t.DataChangedDetector).Exists(s => s.TwitterAccountId == theSource.TwitterAccountId))
-                                    sb.AppendLine("This Twitter account is already in use (see job: " + j.JobName + ")");
-                            }
-                        }
-                    }
+                        sb.Append(ValidateAccountNotInUse(transformation, theSource));
                 }
             }
 
@@ -200,6 +186,26 @@ namespace BL.Transformations
             }
             else
                 return "";
+        }
+
+        /// <summary>
+        /// One Twitter account may feed only one TwitterToDatabase transformation among the other
+        /// enabled jobs; one error line is added per conflicting transformation.
+        /// </summary>
+        internal static string ValidateAccountNotInUse(DTO.Transformation transformation, DTO.Source theSource)
+        {
+            StringBuilder sb = new StringBuilder();
+            var allJobs = Job.GetAllEnabled(Int32.MaxValue).Where(j => j.Id != transformation.JobId); // Get all enabled jobs except the current job
+            foreach (DTO.Job j in allJobs)
+            {
+                var allTransformations = j.Transformations.Where(t => t.TransformationDef.TransformationDefNameAsEnum == TransformationDefName.TwitterToDatabase);
+                foreach (DTO.Transformation t in allTransformations)
+                {
+                    if (Transformation.GetSources(t, 0, t.DataChangedDetector).Exists(s => s.TwitterAccountId == theSource.TwitterAccountId))
+                        sb.AppendLine("This Twitter account is already in use (see job: " + j.JobName + ")");
+                }
+            }
+            return sb.ToString();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace CalvoMex.ApiStream
     {
         private readonly JToken _token;
 
-        public JSONObject(JToken token)
+        private JSONObject(JToken token)
         {
             _token = token;
         }
@@ -73,11 +73,6 @@ namespace CalvoMex.ApiStream
             var jObject = _token as JObject;
             JToken value = jObject == null ? null : jObject[key];
             return value == null ? null : new JSONObject(value);
-        }
-
-        public override string ToString()
-        {
-            return _token.ToString(Formatting.None);
         }
     }
 }
