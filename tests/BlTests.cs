@@ -30,26 +30,13 @@ namespace Cylerio.Tests
             Directory.Delete(_folder, true);
         }
 
-        /// <summary>
-        /// A new database with the media server's tables (DbInfo.CreateDbTables), which the data
-        /// layer then uses. Returns its connection string.
-        /// </summary>
-        private static string NewDatabase()
-        {
-            string connectionString = TestDatabase.Create();
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.MainConfiguration.ClearCachedValues();
-            return connectionString;
-        }
 
         #region server start
 
         [Fact]
         public void ServerStart_WritesTheHeartbeatAndStopsAtTheLicenceCheck()
         {
-            string connectionString = NewDatabase();
+            string connectionString = TestDatabase.CreateMediaServer();
             var externalInterface = new RensaLin.ExternalInterface();
             externalInterface.Initialize("MySql", connectionString);
             Assert.Contains("<Error>MediaServer is not running</Error>", externalInterface.IsMediaServerRunning());
@@ -146,7 +133,7 @@ namespace Cylerio.Tests
         [Fact]
         public void ExternalInterface_StoresChangesAndDeletesAnExportedJob()
         {
-            string connectionString = NewDatabase();
+            string connectionString = TestDatabase.CreateMediaServer();
             var externalInterface = new RensaLin.ExternalInterface();
             Assert.Equal("<XML><Initialize /><Result>OK</Result></XML>", externalInterface.Initialize("MySql", connectionString));
             DTO.Job job = NewFileCopyJob("Exported job");
@@ -180,7 +167,7 @@ namespace Cylerio.Tests
         {
             var externalInterface = new RensaLin.ExternalInterface();
 
-            string reply = externalInterface.Initialize("Oracle", NewDatabase());
+            string reply = externalInterface.Initialize("Oracle", TestDatabase.CreateMediaServer());
             Assert.Contains("<Error>Unknown database type [Oracle]</Error>", reply);
             Assert.Contains("<Result>NOK</Result>", reply);
 
@@ -204,7 +191,7 @@ namespace Cylerio.Tests
         [Fact]
         public void FileCopy_CopiesTheSourceAndSkipsAnExistingTarget()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             string source = Path.Combine(_folder, "in.txt");
             File.WriteAllText(source, "first");
             DTO.Job job = NewFileCopyJob("Copy job");
@@ -243,7 +230,7 @@ namespace Cylerio.Tests
         [Fact]
         public void JobGetStatusInfo_AnswersFromThePriorityList()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             DTO.Job job = NewFileCopyJob("Status job");
             job.Id = 7;
             DTO.Transformation tf = job.Transformations[0];

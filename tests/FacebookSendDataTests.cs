@@ -23,11 +23,7 @@ namespace Cylerio.Tests
         public FacebookSendDataTests()
         {
             Directory.CreateDirectory(_folder);
-            string connectionString = TestDatabase.Create();
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.MainConfiguration.ClearCachedValues();
+            TestDatabase.CreateMediaServer();
         }
 
         public void Dispose()

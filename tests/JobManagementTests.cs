@@ -29,11 +29,7 @@ namespace Cylerio.Tests
             Directory.CreateDirectory(_folder);
             Directory.CreateDirectory(Path.Combine(_folder, "cache"));
             Directory.CreateDirectory(Path.Combine(_folder, "publish"));
-            string connectionString = TestDatabase.Create();
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.MainConfiguration.ClearCachedValues();
+            TestDatabase.CreateMediaServer();
             DAL.PropertyDef.ResetList();
             SetConfig(MainConfigKey.CacheDirectory, Path.Combine(_folder, "cache"));
             SetConfig(MainConfigKey.PublicationDirectory, Path.Combine(_folder, "publish"));

@@ -28,12 +28,7 @@ namespace Cylerio.Tests
         public PictureTests()
         {
             Directory.CreateDirectory(_folder);
-            // a new database with the media server's tables, which the data layer then uses
-            string connectionString = TestDatabase.Create();
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DatabaseType.MySql, connectionString);
-            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DatabaseType.MySql, connectionString);
-            BL.MainConfiguration.ClearCachedValues();
+            TestDatabase.CreateMediaServer();
         }
 
         public void Dispose()

@@ -30,5 +30,19 @@ namespace Cylerio.Tests
             }
             return ServerConnectionString + "Database=" + name + ";";
         }
+
+        /// <summary>
+        /// Creates a database with the media server's tables (BL.DbInfo.CreateDbTables), which the
+        /// data layer then uses, and returns its connection string.
+        /// </summary>
+        public static string CreateMediaServer()
+        {
+            string connectionString = Create();
+            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
+            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
+            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
+            BL.MainConfiguration.ClearCachedValues();
+            return connectionString;
+        }
     }
 }

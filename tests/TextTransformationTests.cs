@@ -29,11 +29,7 @@ namespace Cylerio.Tests
         public TextTransformationTests()
         {
             Directory.CreateDirectory(Path.Combine(_folder, "cache"));
-            _connectionString = TestDatabase.Create();
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DatabaseType.MySql, _connectionString);
-            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DatabaseType.MySql, _connectionString);
-            BL.MainConfiguration.ClearCachedValues();
+            _connectionString = TestDatabase.CreateMediaServer();
             DTO.MainConfiguration cacheDirectory = BL.MainConfiguration.GetByKeyAsEnum(MainConfigKey.CacheDirectory);
             cacheDirectory.Value = Path.Combine(_folder, "cache");
             BL.MainConfiguration.UpdateValue(cacheDirectory);

@@ -67,7 +67,7 @@ namespace Cylerio.Tests
         [InlineData("rss", "/rss/channel/item[2]/author", "annareads@twitter.com (Anna Reader)")]
         public void TwitterToXml_WritesTheSearchInTheOutputFormat(string outputType, string xpath, string expected)
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             DTO.Job job = NewTwitterToXmlJob(SaveAccount("mediaserver_test", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret), outputType);
 
             DTO.Transformation tf = Run(job);
@@ -83,7 +83,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterToXml_EndsWithTheErrorOfTheTwitterApi()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
 
             DTO.Transformation tf = Run(NewTwitterToXmlJob(SaveAccount("no tokens", "", ""), "json"));
 
@@ -113,7 +113,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterToXml_LeavesOutRepliesByDefault()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             DTO.Job job = NewTwitterToXmlJob(SaveAccount("mediaserver_test", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret), "json", false);
             job.Transformations[0].Filters[0].GetPropertyByEnum(DTO.Enums.PropertyDefName.TwitterLanguage).PropertyValue = "en";
 
@@ -145,7 +145,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterToDatabase_StoresTheStreamedStatusesUntilCancelled()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             string target = TestDatabase.Create();
             DTO.Job job = NewTwitterToDatabaseJob(SaveAccount("mediaserver_test", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret), target);
             DTO.Transformation tf = job.Transformations[0];
@@ -170,7 +170,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterToDatabase_EndsWithTheRefusalOfTheStream()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             string target = TestDatabase.Create();
             DTO.Job job = NewTwitterToDatabaseJob(SaveAccount("wrong secret", TwitterApi.AccessToken, "wrong"), target);
 
@@ -185,7 +185,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterToDatabase_RefusesAnAccountAnotherJobStreams()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             DTO.TwitterAccount account = SaveAccount("mediaserver_test", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret);
             NewTwitterToDatabaseJob(account, TestDatabase.Create());
 
@@ -275,7 +275,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterAccounts_AreListedSavedAndDeleted()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             DTO.TwitterAccount second = SaveAccount("second", "t2", "s2");
             DTO.TwitterAccount first = SaveAccount("first", "t1", "s1");
 
@@ -291,7 +291,7 @@ namespace Cylerio.Tests
         [Fact]
         public void TwitterAccounts_InUseAreKeptOrResetWithTheirJobsDisabled()
         {
-            NewDatabase();
+            TestDatabase.CreateMediaServer();
             DTO.TwitterAccount account = SaveAccount("used", TwitterApi.AccessToken, TwitterApi.AccessTokenSecret);
             DTO.Job job = NewTwitterToXmlJob(account, "json");
 
@@ -338,16 +338,6 @@ namespace Cylerio.Tests
         }
 
         #endregion
-
-        /// <summary>A new media server database (DbInfo.CreateDbTables) that the data layer then uses.</summary>
-        private static void NewDatabase()
-        {
-            string connectionString = TestDatabase.Create();
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.DbInfo.CreateDbTables(DAL.DataBaseSupport.DbInfo);
-            DAL.DataBaseSupport.DbInfo = BL.DbInfo.GetDbInfo(DTO.Enums.DatabaseType.MySql, connectionString);
-            BL.MainConfiguration.ClearCachedValues();
-        }
 
         /// <summary>Saves a Twitter account and sets the application's consumer key and secret.</summary>
         private static DTO.TwitterAccount SaveAccount(string name, string accessToken, string accessTokenSecret)
