@@ -230,6 +230,10 @@ namespace Cylerio.ASE.DAL.TableAdapters
 					{
 						while (reader.Read())
 						{
+							if (reader.IsDBNull(0))
+							{
+								continue;
+							}
 							var serverId = reader.GetInt32(0);
 							// Each AseId is listed once, in the order it is first read.
 							if (!serverIds.Contains(serverId))
@@ -270,13 +274,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
 					// Kind filter keeps rows of other kinds that share those KindIds unchanged.
 					updateQuery =
 						string.Format(
-							"UPDATE {0} SET {1}=@{1} WHERE {5} IN (SELECT TOP {4} {5} FROM {0} WHERE {2}=@{2} AND {3}=@{3} AND {1} IS NULL) AND {3}=@{3};",
+							"UPDATE {0} SET {1}=@{1} WHERE {5} IN (SELECT TOP {4} {5} FROM {0} WHERE {2}=@{2} AND {3}=@{3} AND {1} IS NULL) AND {3}=@{3} AND {2}=@{2} AND {1} IS NULL;",
 							tableName, AseIdColumnName, AlertIdColumnName, KindColumnName, numberOfRows, KindIdColumnName);
 				}
 
+				CreateParameter(command, aseId, "@" + AseIdColumnName);
 				CreateParameter(command, alertId, "@" + AlertIdColumnName);
 				CreateParameter(command, OutputTypeConverter.OutputTypeToString(kind), "@" + KindColumnName);
-				CreateParameter(command, aseId, "@" + AseIdColumnName);
 				command.CommandText = updateQuery;
 
 				return command.ExecuteNonQuery();
