@@ -83,11 +83,15 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
 		public int Delete(IList<int> idList)
 		{
+			if (idList == null || idList.Count <= 0)
+			{
+				return 0;
+			}
 			using (var connection = CreateNewConnection(true))
 			{
 				var command = connection.CreateCommand();
 
-				// A null or empty list is turned into null, which gives the delete query no
+				// A null or empty list returns above, so the delete query always gets a
 				// condition.
 				var list = (idList != null && idList.Count > 0) ? new List<object>(idList.Cast<object>()) : null;
 				string condition = CreateConditionWithInWithParametersFromList(command, tableName, IdColumnName, list);
