@@ -64,6 +64,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteByAseServers(IList<int> serverNameIdList)
         {
+            if (serverNameIdList == null || serverNameIdList.Count <= 0)
+                return 0;
             using (var conn = CreateNewConnection(true))
             {
                 var command = conn.CreateCommand();
@@ -78,6 +80,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteByTemplates(IList<int> templateIdList)
         {
+            if (templateIdList == null || templateIdList.Count <= 0)
+                return 0;
             using (var conn = CreateNewConnection(true))
             {
                 var command = conn.CreateCommand();
