@@ -95,9 +95,14 @@ namespace Cylerio.ASE.DAL.TableAdapters
 					// row gets 3.
 					query += string.Format("SELECT @{1}, @{2}, IF(MAX({3}) IS NULL, 1, 1 + MAX({3}))", names);
 				}
+				else if (databaseType == DatabaseType.MSSQL)
+				{
+					// Same rule written with the two-argument ISNULL for MSSQL.
+					query += string.Format("SELECT @{1}, @{2}, ISNULL(MAX({3}), 0) + 1", names);
+				}
 				else
 				{
-					// Same rule written with iif/ISNULL for the non-MySQL dialects.
+					// Same rule written with iif/ISNULL for the other non-MySQL dialects.
 					query += string.Format("SELECT @{1}, @{2}, iif(ISNULL(MAX({3})), 1, 1 + MAX({3}))", names);
 				}
 				// MAX over an empty set still returns one row, so the insert happens even for a
@@ -170,12 +175,16 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		/// <param name="idList">ServerNameIds</param>
 		public int DeleteByAseServers(IList<int> idList)
 		{
+			if (idList == null || idList.Count == 0)
+			{
+				return 0;
+			}
 			using (var sqlConnection = CreateNewConnection())
 			{
 				var command = sqlConnection.CreateCommand();
 
-				// An empty or null list gives an empty condition, which makes this delete every
-				// row in the table.
+				// An empty or null list would give an empty condition, so such a list returns
+				// early above.
 				var condition = CreateConditionWithInWithParametersFromList(command, tableName,
 				                                                            ServerNameIdColumnName, idList);
 
@@ -192,6 +201,10 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		/// <param name="idList">ServerNameIds</param>
 		public int DeleteByBackupAseServers(IList<int> idList)
 		{
+			if (idList == null || idList.Count == 0)
+			{
+				return 0;
+			}
 			using (var sqlConnection = CreateNewConnection())
 			{
 				var command = sqlConnection.CreateCommand();
