@@ -319,8 +319,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
         {
             using (var connection = CreateNewConnection(true))
             {
-                var alertEmailTemplateColumnName3_0_3_2_1 = "EmailAlertTemple";
-                var mailEmailTemplateColumnName3_0_3_2_1 = "EmailMailTemplateColumn";
+                var alertEmailTemplateColumnName3_0_3_2_1 = "EmailAlertTemplate";
+                var mailEmailTemplateColumnName3_0_3_2_1 = "EmailMailTemplate";
                 var newsletterEmailTemplateColumnName3_0_3_2_1 = "EmailNewsletterTemplate";                
 
                 var command = connection.CreateCommand();
