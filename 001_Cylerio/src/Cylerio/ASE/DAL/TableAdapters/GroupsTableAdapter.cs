@@ -468,9 +468,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
             }
 
             // This starts from Sites, so a site with no groups still gives a row with a NULL group
-            // id. The (int) cast in CreateGroupList would throw on such a row, unless the filters
-            // have removed it.
-            string query = string.Format("SELECT {0}.*, {3}.{4}, {6}.{8}, {6}.{14}, {6}.{15}, {6}.{9}, {10}.{12} FROM ((({6} LEFT JOIN {3} ON {6}.{7}={3}.{4}) LEFT JOIN {0} ON {3}.{5}={0}.{1}) LEFT JOIN {10} ON {0}.{2}={10}.{11}) {13} ORDER BY {6}.{9}, {0}.{1};",
+            // id. Such rows are skipped below and in CreateGroupList.
+            string query = string.Format("SELECT {0}.*, {3}.{4}, {6}.{8}, {6}.{14}, {6}.{15}, {6}.{9}, {10}.{12} FROM ((({6} LEFT JOIN {3} ON {6}.{7}={3}.{4}) LEFT JOIN {0} ON {3}.{5}={0}.{1}) LEFT JOIN {10} ON {0}.{2}={10}.{11}) {13} ORDER BY {0}.{1}, {6}.{9};",
                 tableName,
                 IdColumnName,
                 DomainIdColumnName,
@@ -503,6 +502,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
             for (int i = 0; table.Rows != null && i < table.Rows.Count; i++)
             {
                 DataRow row = table.Rows[i];
+                if (row.IsNull(IdColumnName))
+                    continue;
 
                 if (!row.IsNull(sitesTable.DefaultGroupIdColumn.ColumnName) && (int)row[sitesTable.DefaultGroupIdColumn.ColumnName] != (int)row[IdColumnName])
                     row[sitesTable.DefaultGroupIdColumn.ColumnName] = DBNull.Value;
@@ -853,6 +854,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
             {
                 foreach (DataRow row in table.Rows)
                 {
+                    if (row.IsNull(IdColumnName))
+                        continue;
                     int groupId = (int)row[IdColumnName];
                     // A repeat id is another site row of the group already built, so only its site
                     // ids are added.
