@@ -258,9 +258,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
             {
                 DbCommand command = dbConnection.CreateCommand();
 
-                // Empty or null idList gives no WHERE clause, so the DELETE would affect every row
-                // of the table.
+                // Empty or null idList gives no WHERE clause, so nothing is deleted and 0 is
+                // returned.
                 string cond = CreateConditionWithInWithParametersFromList(command, tableName, IdColumnName, idList);
+                if (string.IsNullOrEmpty(cond))
+                {
+                    return 0;
+                }
 
                 string sqlString = queryBuilder.CreateDeleteQuery(tableName, cond);
                 command.CommandText = sqlString;
