@@ -518,11 +518,10 @@ namespace Cylerio.ASE.DAL.TableAdapters
                     }
                     else
                     {
-                        // Other databases have no offset here. TOP fetches startIndex + count rows
-                        // and the page is cut out in memory below, so startIndex 20 with count 10
-                        // reads 30 rows and keeps the last 10. The count is on joined rows, one
-                        // per smartphone and group pair, not on smartphones.
-                        string query = string.Format("SELECT TOP {6} {0}.*,{2}.{4} FROM {2} RIGHT JOIN {0} ON {2}.{3}={0}.{1} {5} ORDER BY {1},{2}.{4};", tableName, _idColumnName, skDataTable.TableName, skDataTable.SmartphoneIdColumn.ColumnName, groupIdColumnName, conditions, startIndex.Value + count.Value);
+                        // Other databases have no offset here. All matching rows are read and the
+                        // page is cut out in memory below, after the rows are merged per
+                        // smartphone, so startIndex and count are counted in smartphones.
+                        string query = string.Format("SELECT {0}.*,{2}.{4} FROM {2} RIGHT JOIN {0} ON {2}.{3}={0}.{1} {5} ORDER BY {1},{2}.{4};", tableName, _idColumnName, skDataTable.TableName, skDataTable.SmartphoneIdColumn.ColumnName, groupIdColumnName, conditions);
                         command.CommandText = query;
                         using (DbDataAdapter smartphoneDataAdapter = CreateDataAdapter())
                         {
@@ -534,8 +533,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
                         {
                             if (startIndex.Value < fullList.Count)
                             {
-                                // Merging the group rows leaves fullList with at most startIndex +
-                                // count items, so the range is clamped to what is left. For
+                                // The range is clamped to what is left. For
                                 // example, 25 items, startIndex 20 and count 10 gives Min(10, 5) =
                                 // 5.
                                 int maxNeeded = Math.Min(count.Value, (fullList.Count - startIndex.Value));
