@@ -156,7 +156,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
         /// </summary>
         public int RemoveSocialMediaAccountFromGroups(List<int> socialMediaAccountIdList, List<int> groupIdList)
         {
-            if (socialMediaAccountIdList == null || socialMediaAccountIdList.Count < 1)
+            if (socialMediaAccountIdList == null || socialMediaAccountIdList.Count < 1 || groupIdList == null || groupIdList.Count < 1)
             {
                 return 0;
             }
