@@ -153,6 +153,8 @@ namespace BL
             }
             catch (WebException we)
             {
+                using (we.Response)
+                {
                 string message = null;
                 if (we.Response != null)
                 {
@@ -176,6 +178,13 @@ namespace BL
                             }
                             catch (WebException ex)
                             {
+                                using (ex.Response)
+                                {
+                                var retryResponse = ex.Response as HttpWebResponse;
+                                if (retryResponse != null && retryResponse.StatusCode == HttpStatusCode.NotModified)
+                                {
+                                    throw new FileNotModifiedException(restApiData.Url + " has not modified since last time " + lastModified);
+                                }
                                 try
                                 {
                                     if (ex.Response != null)
@@ -188,7 +197,7 @@ namespace BL
                                     throw new ApplicationException("OAuth2 Failed: " + ex.Message);
                                 }
                                 throw new ApplicationException("OAuth2 Failed: " + ex.Message + message);
-
+                                }
                             }
                         }
                     }
@@ -210,6 +219,7 @@ namespace BL
                     throw new ApplicationException(we.Message);
                 }
                 throw new ApplicationException(we.Message + message);
+                }
             }
         }
 
