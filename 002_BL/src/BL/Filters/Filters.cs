@@ -121,7 +121,18 @@ namespace BL.Filters
                                 // Gives the cancelled filters one minute to stop. If they are
                                 // still running, the transformation fails rather than leaving a
                                 // task working on disposed token sources.
-                                if (!task.Wait(1000 * 60))
+                                bool ended;
+                                try
+                                {
+                                    ended = task.Wait(1000 * 60);
+                                }
+                                catch (AggregateException)
+                                {
+                                    // The filters ended cancelled or faulted; Wait marks a fault as
+                                    // observed, so it does not also fault the parent task.
+                                    ended = true;
+                                }
+                                if (!ended)
                                 {
                                     dtoTransformation.StatusAsEnum = TfStatus.EndedExceptionally; // too bad: could also be caused by timeout.
                                     dtoTransformation.StatusInfo = "Unable to stop running filter process";
@@ -294,6 +305,8 @@ namespace BL.Filters
             //load the original image
             //image isn't filtered-through: need to save to new name/ext. only if value isn't null!
             Image image = ImageUtils.LoadImageFromFile(sourcePath);
+            try
+            {
 
             //define the filter steps using the library functions
 
@@ -315,10 +328,13 @@ namespace BL.Filters
                             // 100x50 with thickness 4 gives 108x58. The pen is centred on the
                             // rectangle edge, hence the half-thickness offset.
                             Image borderedImage = new Bitmap(image.Width + (thickness * 2), image.Height + (thickness * 2));
-                            Graphics gfx = Graphics.FromImage(borderedImage);
-                            Pen pen = new Pen(color, thickness);
-                            gfx.DrawRectangle(pen, new Rectangle(thickness / 2, thickness / 2, borderedImage.Width - thickness, borderedImage.Height - thickness));
-                            gfx.DrawImage(image, thickness, thickness);
+                            using (Graphics gfx = Graphics.FromImage(borderedImage))
+                            using (Pen pen = new Pen(color, thickness))
+                            {
+                                gfx.DrawRectangle(pen, new Rectangle(thickness / 2, thickness / 2, borderedImage.Width - thickness, borderedImage.Height - thickness));
+                                gfx.DrawImage(image, thickness, thickness);
+                            }
+                            image.Dispose();
                             image = borderedImage;
                         }
                         break;
@@ -329,20 +345,20 @@ namespace BL.Filters
                         int cropheight = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
                         Rectangle crop = new Rectangle(cropx, cropy, cropwidth, cropheight);
 
-                        image = ImageUtils.CutImage(image, crop);
+                        image = ReplaceImage(image, ImageUtils.CutImage(image, crop));
                         break;
                     case FilterDefName.Resize:
                         int width = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
                         int height = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
 
-                        image = ImageUtils.ScaleImage(image, width, height);
+                        image = ReplaceImage(image, ImageUtils.ScaleImage(image, width, height));
                         break;
                     case FilterDefName.Rotate:
                         int angle = int.Parse(filter.GetPropertyByEnum(PropertyDefName.RotateAngle).PropertyValue);
                         string resizeMode = filter.GetPropertyByEnum(PropertyDefName.RotateResizeMode).PropertyValue;
                         color = Common.GetColorFromNameOrHexValuestring(filter.GetPropertyByEnum(PropertyDefName.RotateColor).PropertyValue);
 
-                        image = ImageUtils.RotateImage(image, angle, resizeMode, color);
+                        image = ReplaceImage(image, ImageUtils.RotateImage(image, angle, resizeMode, color));
                         break;
                     case FilterDefName.Displaymode:
                         string displaymode = filter.GetPropertyByEnum(PropertyDefName.Displaymode).PropertyValue;
@@ -388,6 +404,7 @@ Values for the property 0x9C9E (type 0xE), written as unicode:
 
             //always save the changes, it may be a preview...
             string tempFile = System.IO.Path.GetTempFileName();
+            string tempBaseFile = tempFile;
             // The temp file gets the target's extension, so the save can pick its format from the
             // extension.
             string newExt = System.IO.Path.GetExtension(targetPath);
@@ -407,7 +424,22 @@ Values for the property 0x9C9E (type 0xE), written as unicode:
             finally
             {
                 System.IO.File.Delete(tempFile);
+                System.IO.File.Delete(tempBaseFile);
             }
+            }
+            finally
+            {
+                image.Dispose();
+            }
+        }
+
+        private static Image ReplaceImage(Image oldImage, Image newImage)
+        {
+            if (!ReferenceEquals(oldImage, newImage))
+            {
+                oldImage.Dispose();
+            }
+            return newImage;
         }
 
     }
