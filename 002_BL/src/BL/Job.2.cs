@@ -153,6 +153,8 @@ namespace BL
             if (tfsParents.Count == 0)
                 return;
 
+            tfsParents.ForEach(p => job.Transformations.FindAll(t => t.DependentTransformationId == p.Id).ForEach(t => t.ExecLevel = iLevel + 1));
+
             foreach (var tfChild in job.Transformations.FindAll(t => t.ExecLevel == iLevel))
             {
                 var tfChilId = tfChild.Id;
