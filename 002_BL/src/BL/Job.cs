@@ -512,11 +512,13 @@ namespace BL {
             foreach (DTO.Job job in exportData.Jobs) {
                try {
                   string str = PrepareForImport(job);
+                  sb.Append(str);
                   // With stopOnInvalidate, a job with preparation errors or validation messages is
                   // skipped. Otherwise an invalid job is still imported, but disabled.
                   if (!string.IsNullOrEmpty(str) && stopOnInvalidate) continue;
-                  str = Validate(job);
-                  sb.Append(str);
+                  string strValidate = Validate(job);
+                  sb.Append(strValidate);
+                  str += strValidate;
                   if (!string.IsNullOrEmpty(str) && stopOnInvalidate) continue;
                   if (!string.IsNullOrEmpty(str)) job.Enabled = false;
                   DACs.Job.ImportJob(job);
