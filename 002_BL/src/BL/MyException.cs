@@ -23,14 +23,19 @@ namespace BL
         }
 
         /// <summary>
-        /// NoInlining keeps this method as its own stack frame, so frame 1 is the caller. Without a
+        /// NoInlining keeps this method as its own stack frame, so frame 1 is the caller; constructors of
+        /// MyException types above it are skipped. Without a
         /// debug PDB the line number is 0.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetCurrentMethod()
         {
             var st = new StackTrace();
-            var sf = st.GetFrame(1);
+            int i = 1;
+            while (i < st.FrameCount - 1 && st.GetFrame(i).GetMethod() is System.Reflection.ConstructorInfo
+                   && typeof(MyException).IsAssignableFrom(st.GetFrame(i).GetMethod().DeclaringType))
+                i++;
+            var sf = st.GetFrame(i);
 
             return sf.GetMethod().Name + " (" + sf.GetFileLineNumber() + ")";
         }
