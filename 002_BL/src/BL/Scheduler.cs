@@ -431,7 +431,10 @@ namespace BL
 				var maxPrioItemTimeWait = 5;
 				foreach (PriorityItem p in _priorityList.Where(p => p.ToBeRemoved))
 				{
-					tasks.Enqueue(p.Task);
+					if (p.Task != null)
+					{
+						tasks.Enqueue(p.Task);
+					}
 					var iCount = Transformation.EstimateWaitTimeSec(p.Transformation);
 					maxPrioItemTimeWait = Math.Max(maxPrioItemTimeWait, iCount);
 					// Crawler transformations run on their own token source, so they are the only
@@ -471,23 +474,23 @@ namespace BL
 				{
 					try
 					{
-						if (!Task.WaitAll(tasks.ToArray(), maxPrioItemTimeWait * 1000))
+						if (!WaitAllOutsideLock(_priorityList, tasks.ToArray(), maxPrioItemTimeWait * 1000))
 						{
 							foreach (PriorityItem p in _priorityList.Where(p => p.ToBeRemoved))
 							{
-								if (!p.Task.IsCompleted && !p.CancellationTokenSource.IsCancellationRequested)
+								if (p.Task != null && !p.Task.IsCompleted && !p.CancellationTokenSource.IsCancellationRequested)
 								{
 									p.CancellationTokenSource.Cancel();
 								}
 							}
 							// now let's give them some more time and wait for the tasks to complete:
-							if (!Task.WaitAll(tasks.ToArray(), maxPrioItemTimeWait * 1000))
+							if (!WaitAllOutsideLock(_priorityList, tasks.ToArray(), maxPrioItemTimeWait * 1000))
 							{
 								// application moet afgesloten en connection releasen of transfo's ontkoppelen
 								var sb = new StringBuilder();
 								sb.AppendLine("One or more transformations could not be stopped normally while refreshing the prioritylist.");
 								// betere info opleveren:
-								foreach (PriorityItem p in _priorityList.Where(p => p.ToBeRemoved && !p.Task.IsCompleted))
+								foreach (PriorityItem p in _priorityList.Where(p => p.ToBeRemoved && p.Task != null && !p.Task.IsCompleted))
 								{
 									sb.AppendLine("> " + p.Transformation.TransformationName);
 									sb.AppendLine("> Status: " + p.Task.Status);
@@ -589,9 +592,8 @@ namespace BL
 				{
 					_priorityList.Remove(prioItem);
 				}
-				else
+				else if (_priorityList.Remove(prioItem))
 				{
-					_priorityList.Remove(prioItem);
 					// Keeps the list sorted by StartTime. The item goes in front of the first item
 					// with an equal or later start, or at the end when i reaches Count.
 					for (var i = 0; i <= _priorityList.Count; i++)
@@ -614,6 +616,19 @@ namespace BL
 					// sits at its new position.
 					prioItem.IsRunning = false;
 				}
+			}
+		}
+
+		private static bool WaitAllOutsideLock(object lockObject, Task[] tasks, int millisecondsTimeout)
+		{
+			Monitor.Exit(lockObject);
+			try
+			{
+				return Task.WaitAll(tasks, millisecondsTimeout);
+			}
+			finally
+			{
+				Monitor.Enter(lockObject);
 			}
 		}
 
@@ -701,7 +716,7 @@ namespace BL
 											}
 											s += Environment.NewLine + "To prevent memory leaks the application must be restarted.";
 											LogWriter.WriteMessage(tfRoot.Id, s, "", SeverityFlag.FatalOnApplicationLevel);
-											tfTasks.Clear();
+											tfTasks.RemoveAll(t => t.IsCompleted);
 										}
 									}
 								}
