@@ -173,7 +173,7 @@ namespace BL
                     if (dtoSource.Esi && (dtoSource.Kind == SourceKind.General || dtoSource.Kind == SourceKind.Legacy))
                     {
                         cachedFile = containerFile;
-                        bool isRegExpr = !dtoSource.EsiRegexp.IsNullOrBlanc();
+                        bool isRegExpr = dtoSource.EsiXpath.IsNullOrBlanc();
                         string searchItem = isRegExpr ? dtoSource.EsiRegexp : dtoSource.EsiXpath;
                         using (var fileCache = new LocalCache(cachedFile, dtoSource.TransformationId, dtoSource))
                         {
@@ -522,7 +522,8 @@ namespace BL
 
                     var nsmgr = GetAllNamespaces(xDoc);
 
-                    XmlNodeList sourceNodes = xDoc.SelectNodes(searchPattern, nsmgr);
+                    XmlNodeList selectedNodes = xDoc.SelectNodes(searchPattern, nsmgr);
+                    List<XmlNode> sourceNodes = selectedNodes == null ? null : (from XmlNode node in selectedNodes where (!node.Value.IsNullOrBlanc()) select node).ToList();
                     if (sourceNodes != null)
                     {
                         // Only as many nodes as both lists hold are updated; extra nodes keep
