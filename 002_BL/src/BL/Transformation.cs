@@ -258,7 +258,7 @@ namespace BL
                     }
                     else
                     {
-                        sourcePath = transformation.Sources[0].SourcePath.Replace('*', '_').Replace('?', '_');
+                        sourcePath = transformation.Sources[0].SourcePath?.Replace('*', '_').Replace('?', '_');
                     }
                 }
                 // A naming error is reported as a validation message and does not throw.
@@ -282,7 +282,7 @@ namespace BL
                     // XmlToDatabase may leave the destination empty unless the source uses a file
                     // mask or embedded items. This reads Sources[0] and assumes at least one
                     // source.
-                    if (transformation.Sources[0].SourcePath.Contains("?") || transformation.Sources[0].SourcePath.Contains("*") || transformation.Sources[0].Esi)
+                    if ((transformation.Sources[0].SourcePath ?? "").Contains("?") || (transformation.Sources[0].SourcePath ?? "").Contains("*") || transformation.Sources[0].Esi)
                         sb.AppendLine("Destination directory required for sourcepath with filemask, or embedded source items");
                 }
             }
