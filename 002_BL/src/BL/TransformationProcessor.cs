@@ -171,7 +171,7 @@ namespace BL
 						return true; //Indicate that the exception was handled and doesn't have to be re-thrown
 					});
 				}
-				catch (Exception e)
+				catch (Exception e) when (!(e is ApplicationException))
 				{
 					DtoTransformation.StatusAsEnum = DTO.Enums.TfStatus.EndedExceptionally;
 					DtoTransformation.StatusInfo = e.Message;
