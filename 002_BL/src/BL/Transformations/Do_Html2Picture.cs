@@ -119,11 +119,11 @@ namespace BL.Transformations
             if (_applicationName == null) return false;
 
             // Positional arguments: output file, URL, whether a timeout counts as an error, and
-            // the timeout in seconds. Neither path is quoted, so a value containing spaces splits
-            // into extra arguments.
-            var arguments = String.Format("{0} {1} {2} {3}",
-                destinationFilename,
-                uri.OriginalString,
+            // the timeout in seconds. Both paths are quoted, so a value containing spaces stays
+            // one argument.
+            var arguments = String.Format("\"{0}\" \"{1}\" {2} {3}",
+                EscapeQuoted(destinationFilename),
+                EscapeQuoted(uri.OriginalString),
                 accessSource.TimeoutError ? "yes" : "no",
                 accessSource.TimeoutSec);
 
