@@ -121,8 +121,15 @@ namespace BL.Transformations
             }
             catch (Exception ex)
             {
-                var logger = new LogWriter(LogMode.Database);
-                logger.WriteMessage(_dtoTransformation.Id, ex.Message, ex.ToString(), SeverityFlag.FatalOnTransformationLevel);
+                if (_dtoTransformation != null)
+                {
+                    var logger = new LogWriter(LogMode.Database);
+                    logger.WriteMessage(_dtoTransformation.Id, ex.Message, ex.ToString(), SeverityFlag.FatalOnTransformationLevel);
+                }
+                else
+                {
+                    Trace.WriteLine("FormWebBrowser::FormWebBrowser_Load: " + ex);
+                }
                 Close();
             }
         }
