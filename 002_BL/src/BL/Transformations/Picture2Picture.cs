@@ -63,27 +63,25 @@ namespace BL.Transformations
                 {
                     if (filter.FilterDefNameAsEnum == FilterDefName.Rotate)
                     {
-                        if (Math.Abs(Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.RotateAngle).PropertyValue)) > 360)
+                        int angle;
+                        if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.RotateAngle).PropertyValue, out angle) || Math.Abs(angle) > 360)
                             message.AppendLine("Angle must be an integer between -360 and +360 (degrees)");
                     }
 
                     else if (filter.FilterDefNameAsEnum == FilterDefName.Crop)
                     {
-                        var x = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.CropX).PropertyValue);
-                        var y = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.CropY).PropertyValue);
-                        if (x < -32767 || x > 32768 || y < -32767 || y > 32768)
+                        int x, y;
+                        if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.CropX).PropertyValue, out x) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.CropY).PropertyValue, out y) || x < -32767 || x > 32768 || y < -32767 || y > 32768)
                             message.AppendLine("Crop x and y must have values between -32767 and +32768");
 
-                        var width = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-                        var height = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
-                        if (width < 1 || height < 1)
+                        int width, height;
+                        if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 1 || height < 1)
                             message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
                     }
                     else if (filter.FilterDefNameAsEnum == FilterDefName.Resize)
                     {
-                        var width = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-                        var height = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
-                        if (width < 1 || height < 1)
+                        int width, height;
+                        if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 1 || height < 1)
                             message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
 
                     }
