@@ -86,7 +86,9 @@ namespace BL.Transformations
             var index = 1;
             var source = transformation.Sources.FirstOrDefault();
 
-            if (job.Sources.Find(s => s.Id == source.Id).Filters[index].FilterDef.FilterDefNameAsEnum != DTO.Enums.FilterDefName.SequenceNumber)
+            var s2 = job.Sources.Find(s => s.Id == source.Id);
+
+            if (s2 == null || s2.Filters.Count() <= index || s2.Filters[index].FilterDef.FilterDefNameAsEnum != DTO.Enums.FilterDefName.SequenceNumber)
                 checkSyntaxResult.AppendParagraph($"Sequence number filter is missing in '{transformation.TransformationName}.{source.SourceName}' source", BL.MessageLevel.ERROR);
         }
 
