@@ -101,13 +101,13 @@ namespace BL.Transformations
                         string hashtags = f.GetPropertyByEnum(PropertyDefName.TwitterHashTags).PropertyValue ?? "";
                         string lang = f.GetPropertyByEnum(PropertyDefName.TwitterLanguage).PropertyValue ?? "";
                         string mentioned = f.GetPropertyByEnum(PropertyDefName.TwitterMentionedAccounts).PropertyValue ?? "";
-                        // A null property value throws here, unlike the string fields above which
+                        // A null property value counts as false here, while the string fields above
                         // default to "".
-                        bool includeNegative = f.GetPropertyByEnum(PropertyDefName.TwitterNegative).PropertyValue.Equals("true", System.StringComparison.InvariantCultureIgnoreCase);
-                        bool includePositive = f.GetPropertyByEnum(PropertyDefName.TwitterPositive).PropertyValue.Equals("true", System.StringComparison.InvariantCultureIgnoreCase);
-                        bool filterQuestion = f.GetPropertyByEnum(PropertyDefName.TwitterQuestion).PropertyValue.Equals("true", System.StringComparison.InvariantCultureIgnoreCase);
-                        bool includeRetweets = f.GetPropertyByEnum(PropertyDefName.TwitterRetweets).PropertyValue.Equals("true", System.StringComparison.InvariantCultureIgnoreCase);
-                        bool includeReplies = f.GetPropertyByEnum(PropertyDefName.TwitterReplies).PropertyValue.Equals("true", System.StringComparison.InvariantCultureIgnoreCase);
+                        bool includeNegative = "true".Equals(f.GetPropertyByEnum(PropertyDefName.TwitterNegative).PropertyValue, System.StringComparison.InvariantCultureIgnoreCase);
+                        bool includePositive = "true".Equals(f.GetPropertyByEnum(PropertyDefName.TwitterPositive).PropertyValue, System.StringComparison.InvariantCultureIgnoreCase);
+                        bool filterQuestion = "true".Equals(f.GetPropertyByEnum(PropertyDefName.TwitterQuestion).PropertyValue, System.StringComparison.InvariantCultureIgnoreCase);
+                        bool includeRetweets = "true".Equals(f.GetPropertyByEnum(PropertyDefName.TwitterRetweets).PropertyValue, System.StringComparison.InvariantCultureIgnoreCase);
+                        bool includeReplies = "true".Equals(f.GetPropertyByEnum(PropertyDefName.TwitterReplies).PropertyValue, System.StringComparison.InvariantCultureIgnoreCase);
                         string replyTo = f.GetPropertyByEnum(PropertyDefName.TwitterToAccounts).PropertyValue ?? "";
 
                         // Only letters, numbers, underscore
