@@ -42,7 +42,7 @@ namespace BL {
 
                // The proxy is set through WinInet, which sets it for the process and not only for
                // this control.
-               WinInetInterop.SetConnectionProxy(_proxy.Address.OriginalString + ":" + _proxy.Address.Port.ToString());
+               WinInetInterop.SetConnectionProxy(_proxy.Address.Host + ":" + _proxy.Address.Port.ToString());
             }
             else {
                // The system proxy is restored only if this control had set a proxy of its own.
