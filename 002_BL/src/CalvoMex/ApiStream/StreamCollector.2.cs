@@ -128,6 +128,7 @@ namespace CalvoMex.ApiStream {
             catch ( AggregateException ae ) {
                 // Handle rethrows if any inner exception is not a cancellation.
                 ae.Flatten ( ).Handle ( ex => ex is OperationCanceledException );
+                _collectTask = null;
             }
         }
 
@@ -150,7 +151,9 @@ namespace CalvoMex.ApiStream {
                     }
                 }
             }
-            catch ( WebException ) {}
+            catch ( WebException we ) {
+                _onException(we, cancellationToken);
+            }
             catch ( Exception e ) {
                 // Also receives the OperationCanceledException from the token check. Handlers get
                 // the token and can test IsCancellationRequested.
