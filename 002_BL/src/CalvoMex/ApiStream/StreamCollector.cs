@@ -104,6 +104,7 @@ namespace CalvoMex.ApiStream
             {
                 // Only cancellations are absorbed; any other inner exception is rethrown.
                 ae.Flatten().Handle(e => e is OperationCanceledException);
+                _collectTask = null;
             }
         }
 
@@ -133,8 +134,9 @@ namespace CalvoMex.ApiStream
             }
             catch (System.Net.WebException webEx)
             {
-                // A WebException ends collection without calling OnException.
+                // A WebException ends collection and is passed to OnException.
                 var status = webEx.Status;
+                OnException(webEx, cancellationToken);
             }
             catch (Exception ex)
             {
