@@ -426,9 +426,9 @@ namespace CalvoMex
             refresh_url.InnerText = (search.SearchMetaData != null) ? ("http://search.twitter.com/search.rss" + search.SearchMetaData.RefreshUrl ?? "") : "";
 
             XmlNode pubDate = channel.AppendChild(doc.CreateElement("pubDate"));
-            // The channel date is the time of generation, not of any tweet. The "F" pattern
-            // follows the current culture's full date and time layout.
-            pubDate.InnerText = DateTime.UtcNow.ToString("F");
+            // The channel date is the time of generation, not of any tweet. The "r" pattern
+            // gives the culture-independent RFC 1123 layout.
+            pubDate.InnerText = DateTime.UtcNow.ToString("r");
 
             foreach (var status in search.Statuses)
             {
@@ -449,9 +449,9 @@ namespace CalvoMex
                 itemDescription.InnerText = status.Text ?? "";
 
                 XmlNode itemPubDate = item.AppendChild(doc.CreateElement("pubDate"));
-                // Converted to UTC, then printed with the culture-dependent "F" pattern, like the
+                // Converted to UTC, then printed with the culture-independent "r" pattern, like the
                 // channel date.
-                itemPubDate.InnerText = status.CreatedAt.ToUniversalTime().ToString("F");
+                itemPubDate.InnerText = status.CreatedAt.ToUniversalTime().ToString("r");
 
                 XmlNode itemGuid = item.AppendChild(doc.CreateElement("guid"));
                 itemGuid.InnerText = link2;
