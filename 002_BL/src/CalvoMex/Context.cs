@@ -265,7 +265,7 @@ namespace CalvoMex
                 var link = (status.User != null && status.User.ScreenNameResponse != null && status.StatusID != 0) ? "http://twitter.com/" + status.User.ScreenNameResponse + "/statuses/" + status.StatusID.ToString() : "";
                 nItem.AppendChild(xmlDoc.CreateElement("link")).InnerText = link;
                 nItem.AppendChild(xmlDoc.CreateElement("description")).InnerText = status.Text ?? status.FullText ?? "";
-                nItem.AppendChild(xmlDoc.CreateElement("pubDate")).InnerText = status.CreatedAt.ToUniversalTime().ToString("F");
+                nItem.AppendChild(xmlDoc.CreateElement("pubDate")).InnerText = status.CreatedAt.ToUniversalTime().ToString("r", CultureInfo.InvariantCulture);
                 nItem.AppendChild(xmlDoc.CreateElement("guid")).InnerText = link;
                 var screenName = status.User == null ? "" : status.User.ScreenNameResponse ?? "";
                 var displayName = status.User == null ? "" : status.User.Name ?? "";
