@@ -79,8 +79,8 @@ namespace CalvoMex {
                     webBrowser1.Focus ( );
                     // This runs on the UI thread inside Authorize. DoEvents keeps the browser
                     // loading and the buttons responsive. Any button that sets DialogResult to
-                    // something other than None ends the wait, and the exception below is caught
-                    // in StartAuthorization.
+                    // something other than None ends the wait. OK submits the typed PIN; otherwise
+                    // the exception below is caught in StartAuthorization.
                     while ( DialogResult == DialogResult.None ) {
                         if ( !string.IsNullOrWhiteSpace ( webBrowser1.DocumentText ) ) {
                             var match = r.Match ( webBrowser1.DocumentText );
@@ -92,6 +92,9 @@ namespace CalvoMex {
                             }
                         }
                         Application.DoEvents ( );
+                    }
+                    if ( DialogResult == DialogResult.OK ) {
+                        return textBoxPIN.Text;
                     }
                     throw new OperationCanceledException ( );
                 }
