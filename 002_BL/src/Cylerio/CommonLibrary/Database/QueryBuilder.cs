@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using MySql.Data.MySqlClient;
 
@@ -777,10 +778,10 @@ namespace Cylerio.CommonLibrary.Database
 					break;
 				case DbType.String:
 				case DbType.StringFixedLength:
-					// Lengths from 0 to 255 become varchar(length); -1 (unlimited) or anything
+					// Lengths from 1 to 255 become varchar(length); 0 or -1 (unlimited) or anything
 					// over 255 maps to the engine's long-text type. For example, length 100 gives
 					// varchar(100) and length 1000 gives text on SQL Server.
-					if (length < 0 || length > 255)
+					if (length <= 0 || length > 255)
 						switch (DatabaseType)
 						{
 							case DatabaseType.Access:
@@ -842,11 +843,13 @@ namespace Cylerio.CommonLibrary.Database
 						break;
 				}
 			// Modifier order is fixed as type, then auto-increment, then NOT NULL, then PRIMARY
-			// KEY.
+			// KEY, then REFERENCES.
 			if (!isNullable)
 				returnQuery = returnQuery + " NOT NULL";
 			if (isPrimaryKey)
 				returnQuery = returnQuery + " PRIMARY KEY";
+			if (!String.IsNullOrEmpty(foreignKey) && !String.IsNullOrEmpty(foreignKeyTable))
+				returnQuery = returnQuery + String.Format(" REFERENCES {0}({1})", foreignKeyTable, foreignKey);
 			return returnQuery;
 		}
 
@@ -928,15 +931,20 @@ namespace Cylerio.CommonLibrary.Database
 			else if (value is DateTime)
 			{
 				DateTime valueDate = (DateTime)value;
-				// Date parts are not zero-padded, so 5 March 2021 09:07:03 becomes '2021-3-5
+				// SQL Server gets ISO 8601 text, which does not depend on the session's date
+				// format. Elsewhere date parts are not zero-padded, so 5 March 2021 09:07:03 becomes '2021-3-5
 				// 9:7:3'. Access wraps dates in # instead of quotes, and milliseconds are dropped.
-				if (DatabaseType == DatabaseType.MySql || DatabaseType == DatabaseType.MsSql)
+				if (DatabaseType == DatabaseType.MsSql)
+					ret = "'" + valueDate.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss", CultureInfo.InvariantCulture) + "'";
+				else if (DatabaseType == DatabaseType.MySql)
 					ret = String.Format("'{0}-{1}-{2} {3}:{4}:{5}'", valueDate.Year, valueDate.Month, valueDate.Day, valueDate.Hour, valueDate.Minute, valueDate.Second);
 				else
 					ret = String.Format("#{0}-{1}-{2} {3}:{4}:{5}#", valueDate.Year, valueDate.Month, valueDate.Day, valueDate.Hour, valueDate.Minute, valueDate.Second);
 			}
+			else if (value is bool && DatabaseType == DatabaseType.MsSql)
+				ret = (bool)value ? "1" : "0";
 			else
-				ret = value != null ? value.ToString() : "NULL";
+				ret = value != null ? Convert.ToString(value, CultureInfo.InvariantCulture) : "NULL";
 
 			return ret;
 		}
