@@ -30,7 +30,7 @@ namespace Cylerio.CommonLibrary.Database
 			{
 				// Child elements are matched by name and unknown ones are ignored. If a tag
 				// repeats, the last occurrence wins.
-				foreach (XmlElement element in databaseElement)
+				foreach (XmlElement element in databaseElement.SelectNodes("*"))
 					switch (element.Name)
 					{
 						case DatabaseTypeTag:
