@@ -233,6 +233,13 @@ namespace Cylerio.CommonLibrary.Parsers
             return true;
         }
 
+        private bool IsWholeTag(string text, int indexBeginTag, string key)
+        {
+            int indexAfterKey = indexBeginTag + beginTag.Length + key.Length;
+            return string.CompareOrdinal(text, indexAfterKey, endTag, 0, endTag.Length) == 0
+                || (indexAfterKey < text.Length && text[indexAfterKey] == ':');
+        }
+
         /// <summary>
         /// Parse all variables in your template
         /// </summary>
@@ -258,6 +265,10 @@ namespace Cylerio.CommonLibrary.Parsers
                     }
 
                     int indexBeginTag = resopnse.IndexOf(beginTag + Item.Key);
+                    while (indexBeginTag >= 0 && !IsWholeTag(resopnse, indexBeginTag, Item.Key))
+                    {
+                        indexBeginTag = resopnse.IndexOf(beginTag + Item.Key, indexBeginTag + 1);
+                    }
                     if (indexBeginTag < 0)
                     {
                         continue;
