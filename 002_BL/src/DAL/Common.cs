@@ -405,8 +405,8 @@ namespace DAL
                 return System.Data.DbType.Boolean;
 
             //numeric parsing
-            byte bt;
-            if (Byte.TryParse(value, out bt)) return System.Data.DbType.SByte; //(had to be a sbyte rather than a byte)
+            sbyte bt;
+            if (SByte.TryParse(value, out bt)) return System.Data.DbType.SByte; //(had to be a sbyte rather than a byte)
 
             int integer;
             if (Int32.TryParse(value, out integer)) return System.Data.DbType.Int32;
