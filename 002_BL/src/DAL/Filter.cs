@@ -11,7 +11,7 @@ using DTO.Enums;
 namespace DAL
 {
 	[ComVisible(false)]
-	public static class Filter
+	public static partial class Filter
 	{
 		/// <summary>
 		/// Opens a private context for the read. Children are loaded only when childLevel is above
