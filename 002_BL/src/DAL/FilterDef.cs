@@ -29,12 +29,14 @@ namespace DAL
 		private static readonly List<DTO.FilterDef> FilterDefsTable = new List<DTO.FilterDef>(20);
 
 		/// <summary>
-		/// Builds the catalogue once and caches it for the life of the process. There is no lock,
-		/// so two threads arriving while the table is empty can both run the build and add every
-		/// entry twice; lookups would then still return the first match.
+		/// Builds the catalogue once and caches it for the life of the process. The build runs
+		/// under a lock on the table, so threads arriving while the table is empty wait for it
+		/// to finish and it runs only once.
 		/// </summary>
 		private static List<DTO.FilterDef> FilterDefs()
 		{
+			lock (FilterDefsTable)
+			{
 			// The table is filled on first use and returned as is afterwards, so an empty table is
 			// the only signal that it still needs building. Callers get this same list and its
 			// same entries, so any change they make is seen by every later lookup.
@@ -237,6 +239,7 @@ namespace DAL
 			// whatever PropertyDefs it was created with.
 			FilterDefsTable.ForEach(fod => fod.PropertyDefs = PropertyDef.GetByFilterDefName(fod.FilterDefName));
 			return (FilterDefsTable);
+			}
 		}
 	}
 }
