@@ -253,10 +253,11 @@ namespace DAL
 		/// <param name="dbContext">Database connection context</param>
 		internal static void SaveList(DTO.Filter filter, DbContext dbContext)
 		{
-			// An empty list returns before the cleanup delete, so an existing filter keeps all its
-			// stored properties when every property has been removed from the list.
+			// An empty list removes all stored properties of the filter and returns without
+			// running the save loop.
 			if (filter.Properties.Count == 0)
 			{
+				DeleteByFilterId(filter.Id, dbContext);
 				return;
 			}
 			lock (DummyObjectForLocking)
