@@ -249,7 +249,8 @@ namespace DAL
                 {
                     // Ids greater than zero are saved first because those rows already exist, so
                     // the steps that depend on them can reference their ids as they stand.
-                    DTO.Transformation transformation = transformations.Find(t => t.Id > 0 && (t.DependentTransformationId.GetValueOrDefault(0) >= 0));
+                    DTO.Transformation transformation = transformations.Find(t => t.Id > 0 && (t.DependentTransformationId.GetValueOrDefault(0) >= 0)
+                        && !transformations.Exists(o => o.Id <= 0 && o.Id == t.DependentTransformationId));
 
                     if (transformation != null)
                     {
