@@ -50,9 +50,11 @@ namespace DTO
                     return;
                 }
 
-                // Limited to 80 characters. Unlike Jobs, renaming does not call SetChanged, and
-                // Expanded is not tracked either.
+                // Limited to 80 characters. Like Jobs, renaming calls SetChanged, but
+                // Expanded is not tracked.
                 _name = value.CutOff(80);
+
+                SetChanged();
             }
         }
 
