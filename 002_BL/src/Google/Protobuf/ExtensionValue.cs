@@ -21,7 +21,9 @@ namespace Google.Protobuf
             {
                 return 0;
             }
-            return codec.CalculateSizeWithTag(field);
+            // A set field is counted even when it equals the default, matching WriteTo.
+            return CodedOutputStream.ComputeRawVarint32Size(codec.Tag) + codec.ValueSizeCalculator(field)
+                + (codec.EndTag != 0 ? CodedOutputStream.ComputeRawVarint32Size(codec.EndTag) : 0);
         }
 
         public IExtensionValue Clone()
