@@ -72,6 +72,7 @@ namespace Google.Protobuf
             FixedSize = 0;
 
             Tag = tag;
+            EndTag = endTag;
             DefaultValue = defaultValue;
             // Tag bytes are counted once per value as varints. For example, tag 8 takes 1 byte and
             // tag 130 takes 2, and a group's end tag adds its own length.
