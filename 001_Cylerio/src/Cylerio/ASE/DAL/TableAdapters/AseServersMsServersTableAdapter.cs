@@ -85,11 +85,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
 
         /// <summary>
-        /// An empty or null list gives an empty condition, so the delete applies to the whole
-        /// table.
+        /// An empty or null list deletes nothing and returns 0.
         /// </summary>
         public int DeleteByAseServers(IList<int> serverNameIdList)
         {
+            if (serverNameIdList == null || serverNameIdList.Count == 0)
+                return 0;
             using (DbConnection connection = CreateNewConnection(true))
             {
                 DbCommand command = connection.CreateCommand();
@@ -105,6 +106,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteByMsServers(IList<int> msServerIdList)
         {
+            if (msServerIdList == null || msServerIdList.Count == 0)
+                return 0;
             using (DbConnection connection = CreateNewConnection(true))
             {
                 DbCommand command = connection.CreateCommand();

@@ -107,6 +107,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
         /// </summary>
         public int DeleteQuery(List<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             using (DbConnection connection = CreateNewConnection(true))
             {
                 DbCommand command = connection.CreateCommand();

@@ -70,10 +70,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         /// <summary>
         /// Deletes the domains whose Id is in the list and returns the number of rows removed. A
-        /// null list becomes an empty IN list via CastToObjectArray.
+        /// null or empty list deletes nothing and returns 0.
         /// </summary>
         public int DeleteQuery(List<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             using (var connection = CreateNewConnection(true))
             {
                 var command = connection.CreateCommand();

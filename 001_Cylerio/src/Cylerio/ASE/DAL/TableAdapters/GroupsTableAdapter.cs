@@ -75,11 +75,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
         /// <returns>Number of affected rows in the table</returns>
         public int DeleteQuery(IList<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             using (DbConnection connection = CreateNewConnection(true))
             {
                 DbCommand command = connection.CreateCommand();
                 // The ids are integers written into the IN list, not parameters. An empty list
-                // gives an empty IN, whose outcome depends on the engine.
+                // returns above.
                 List<object> idObjectList = new List<object>(from integer in idList select (object)integer);
                 string condition = queryBuilder.CreateConditionWithIn(IdColumnName, idObjectList.ToArray(), false);
                 string query = queryBuilder.CreateDeleteQuery(tableName, condition);

@@ -120,6 +120,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 		/// <returns>number of affected rows</returns>
 		public virtual int DeleteQuery(List<int> idList)
 		{
+			if (idList == null || idList.Count == 0)
+				return 0;
 			using (DbConnection dbConnection = CreateNewConnection(true))
 			{
 				DbCommand command = dbConnection.CreateCommand();

@@ -84,6 +84,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteQuery(List<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             using (DbConnection con = this.CreateNewConnection())
             {
                 DbCommand com = con.CreateCommand();

@@ -356,11 +356,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteSmsListById(List<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             using (var conn = CreateNewConnection())
             {
                 DbCommand command = conn.CreateCommand();
-                // The ids are put into the SQL as values, not parameters. An empty list leads to
-                // whatever the builder produces for an empty IN list.
+                // The ids are put into the SQL as values, not parameters. An empty list returns
+                // above.
                 string condition = queryBuilder.CreateConditionWithIn(_idColumnName, CastToObjectArray(idList));
                 string query = queryBuilder.CreateDeleteQuery(tableName, condition);
                 command.CommandText = query;
@@ -370,6 +372,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteByGroupId(List<int> groupIdList)
         {
+            if (groupIdList == null || groupIdList.Count == 0)
+                return 0;
             using (var conn = CreateNewConnection())
             {
                 DbCommand command = conn.CreateCommand();
@@ -382,6 +386,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteByGroupIdAndPhoneNumber(List<int> groupIds, string phoneNumber)
         {
+            if (groupIds == null || groupIds.Count == 0)
+                return 0;
             using (var conn = CreateNewConnection())
             {
                 DbCommand command = conn.CreateCommand();
@@ -397,6 +403,8 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
         public int DeleteByGroupAliasAndPhoneNumber(List<int> groupAliases, string phoneNumber)
         {
+            if (groupAliases == null || groupAliases.Count == 0)
+                return 0;
             using (var conn = CreateNewConnection())
             {
 

@@ -106,11 +106,13 @@ namespace Cylerio.ASE.DAL.TableAdapters
         /// <returns>The number of deleted rows</returns>
         public virtual int DeleteQuery(List<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             using (DbConnection connection = this.CreateNewConnection(true))
             {
                 DbCommand command = connection.CreateCommand();
                 // The ids are boxed to objects because the IN-condition builder takes an object
-                // array. The list must not be null, since Cast is called on it directly.
+                // array. A null or empty list returns above.
                 var ids = new List<object>(idList.Cast<object>());
                 string idListString = this.queryBuilder.CreateConditionWithIn(this.idColumnName, ids.ToArray(), false, true);
                 string query = queryBuilder.CreateDeleteQuery(tableName, idListString);

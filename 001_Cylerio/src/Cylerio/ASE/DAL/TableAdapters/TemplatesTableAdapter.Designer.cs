@@ -58,6 +58,8 @@ namespace Cylerio.ASE.DAL.TableAdapters {
 
         public virtual int Delete (IList<int> idList)
         {
+            if (idList == null || idList.Count == 0)
+                return 0;
             string fromTable = tableName;
             using (var connection = CreateNewConnection(true))
             {
