@@ -326,7 +326,7 @@ namespace BL
 						}
 						// Second wait after cancelling, using the same time limit. Any task still
 						// running after that is reported by throwing.
-						if (!Task.WaitAll(ts.Where(t => t != null && !t.IsCompleted).ToArray(), iMaxWaittime * 1000))
+						if (!WaitAllOutsideLock(_priorityList, ts.Where(t => t != null && !t.IsCompleted).ToArray(), iMaxWaittime * 1000))
 						{
 							throw new ApplicationException("Unable to end one or more running tasks in the scheduler." + Environment.NewLine
 								+ "If you see this message more often you should restart the application and review any transformations that might cause problems.");
