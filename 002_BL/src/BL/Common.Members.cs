@@ -507,6 +507,7 @@ namespace BL
                 }
                 catch (WebException ex) when (ex.Response is HttpWebResponse r && r.StatusCode == HttpStatusCode.NotModified)
                 {
+                    ex.Response.Dispose();
                     throw new FileNotModifiedException(sourcePath + " has not been modified since " + lastFetched);
                 }
             }
@@ -516,6 +517,7 @@ namespace BL
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Dispose();
                 // Cancellation aborts the request; it is rethrown as such, not as a failed download.
                 token.ThrowIfCancellationRequested();
                 throw new ApplicationException("Failed to download source " + sourcePath + ". Error: " + ex.Message);

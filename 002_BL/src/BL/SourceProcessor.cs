@@ -100,6 +100,8 @@ namespace BL
                     }
                     catch (WebException wex)
                     {
+                        using (wex.Response)
+                        {
                         // The response body is added to the message because it usually explains
                         // the OAuth2 failure. If the body cannot be read, only the WebException
                         // message is kept.
@@ -115,6 +117,7 @@ namespace BL
                             throw new ApplicationException("OAuth2 Failed: " + wex.Message);
                         }
                         throw new ApplicationException("OAuth2 Failed: " + wex.Message + responseData);
+                        }
                     }
                 }
             }
