@@ -66,6 +66,8 @@ namespace DAL
         /// </summary>
         public static List<DTO.PropertyDef> PropertyDefs()
         {
+            lock (PropertyDefTable)
+            {
             // A non-empty list means the catalogue was already built. The entries are added before
             // the database is read, so if that step throws, later calls still return the filled
             // list with whatever defaults were already merged in.
@@ -353,6 +355,7 @@ namespace DAL
             }
 
             return PropertyDefTable;
+            }
         }
     }
 }

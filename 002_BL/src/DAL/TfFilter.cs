@@ -49,11 +49,12 @@ namespace DAL
 		/// <summary>
 		/// Builds the table lazily and returns the shared list itself, so a caller that adds to or
 		/// removes from the result changes it for everyone. Count is the only "already built"
-		/// marker: two threads arriving before the first Add can both fill it, which doubles every
-		/// row.
+		/// marker; the build runs under a lock on the table, so it runs only once.
 		/// </summary>
 		private static List<DTO.TfFilter> TfFilters()
 		{
+			lock (TfFiltersTable)
+			{
 			// return static value if already initialized
 			if (TfFiltersTable.Count > 0)
 			{
@@ -133,6 +134,7 @@ namespace DAL
 			});
 
 			return TfFiltersTable;
+			}
 		}
 	}
 }

@@ -60,6 +60,8 @@ namespace DAL
         /// </summary>
         private static List<DTO.TransformationDef> GetAll()
         {
+            lock (TransformationDefsTable)
+            {
             // A non-empty table means the catalogue is already built. Skipping this check would
             // add every entry a second time.
             if (TransformationDefsTable.Count > 0) {
@@ -412,6 +414,7 @@ namespace DAL
 
             // Returns the same list instance that later calls hand back from the cache.
             return TransformationDefsTable;
+            }
         }
     }
 }
