@@ -97,9 +97,9 @@ namespace BL
                         var minimum = "";
                         var maximum = "";
                         
-                        // Every child of a job element is cast to XmlElement. A comment or text
-                        // node at this level fails that cast.
-                        foreach (XmlElement xmlElement in jobs)
+                        // Only the element children of a job element are read; comments and text
+                        // nodes are skipped.
+                        foreach (XmlElement xmlElement in jobs.SelectNodes("*"))
                         {
                             var element = xmlElement;
 
