@@ -250,9 +250,9 @@ namespace CalvoMex
             nChannel.AppendChild(xmlDoc.CreateElement("description")).InnerText = search.Query + " - Twitter Search";
             nChannel.AppendChild(xmlDoc.CreateElement("link")).InnerText = search.SearchMetaData == null ? "" : "http://search.twitter.com/search?q=" + search.SearchMetaData.Query;
             nChannel.AppendChild(xmlDoc.CreateElement("twitter:refresh_url", "http://api.twitter.com/")).InnerText = search.SearchMetaData == null ? "" : "http://search.twitter.com/search.rss" + search.SearchMetaData.RefreshUrl;
-            // The channel pubDate is the build time in UTC, formatted with the current culture's
-            // full date pattern, so its text varies by machine locale.
-            nChannel.AppendChild(xmlDoc.CreateElement("pubDate")).InnerText = DateTime.UtcNow.ToString("F");
+            // The channel pubDate is the build time in UTC, in the culture-independent RFC 1123
+            // layout that the item dates use too.
+            nChannel.AppendChild(xmlDoc.CreateElement("pubDate")).InnerText = DateTime.UtcNow.ToString("r", CultureInfo.InvariantCulture);
 
             // Unlike the Atom builder, this loop has no null check on Statuses, so a search with
             // no status list throws here.
