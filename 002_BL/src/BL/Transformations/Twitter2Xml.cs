@@ -161,7 +161,7 @@ namespace BL.Transformations
                     {
                         string outputType = f.GetPropertyByEnum(PropertyDefName.TwitterOutputFormat).PropertyValue ?? "";
                         string sMaxCount = f.GetPropertyByEnum(PropertyDefName.TwitterMaxCount).PropertyValue;
-                        bool includeReplies = f.GetPropertyByEnum(PropertyDefName.TwitterReplies).PropertyValue.Equals("true", System.StringComparison.InvariantCultureIgnoreCase);
+                        bool includeReplies = "true".Equals(f.GetPropertyByEnum(PropertyDefName.TwitterReplies).PropertyValue, System.StringComparison.InvariantCultureIgnoreCase);
 
                         // Only letters, numbers, underscore
                         Regex r = new Regex("^(\\s*|(\\s*[a-z0-9_]+(\\s+[a-z0-9_]+)*\\s*))$", RegexOptions.IgnoreCase);
