@@ -84,25 +84,19 @@ namespace BL.Transformations
 						}
 						else if (filter.FilterDefNameAsEnum == FilterDefName.Crop)
 						{
-							// int.Parse throws on an empty or non-numeric value, so a bad crop or
-							// size entry leaves this method as an exception rather than as a
-							// message.
-							var x = int.Parse(filter.GetPropertyByEnum(PropertyDefName.CropX).PropertyValue);
-							var y = int.Parse(filter.GetPropertyByEnum(PropertyDefName.CropY).PropertyValue);
-							var width = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-							var height = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
-
-							if (x < -32767 || x > 32768 || y < -32767 || y > 32768)
+							// An empty or non-numeric crop or size entry is reported like an
+							// out-of-range one.
+							int x, y, width, height;
+							if (!int.TryParse(filter.GetPropertyByEnum(PropertyDefName.CropX).PropertyValue, out x) || !int.TryParse(filter.GetPropertyByEnum(PropertyDefName.CropY).PropertyValue, out y) || x < -32767 || x > 32768 || y < -32767 || y > 32768)
                                 result.AppendLine("Crop x and y must have values between -32767 and +32768");
 
-							if (width < 1 || height < 1)
+							if (!int.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !int.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 1 || height < 1)
                                 result.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
 						}
 						else if (filter.FilterDefNameAsEnum == FilterDefName.Resize)
 						{
-							var width = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-							var height = int.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
-							if (width < 1 || height < 1)
+							int width, height;
+							if (!int.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !int.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 1 || height < 1)
                                 result.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
 						}
 					}

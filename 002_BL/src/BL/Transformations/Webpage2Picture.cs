@@ -72,19 +72,19 @@ namespace BL.Transformations
                         //Browserfilters go first
                         if (filter.FilterDefNameAsEnum == FilterDefName.Browsersize)
                         {
-                            // Int32.Parse throws on a non-numeric value; this relies on
-                            // RepairFilters having passed, since this loop only runs then.
-                            var width = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-                            var height = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
+                            // A non-numeric value is reported like an out-of-range one;
+                            // RepairFilters does not check values.
+                            int width, height;
                             // Example: 1024 x 20 fails because the height is below 30.
-                            if (width < 116 || height < 30)
+                            if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 116 || height < 30)
                                 message.AppendLine("Browsersize (width x height) out of range (Minimum 116 x 30)");
                         }
 
                         else if (filter.FilterDefNameAsEnum == FilterDefName.Wait)
                         {
                             // Zero is rejected as well as negative values.
-                            if (Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.WaitTimeSec).PropertyValue) <= 0)
+                            int waitTimeSec;
+                            if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.WaitTimeSec).PropertyValue, out waitTimeSec) || waitTimeSec <= 0)
                                 message.AppendLine("Waittime must be a positive integer");
                         }
 
@@ -98,27 +98,25 @@ namespace BL.Transformations
                     {
                         if (filter.FilterDefNameAsEnum == FilterDefName.Rotate)
                         {
-                            if (Math.Abs(Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.RotateAngle).PropertyValue)) > 360)
+                            int angle;
+                            if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.RotateAngle).PropertyValue, out angle) || Math.Abs(angle) > 360)
                                 message.AppendLine("Angle out of range (from -360 to +360)");
                         }
 
                         else if (filter.FilterDefNameAsEnum == FilterDefName.Crop)
                         {
-                            var x = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.CropX).PropertyValue);
-                            var y = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.CropY).PropertyValue);
-                            if (x < -32767 || x > 32768 || y < -32767 || y > 32768)
+                            int x, y;
+                            if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.CropX).PropertyValue, out x) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.CropY).PropertyValue, out y) || x < -32767 || x > 32768 || y < -32767 || y > 32768)
                                 message.AppendLine("Crop x, y out of range (from -32767 to +32768)");
 
-                            var width = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-                            var height = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
-                            if (width < 1 || height < 1)
+                            int width, height;
+                            if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 1 || height < 1)
                                 message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
                         }
                         else if (filter.FilterDefNameAsEnum == FilterDefName.Resize)
                         {
-                            var width = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue);
-                            var height = Int32.Parse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue);
-                            if (width < 1 || height < 1)
+                            int width, height;
+                            if (!Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Width).PropertyValue, out width) || !Int32.TryParse(filter.GetPropertyByEnum(PropertyDefName.Height).PropertyValue, out height) || width < 1 || height < 1)
                                 message.AppendLine("Size (width x height) out of range (Minimum 1 x 1)");
                         }
                         else if (filter.FilterDefNameAsEnum != FilterDefName.SetContentSize && filter.FilterDefNameAsEnum != FilterDefName.Border)
