@@ -60,6 +60,7 @@ namespace Cylerio.Tests
             // Active outputs: one handed to server 7, the other to 8, then read back by the e-mail sender.
             Assert.Equal(2, db.ActiveOutputTableAdapter.GetNumberOfRows(alert.Id, OutputType.Email));
             Assert.Equal(1, db.ActiveOutputTableAdapter.UpdateAseId(alert.Id, OutputType.Email, 7, 1));
+            Assert.Equal(new List<int> { 7 }, db.ActiveOutputTableAdapter.GetAseServerIdsFromActiveOutput(alert.Id, OutputType.Email));
             Assert.Equal(1, db.ActiveOutputTableAdapter.UpdateAseId(alert.Id, OutputType.Email, 8, 5));
             Assert.Equal(new List<int> { 7, 8 }, db.ActiveOutputTableAdapter.GetAseServerIdsFromActiveOutput(alert.Id, OutputType.Email).OrderBy(id => id).ToList());
             Assert.Single(db.EmailsTableAdapter.GetEmailListByActiveOutputIdList(alert.Id, 7));
@@ -138,6 +139,15 @@ namespace Cylerio.Tests
 
             Group group = db.GroupsTableAdapter.GetGroups(new List<int> { police })[0];
             Assert.Equal(new[] { 1, 0 }, new[] { group.EmailCount, group.SmsCount });
+
+            // Groups of several sites: a group on two of them comes back once, a site without groups adds none.
+            int dock = db.SitesTableAdapter.InsertAndReturnId(new Site(-1, 501, "Dock", firemen, -1, -1, domainId, true, true, true, false)).Value;
+            db.SitesGroupsTableAdapter.Insert(siteId, police);
+            db.SitesGroupsTableAdapter.Insert(dock, firemen);
+            db.SitesGroupsTableAdapter.Insert(dock, police);
+            db.SitesTableAdapter.InsertAndReturnId(new Site(-1, 502, "Pier", firemen, -1, -1, domainId, true, true, true, false));
+            List<Group> groups = db.GroupsTableAdapter.GetGroupsByMsSiteIds(new List<int> { 500, 501, 502 }, new List<ProgramType> { ProgramType.AS, ProgramType.MS, ProgramType.All });
+            Assert.Equal(new[] { 2, 2 }, groups.OrderBy(g => g.Id).Select(g => g.MsSiteIdList.Count));
         }
 
         [Fact]
@@ -270,6 +280,9 @@ namespace Cylerio.Tests
                     Assert.Equal(new object[] { 11, "http://127.0.0.1/sms?to=1", new DateTime(2024, 5, 6, 7, 8, 9) }, new object[] { reader.GetInt32(0), reader.GetString(1), reader.GetDateTime(2) });
                 }
             }
+
+            // An empty id list deletes nothing.
+            Assert.Equal(new[] { 0, 0, 0 }, new[] { db.AseServersTableAdapter.Delete(new List<int>()), db.MsServersTableAdapter.Delete(new List<int>()), db.DomainsTableAdapter.DeleteQuery(new List<int>()) });
         }
     }
 }

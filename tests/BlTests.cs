@@ -250,6 +250,27 @@ namespace Cylerio.Tests
             }
         }
 
+        [Fact]
+        public void JobChange_ReplacesAnItemThatNeverStarted()
+        {
+            TestDatabase.CreateMediaServer();
+            DTO.Job job = NewFileCopyJob("Changed job");
+            BL.Job.Save(job, true, false);
+            FillPriorityList(job, job.Transformations[0]);
+            FieldInfo priorityList = typeof(BL.Scheduler).GetField("_priorityList", BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                typeof(BL.Scheduler).GetMethod("UpdatePriorityList", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(new BL.Scheduler(BL.Enums.LogMode.Database), new object[] { CancellationToken.None, 0 });
+
+                Assert.Single((IList)priorityList.GetValue(null));
+            }
+            finally
+            {
+                priorityList.SetValue(null, null);
+            }
+        }
+
         /// <summary>
         /// What the scheduler loop does past the licence check: one priority item per root
         /// transformation.

@@ -88,6 +88,8 @@ namespace Cylerio.Tests
             TemplateParser parser = new TemplateParser(new Dictionary<string, object> { { "when", new DateTime(2026, 12, 14) }, { "who", "world" } });
             parser.Template = "Hello ##who##, ##when:{0:yyyy-MM-dd}##";
             Assert.Equal("Hello world, 2026-12-14", parser.Parse());
+            parser.Template = "##whom## ##who##";
+            Assert.Equal("##whom## world", parser.Parse());
         }
     }
 }

@@ -223,6 +223,9 @@ namespace Cylerio.Tests
         [InlineData(TransformationDefName.HtmlToPicture, "crop", "Size (width x height) out of range (Minimum 1 x 1)")]
         [InlineData(TransformationDefName.HtmlToPicture, "displaymode", "Invalid displaymode: ter")]
         [InlineData(TransformationDefName.ExcelToPicture, "worksheet", "Worksheetname is invalid")]
+        [InlineData(TransformationDefName.PictureToPicture, "text", "Size (width x height) out of range (Minimum 1 x 1)")]
+        [InlineData(TransformationDefName.HtmlToPicture, "text", "Size (width x height) out of range (Minimum 1 x 1)")]
+        [InlineData(TransformationDefName.ExcelToPicture, "text", "Size (width x height) out of range (Minimum 1 x 1)")]
         public void Validation_ReportsTheErrorAndWritesNothing(TransformationDefName kind, string fault, string message)
         {
             string source = kind == TransformationDefName.HtmlToPicture
@@ -233,6 +236,8 @@ namespace Cylerio.Tests
                 AddFilter(job, FilterDefName.Crop, PropertyDefName.CropX, "0", PropertyDefName.CropY, "0", PropertyDefName.Width, "0", PropertyDefName.Height, "10");
             if (fault == "displaymode")
                 AddFilter(job, FilterDefName.Displaymode, PropertyDefName.Displaymode, "ter");
+            if (fault == "text")
+                AddFilter(job, FilterDefName.Resize, PropertyDefName.Width, "wide", PropertyDefName.Height, "10");
             if (fault == "worksheet")
                 AddFilter(job, FilterDefName.ExcelView, PropertyDefName.ExcelWorksheet, "a/b");
             var messages = new List<string>();
