@@ -93,7 +93,7 @@ namespace Cylerio.ASE.DAL.TableAdapters
 
 				// A null or empty list returns above, so the delete query always gets a
 				// condition.
-				var list = (idList != null && idList.Count > 0) ? new List<object>(idList.Cast<object>()) : null;
+				var list = new List<object>(idList.Cast<object>());
 				string condition = CreateConditionWithInWithParametersFromList(command, tableName, IdColumnName, list);
 				string query = queryBuilder.CreateDeleteQuery(tableName, condition);
 
