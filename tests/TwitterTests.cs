@@ -63,6 +63,7 @@ namespace Cylerio.Tests
         [Theory]
         [InlineData("json", "/feed/result[1]/entities/hashtag_mentions/hashtag_mention/text", "CityLibrary")]
         [InlineData("json", "/feed/result[2]/extended_entities/media_mentions/media_mention/@type", "photo")]
+        [InlineData("json", "/feed/result[2]/created_at", "Mon Dec 07 14:05:09 +0000 2026")]
         [InlineData("atom", "(//*[local-name()='entry'])[1]/*[local-name()='entities']//*[local-name()='url_mention']/@ExpandedUrl", "https://example.org/library")]
         [InlineData("rss", "/rss/channel/item[2]/author", "annareads@twitter.com (Anna Reader)")]
         public void TwitterToXml_WritesTheSearchInTheOutputFormat(string outputType, string xpath, string expected)

@@ -298,10 +298,8 @@ namespace CalvoMex
             {
                 var nResult = nRoot.AppendChild(xmlDoc.CreateElement("result"));
 
-                // The "+ffff" part writes fractional seconds, not a time-zone offset, and "hh" is
-                // a 12-hour clock; a post at 14:05:09.1234 UTC comes out as "... 02:05:09 +1234
-                // ...". Downstream readers depend on this exact text.
-                nResult.AppendChild(xmlDoc.CreateElement("created_at")).InnerText = status.CreatedAt.ToUniversalTime().ToString("ddd MMM dd hh:mm:ss +ffff yyyy", new CultureInfo("en-US"));
+                // Twitter's own layout in UTC, e.g. "Fri Jan 13 14:08:59 +0000 2012".
+                nResult.AppendChild(xmlDoc.CreateElement("created_at")).InnerText = status.CreatedAt.ToUniversalTime().ToString("ddd MMM dd HH:mm:ss '+0000' yyyy", new CultureInfo("en-US"));
                 nResult.AppendChild(xmlDoc.CreateElement("from_user")).InnerText = status.User == null ? "" : status.User.ScreenNameResponse ?? "";
                 nResult.AppendChild(xmlDoc.CreateElement("from_user_id")).InnerText = status.User == null ? "" : status.User.UserIDResponse ?? "";
                 nResult.AppendChild(xmlDoc.CreateElement("from_user_id_str")).InnerText = status.User == null ? "" : status.User.UserIDResponse ?? "";
