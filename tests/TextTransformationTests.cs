@@ -77,14 +77,14 @@ namespace Cylerio.Tests
             File.WriteAllText(Path.Combine(template, "channeltemplate.chn"),
                 "<channeltemplate><header>CHANNEL 1</header><slide tag='item'>SLIDE [title] [img/@src]</slide></channeltemplate>");
             File.WriteAllText(Path.Combine(template, "logo.png"), "png");
-            string source = Write("in.xml", "<news><item><title>One</title><img src='logo.png'/></item><item><title>Two</title><img src='logo.png'/></item></news>");
+            string source = Write("in.xml", "<news><item><title>One</title><img src='logo.png'/></item><item><title>Two</title><img src='logo.png'/></item><item><title/></item></news>");
             DTO.Job job = NewJob(TransformationDefName.XmlToChn, source, "news.chn");
             AddFilter(job.Transformations[0], FilterDefName.Xslt, PropertyDefName.Xslt,
                 "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='@*|node()'><xsl:copy><xsl:apply-templates select='@*|node()'/></xsl:copy></xsl:template></xsl:stylesheet>");
             AddFilter(job.Transformations[0], FilterDefName.ChannelTemplate, PropertyDefName.Directory, template);
 
             Assert.Equal(TfStatus.Ready, Run(ref job).StatusAsEnum);
-            Assert.Equal(new[] { "CHANNEL 1", "SLIDE One logo.png", "SLIDE Two logo.png" }, File.ReadAllLines(Out("news.chn")));
+            Assert.Equal(new[] { "CHANNEL 1", "SLIDE One logo.png", "SLIDE Two logo.png", "SLIDE  " }, File.ReadAllLines(Out("news.chn")));
             Assert.Equal("png", File.ReadAllText(Out("logo.png")));
 
             DTO.Job channelJob = NewJob(TransformationDefName.ChnToChannel, Out("news.chn"), "channel.chn");
@@ -155,7 +155,7 @@ namespace Cylerio.Tests
             read.Load(Out("people.xml"));
             Assert.Equal(new[] { "Ann", "Bob" }, read.SelectNodes("//person/name").Cast<XmlNode>().Select(n => n.InnerText));
 
-            string xml = Write("rows.xml", "<rows><row><id>2</id><name>Bobby</name></row><row><id>3</id><name>Cid</name></row></rows>");
+            string xml = Write("rows.xml", "<rows><row><id>2</id><!-- renamed --><name>Bobby</name></row><row><id>3</id><name>Cid</name></row></rows>");
             job = NewXmlToDatabaseJob(xml, db, "INSERT INTO people (id, name) VALUES (<id>, '<name>')", "UPDATE people SET name = '<name>'");
             Assert.Equal(TfStatus.Ready, Run(ref job).StatusAsEnum);
             Assert.Equal("1 Ann|2 Bobby|3 Cid", Sql("SELECT GROUP_CONCAT(id, ' ', name ORDER BY id SEPARATOR '|') FROM people"));

@@ -1159,11 +1159,12 @@ namespace DAL {
                 // quoted correctly for that engine.
                 string idColumn=Common.GetFieldDelimiterOpen(databaseType)+idField.Trim('[',']')+Common.GetFieldDelimiterClose(databaseType);
                 foreach( XmlNode nodeRecord in xmlNodeListRecord ) {
-                    // Keys ignore case. The first occurrence of a child element or attribute name
-                    // wins; later duplicates in the same record are ignored.
+                    // Keys ignore case. Only child elements are read, not comments or text. The first
+                    // occurrence of a child element or attribute name wins; later duplicates in the
+                    // same record are ignored.
                     var values=new Dictionary<string,string>(StringComparer.InvariantCultureIgnoreCase);
                     var idValue="";
-                    foreach( XmlNode node in nodeRecord.ChildNodes ) {
+                    foreach( XmlNode node in nodeRecord.SelectNodes("*") ) {
                         foreach( XmlAttribute attribute in node.Attributes ) {
                             // Attribute values are keyed as "Element@attribute", matching the
                             // <Element@attribute> placeholder form in the patterns.

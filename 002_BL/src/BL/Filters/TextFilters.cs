@@ -290,7 +290,8 @@ namespace BL.Filters
                             // WalkThrough all Text-Compounds i any of the slides
                             foreach (string key in new List<string>(slide.Tags.Keys))
                             {
-                                string value = node.SelectSingleNode(key).FirstChild.Value;
+                                // A missing or empty value leaves the placeholder empty.
+                                string value = node.SelectSingleNode(key)?.FirstChild?.Value ?? "";
                                 slide.Tags[key] = value;
                             }
                             textWriter.WriteLine(slide.SubstitutedContent);
