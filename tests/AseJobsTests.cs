@@ -134,6 +134,10 @@ namespace Cylerio.Tests
             sms.Description = "Phone";
             Assert.Equal(1, db.SmsTableAdapter.UpdateQuery(sms));
             Assert.Equal("Phone", Assert.Single(db.SmsTableAdapter.GetSmsListByGroupAliasAndPhoneNumber(new List<int> { 11 }, "+41790000001")).Description);
+            // InsertOrUpdate of a stored group and number updates that row and returns its id, also when nothing changes.
+            sms.Description = "Mobile";
+            Assert.Equal(new int?[] { smsId, smsId }, new[] { db.SmsTableAdapter.InsertOrUpdate(sms), db.SmsTableAdapter.InsertOrUpdate(sms) });
+            Assert.Equal("Mobile", Assert.Single(db.SmsTableAdapter.GetSmsListById(new List<int> { smsId })).Description);
             Assert.Equal(1, db.SmsTableAdapter.DeleteByGroupAliasAndPhoneNumber(new List<int> { 11 }, "+41790000001"));
             Assert.Empty(db.SmsTableAdapter.GetSmsListById(new List<int> { smsId }));
 

@@ -60,10 +60,10 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 DbCommand command = conn.CreateCommand();
                 // The unique key on group id and phone number decides between insert and update.
                 // On a duplicate only description and coordinates change; user id is kept as
-                // stored.
+                // stored, and last_insert_id takes the stored row's id.
                 command.CommandText = string.Format("insert into {0} ({1}, {2}, {3}, {4}, {5}, {6}) values(@{1}, @{2}, @{3}, @{4}, @{5}, @{6}) on duplicate key " +
-                    "update {4}=values({4}), {5}=values({5}), {6}=values({6});", tableName,
-                    _groupIdColumnName, _phoneNumberColumnName, _userIdColumnName, _descriptionColumnName, _latitudeColumnName, _longitudeColumnName);
+                    "update {7}=last_insert_id({7}), {4}=values({4}), {5}=values({5}), {6}=values({6});", tableName,
+                    _groupIdColumnName, _phoneNumberColumnName, _userIdColumnName, _descriptionColumnName, _latitudeColumnName, _longitudeColumnName, _idColumnName);
                 double? latitude = sms.Latitude;
                 double? longitude = sms.Longitude;
                 // The coordinates are checked before they are bound as parameters. The latitude
@@ -78,21 +78,12 @@ namespace Cylerio.ASE.DAL.TableAdapters
                 CreateParameter(command, latitude, "@" + _latitudeColumnName);
                 CreateParameter(command, longitude, "@" + _longitudeColumnName);
 
-                var rows = command.ExecuteNonQuery();
-                // With MySQL "on duplicate key update", one affected row means a new insert, so
-                // the new identity is read. Other counts are returned as they are; an update of an
-                // existing row typically reports 2, or 0 if the values did not change. Callers
-                // cannot tell a count apart from an id.
-                if (rows == 1)
-                {
-                    command = conn.CreateCommand();
-                    command.CommandText = queryBuilder.CreateSelectIdentityQuery();
-                    return Convert.ToInt32(command.ExecuteScalar());
-                }
-                else
-                {
-                    return rows;
-                }
+                command.ExecuteNonQuery();
+                // The identity is the new row's id after an insert and the stored row's id after
+                // an update, whatever count the update reports.
+                command = conn.CreateCommand();
+                command.CommandText = queryBuilder.CreateSelectIdentityQuery();
+                return Convert.ToInt32(command.ExecuteScalar());
             }
         }
 
