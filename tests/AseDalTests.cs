@@ -63,6 +63,28 @@ namespace Cylerio.Tests
         }
 
         [Fact]
+        public void UpgradeOfA3_0DatabaseDropsTheSitesKeywordColumn()
+        {
+            string connectionString;
+            CreateDatabase(out connectionString);
+            // Sites as a 3.0 database has it: its SmsAccountId dropped by the 3.0 upgrade, Keyword still there, no Smartphone yet.
+            using (var connection = new MySqlConnection(connectionString))
+            {
+                connection.Open();
+                new MySqlCommand("ALTER TABLE Sites DROP COLUMN Smartphone, ADD COLUMN Keyword VARCHAR(50); UPDATE ASEConfiguration SET ConfigValue = '3.0.1.0'", connection).ExecuteNonQuery();
+            }
+
+            var manager = new DatabaseManager(connectionString, DatabaseType.MySQL);
+            Assert.True(manager.Initialize());
+            manager.ValidateDatabase();
+            using (var connection = new MySqlConnection(connectionString))
+            {
+                connection.Open();
+                Assert.Equal("Smartphone", new MySqlCommand("SELECT GROUP_CONCAT(COLUMN_NAME) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'Sites' AND COLUMN_NAME IN ('Smartphone', 'Keyword')", connection).ExecuteScalar());
+            }
+        }
+
+        [Fact]
         public void CreateDbOnAFilledDatabaseDropsTheOldTablesFirst()
         {
             string connectionString;

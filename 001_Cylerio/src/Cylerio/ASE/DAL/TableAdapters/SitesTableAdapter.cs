@@ -556,7 +556,15 @@ namespace Cylerio.ASE.DAL.TableAdapters
                var table2 = new DataSetEAS_2_3.SitesDataTable();
                cmd.CommandText = queryBuilder.AlterTableColumnQuery(tableName,
                   table2.SmsAccountIdColumn.ColumnName, AlterTableType.Drop);
-               cmd.ExecuteNonQuery();
+               // Where the 3.0 upgrade has dropped this column already, the keyword is still dropped.
+               try
+               {
+                  cmd.ExecuteNonQuery();
+               }
+               catch (DbException ex)
+               {
+                  Logger.LogException(ex);
+               }
 
                cmd = conn.CreateCommand();
                cmd.CommandText = queryBuilder.AlterTableColumnQuery(tableName,
